@@ -5,8 +5,8 @@ using System.IO;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Asks;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Asks;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 

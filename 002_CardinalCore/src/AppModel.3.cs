@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Cardinal.Core.Typed.Asks;
+using static Cardinal.Core.Typed.Asks;
 
 namespace Cardinal.Core;
 
@@ -300,6 +300,34 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // maker runs without being awaited.
         if (thumbsAsked.Add(here)) { thumbsToMake.Enqueue((folder, f.Name, at, here)); _ = MakeThumbsAsync(); }
         return f;
+    }
+
+    /// Makes the thumbnails on the line one at a time: the service saves each stored file to a
+    /// place of its own, the program draws it, and the listing is looked at again once any is made.
+    private async Task MakeThumbsAsync()
+    {
+        // One drain at a time; what is queued meanwhile is taken by the drain already running.
+        if (makingThumbs || MakeThumb is not { } make) return;
+        makingThumbs = true;
+        var made = false;
+        try
+        {
+            while (thumbsToMake.TryDequeue(out var thumb))
+            {
+                var from = System.IO.Path.Combine(Kept("thumbs"), "from-" + LocalFile.Name(thumb.Name));
+                try
+                {
+                    Directory.CreateDirectory(Kept("thumbs"));
+                    await pf.AskAsync(Asked.Save(thumb.Stored, from));
+                    made |= await make(from, Thumbs.IsPdf(thumb.Name), thumb.Thumb, Thumbs.Size);
+                }
+                // A thumbnail that can't be made is left undrawn; the file is listed all the same.
+                catch (Exception e) when (e is IOException or UnauthorizedAccessException or ServiceError) { }
+                finally { File.Delete(from); }
+            }
+        }
+        finally { makingThumbs = false; }
+        if (made) await RefreshAsync();
     }
 
     public string TwoVersions { get => twoVersions; private set => this.Set(ref twoVersions, value); }

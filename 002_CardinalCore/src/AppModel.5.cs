@@ -1,8 +1,8 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Asks;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Asks;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 

@@ -7,8 +7,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Asks;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Asks;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 
@@ -117,6 +117,31 @@ public sealed partial class AppModel : INotifyPropertyChanged
     }
 
     /// <summary>
+    /// The call rows: one for each call group, named by the others in it, and one for each call
+    /// group offered, the latest call first. The members asked for are kept for the call code, and
+    /// each call group keeps the name the service holds it under as Stored.
+    /// </summary>
+    async Task<List<CallRow>> NameCallGroupsAsync(List<Group> groups, IReadOnlyList<Offer> offered)
+    {
+        var now = DateTime.Now;
+        var rows = new List<CallRow>();
+        for (var i = 0; i < groups.Count; i++)
+        {
+            if (!groups[i].ForCall) continue;
+            var g = groups[i] with { Stored = groups[i].Name };
+            if (await MembersOfAsync(g.Id) is { } members)
+            {
+                callMembers[g.Id] = members;
+                if (CallGroups.OthersIn(members) is { Count: > 0 } others) g = g with { Name = CallGroups.Name(others) };
+            }
+            groups[i] = g;
+            rows.Add(CallGroups.RowOf(g, now));
+        }
+        rows.AddRange(offered.Where(o => o.ForCall == true).Select(o => CallGroups.RowOf(o, o.Name)));
+        return CallGroups.Listed(rows);
+    }
+
+    /// <summary>
     /// Clears every piece of call-derived state together, so no ring line, add button or call
     /// person outlives the call it came from.
     /// </summary>
@@ -136,11 +161,11 @@ public sealed partial class AppModel : INotifyPropertyChanged
 
     /// <summary>The line on a call's page: a ringing group call says who is
     /// calling; everything else is what the call is named.</summary>
-    static string CallHeading(Call call, string state, string shown)
+    static string CallHeading(Records.Call call, string state, string shown)
         => state == "ringing" && call.Group is not null
             ? CallGroups.Caller(call) ?? shown : shown;
 
-    async Task<string> DrawGroupCallAsync(Call call, string state)
+    async Task<string> DrawGroupCallAsync(Records.Call call, string state)
     {
         var group = Id.Of(call.Group);
         CallGroupId = group;
@@ -290,9 +315,9 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (CallGroupId is not { } g || people.Count == 0) return;
         // People are rung only once they have been added to the group.
         if (!await Do(() => pf.AskAsync<Done>(Asked.GroupAdd(g, people)))) return;
-        // Refs limits the ring to the people just added.
+        // The ring is limited to the people just added.
         await Do(() => pf.AskAsync<Done>(new CallStart(null, g.Ref,
-            Refs: [.. people.Select(p => p.Ref)])));
+            ring: [.. people.Select(p => p.Ref)])));
         await RefreshAsync();
     }
 
@@ -301,7 +326,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         if (CallGroupId is not { } g) return;
         // Rings just this person on the group's existing call.
-        await Do(() => pf.AskAsync<Done>(new CallStart(null, g.Ref, Refs: [who.Id.Ref])));
+        await Do(() => pf.AskAsync<Done>(new CallStart(null, g.Ref, ring: [who.Id.Ref])));
         await RefreshAsync();
     }
 
@@ -476,7 +501,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     string unreadableLine = "";
     string recoveredLine = "";
     string retention = "";
-    readonly Queue<(string Kind, string Path, string File, string)> thumbsToMake = new(); // kind, the stored file's path, store, save-as
+    readonly Queue<(string Folder, string Name, string Stored, string Thumb)> thumbsToMake = new(); // the folder, the file's name, its stored path, the thumbnail's
     readonly HashSet<string> thumbsAsked = new();
     bool makingThumbs;
     string twoVersions = "";

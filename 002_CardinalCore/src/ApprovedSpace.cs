@@ -1,7 +1,7 @@
 namespace Cardinal.Core;
 
 using System.Linq;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 /// <summary>
 /// Approvals gathered under the heading of the space they cover.

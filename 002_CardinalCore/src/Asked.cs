@@ -1,5 +1,5 @@
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Asks;
+using static Cardinal.Core.Typed.Asks;
 
 namespace Cardinal.Core;
 
@@ -15,7 +15,7 @@ public static class Asked
 {
     /// The client a talk's words fired at, none for a group.
 
-    static Ref Who(Talk talk) => talk is Typed.Group ? null : talk.Id.Ref;
+    static Ref Who(Talk talk) => talk is Core.Group ? null : talk.Id.Ref;
 
 
     /// One name as it was typed, the file to free the name for.
@@ -41,7 +41,7 @@ public static class Asked
 
     /// The group a talk was opened in, none for a talk with a card.
 
-    static Ref Group(Talk talk) => talk is Typed.Group ? talk.Id.Ref : null;
+    static Ref Group(Talk talk) => talk is Core.Group ? talk.Id.Ref : null;
 
 
     /// Saving a takeout, its file and where it goes.
@@ -87,7 +87,7 @@ public static class Asked
     /// Handing a file on to another card as a piece.
 
     public static Share Share(Id who, string path, string text) =>
-        new(who.Ref, new(path), text, null);
+        new(who.Ref, [path], text, null);
 
 
     /// Moving a file inside the space, its spaces and folders are
@@ -166,7 +166,7 @@ public static class Asked
 
     /// Turning one's own network on or off.
 
-    public static Network Network(bool mine) => new(mine, null);
+    public static Asks.Network Network(bool mine) => new(mine, null);
 
 
     /// Whether read receipts are sent, the setting for everyone by
@@ -179,7 +179,7 @@ public static class Asked
 
     public static SetupFinish SetupFinish(string name, string first,
         string second) =>
-        new(name, new(new[] { first, second }), null);
+        new(name, new[] { first, second }, null);
 
 
     /// The named cards, as references.
@@ -289,7 +289,7 @@ public static class Asked
     /// The asking to get into a group, which tries the center itself
     /// first, and says the announcement is fine there of.
 
-    public static GroupJoin GroupJoin(Id group, bool? reach) =>
+    public static GroupJoin GroupJoin(Id group, bool? reach = null) =>
         new(group.Ref, reach);
 
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 

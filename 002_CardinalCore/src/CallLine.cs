@@ -98,7 +98,7 @@ public sealed class CallLine : IAsyncDisposable
         // Advanced only after the frame is built, so each frame sent carries its own number.
         seq++;
 
-        await WriteAsync(new Typed.Records.CallMedia.Audio(payload), ct);
+        await WriteAsync(new Typed.Records.CallMedia.Audio(payload, null), ct);
     }
 
     /// <summary>
@@ -107,13 +107,13 @@ public sealed class CallLine : IAsyncDisposable
     /// without a size.
     /// </summary>
     public Task SendVideoAsync(byte[] packet, CancellationToken ct = default) =>
-        WriteAsync(new Typed.Records.CallMedia.Frame(packet, Formats.VideoName), ct);
+        WriteAsync(new Typed.Records.CallMedia.Frame(packet, Formats.VideoName, null, null), ct);
 
     /// <summary>
     /// What this end of the party has decided to see, and in how many pixels.
     /// </summary>
     public Task SendViewportAsync(int width, int height, CancellationToken ct = default) =>
-        WriteAsync(new Typed.Records.CallMedia.Viewport(width, height), ct);
+        WriteAsync(new Typed.Records.CallMedia.Viewport(width, height, null), ct);
 
     /// <summary>
     /// Send one coded picture at <paramref name="size"/>, in

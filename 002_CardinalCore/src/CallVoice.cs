@@ -1,5 +1,5 @@
 using System.Text.Json;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 
@@ -46,7 +46,7 @@ public sealed record CallVoice
    }
 
    /// <summary>The voices a poll returned, each with how it is to be shown.</summary>
-   public static Dictionary<Id, CallVoice> OfVoices(IReadOnlyList<Voice>? voices)
+   public static Dictionary<Id, CallVoice> OfVoices(IReadOnlyList<Typed.Records.Voice>? voices)
    {
       var o = new Dictionary<Id, CallVoice>();
       // A null list gives an empty dictionary rather than throwing.

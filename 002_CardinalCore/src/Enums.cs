@@ -64,6 +64,8 @@ public enum Page
     Call = 7,
     Refused = 8,
     Settings = 9,
+    Pairing = 10,
+    Removing = 11,
 }
 
 public enum SetupStep
@@ -77,4 +79,7 @@ public enum SetupStep
     Reading = 6,
     Back = 7,
     PairAgain = 8,
+    Name = 9,
+    NameTaken = 10,
+    AskSource = 11,
 }

@@ -25,7 +25,7 @@ public sealed record FacesLayout(FacesMode Mode, IReadOnlyList<Tile> Tiles, IRea
     public Tile? Largest() => Tiles.OrderByDescending(t => t.Box.W * t.Box.H).FirstOrDefault();
 
     // In a gallery the lowest, then rightmost tile; with a speaker, the first tile.
-    public Tile? Corner() => Mode == FacesMode.Gallery
+    public Tile? Corner() => Mode == FacesMode.Grid
         ? Tiles.OrderByDescending(t => t.Box.Bottom).ThenByDescending(t => t.Box.Right).FirstOrDefault()
         : Tiles.FirstOrDefault();
 }
@@ -143,7 +143,7 @@ public sealed class Faces
             // A negative `most` places nobody, and any `most` above the number present places
             // everyone.
             var count = Math.Clamp(most, 0, placed.Count);
-            var mode = large != null && count > 0 && placed[0] == large ? FacesMode.Speaker : FacesMode.Gallery;
+            var mode = large != null && count > 0 && placed[0] == large ? FacesMode.Speaker : FacesMode.Grid;
             var boxes = mode == FacesMode.Speaker ? SpeakerBoxes(w, h, count) : GridBoxes(w, h, count);
             var tiles = new List<Tile>();
             for (var n = 0; n < count; n++)

@@ -1,6 +1,6 @@
 using System.Text;
 using System.Text.Json;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 

@@ -1,4 +1,4 @@
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 

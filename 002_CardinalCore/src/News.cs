@@ -3,7 +3,7 @@ namespace Cardinal.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 using W = Cardinal.Core.Typed.Wire;
 
 /// <summary>
@@ -87,7 +87,7 @@ public sealed record GroupChange {
             c.Device is { Length: > 0 } d ? d : null, Id.Of(c.To));
     }
 
-    public static GroupChange From(KeptChange k) {
+    public static GroupChange From(Cardinal.Core.Typed.Records.KeptChange k) {
         // Same cleaning as the typed path, but Group and To are always set here.
         var taken = k.TakenOut.Where(t => t.Length > 0).ToList();
         var roles = k.Roles.Select(r => (r.Name, r.From, r.To)).ToList();

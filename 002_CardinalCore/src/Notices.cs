@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Asks;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Asks;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 // What the desktop application shows as a notification, and what was already
@@ -20,7 +20,7 @@ public sealed class Notices
         this.missed = [];
         // An unreadable file starts empty through Told.Read. Other file errors are not caught
         // here.
-        this.told = File.Exists(keptAt) ? Told.Read(File.ReadAllText(keptAt)) : new Told();
+        this.told = System.IO.File.Exists(keptAt) ? Told.Read(System.IO.File.ReadAllText(keptAt)) : new Told();
     }
 
     // What is on the clipboard, told when it is something not told before. One
@@ -210,7 +210,7 @@ public sealed class Notices
         if (changed)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(this.keptAt));
-            File.WriteAllText(this.keptAt, this.told.Write());
+            System.IO.File.WriteAllText(this.keptAt, this.told.Write());
         }
     }
 

@@ -1,6 +1,6 @@
 using System.Text.Json;
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 // What the desktop app shows as a notification, and what it remembers so the
@@ -163,7 +163,7 @@ public static class Notify
     // this device was ringing for and is no longer was missed, unless another
     // device of this account took it live, it ended in some way other than
     // going unanswered, or it was declined here.
-    public static (Ring Ringing, Ring Missed) MissedOrNotOf(Ring rang, (Ring Rung, string Via)? now, string declined, CallEnded ended)
+    public static (Ring Ringing, Ring Missed) MissedOrNotOf(Ring rang, (Ring Rung, string Via)? now, string declined, Records.CallEnded ended)
     {
         // The ended call's id is turned into text here so it can be compared with rang.Id below.
         return MissedOrNot(rang, now, declined, ended != null ? new Id(ended.Id).Hex : null, ended?.How);

@@ -1,5 +1,5 @@
-using Cardinal.Core.Typed.Asks;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Asks;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 

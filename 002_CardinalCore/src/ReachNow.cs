@@ -1,5 +1,5 @@
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 // The three models, and the pure rules that shape a listing.
 

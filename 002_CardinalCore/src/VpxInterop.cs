@@ -83,7 +83,7 @@ public sealed class Vp8Encoder : IDisposable
     /// <summary>
     /// Encodes one picture. A dropped frame comes back as null, not an error.
     /// </summary>
-    public (byte[] frame, bool key)? Encode(byte[] i420, bool forceKey = false)
+    public (byte[] Data, bool Key)? Encode(byte[] i420, bool forceKey = false)
     {
         ObjectDisposedException.ThrowIf(handle == nint.Zero, this);
         // I420 is a full-size Y plane plus two quarter-size planes, so 640x480 needs 460,800

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using Cardinal.Core.Typed;
-using Cardinal.Core.Typed.Records;
+using static Cardinal.Core.Typed.Records;
 
 namespace Cardinal.Core;
 
@@ -62,7 +62,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
             // Once there is an identity, these passing pages give way to the page that was shown
             // before.
             if (Page is Page.Pairing or Page.Removing or Page.Refused)
-                Page = shownPage;
+                Page = shownPage ?? Page.Nobody;
             await LoadTalksAsync();
             await LoadCallAsync();
             await LoadKeptAsync();
@@ -264,7 +264,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
             CallAside = false;
             NoGroupCall();
             if (Page == Page.Call)
-                Page = shownPage;
+                Page = shownPage ?? Page.Nobody;
             if (was == "live")
                 CallLive?.Invoke(false);
             return;
@@ -362,15 +362,15 @@ public sealed partial class AppModel : INotifyPropertyChanged
     }
 
     private string SeenAt =>
-        Path.Combine(SeenDevicesIn ?? "", "always-on-" + new string(whose.Where(char.IsAsciiLetterOrDigit).ToArray()));
+        System.IO.Path.Combine(SeenDevicesIn ?? "", "always-on-" + new string(whose.Where(char.IsAsciiLetterOrDigit).ToArray()));
 
     private HashSet<string>? SeenDevices()
     {
         // The file is read once for each identity, and after that the set in memory is used.
         if (seenDevices.TryGetValue(whose, out var seen))
             return seen;
-        if (SeenDevicesIn is not null && File.Exists(SeenAt))
-            return seenDevices[whose] = new HashSet<string>(File.ReadAllLines(SeenAt));
+        if (SeenDevicesIn is not null && System.IO.File.Exists(SeenAt))
+            return seenDevices[whose] = new HashSet<string>(System.IO.File.ReadAllLines(SeenAt));
         return null;
     }
 
@@ -385,7 +385,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         {
             Directory.CreateDirectory(SeenDevicesIn);
             // The whole set is rewritten each time.
-            File.WriteAllLines(SeenAt, seen);
+            System.IO.File.WriteAllLines(SeenAt, seen);
         }
         // What cannot be written stays remembered for as long as the window is open.
         catch (Exception e) when (e is IOException or UnauthorizedAccessException) { }

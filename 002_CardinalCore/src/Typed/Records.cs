@@ -778,6 +778,24 @@ public static class Records
         public readonly long? RedialS;
         public readonly bool? OldSoftware;
 
+        public Device(string addr, string carrier, Fetch fetch, byte[] key, string name, bool online, string power, bool @this, string through, Unreadable unreadable, long? dials, long? redialS, bool? oldSoftware)
+            : base(Descs.R_DEVICE)
+        {
+            Addr = addr;
+            Carrier = carrier;
+            Fetch = fetch;
+            Key = key;
+            Name = name;
+            Online = online;
+            Power = power;
+            This = @this;
+            Through = through;
+            Unreadable = unreadable;
+            Dials = dials;
+            RedialS = redialS;
+            OldSoftware = oldSoftware;
+        }
+
         internal override void WireValues(Slot[] v)
         {
             v[0] = Slot.Of(Addr);
@@ -1258,6 +1276,23 @@ public static class Records
         public readonly string Reason;
         public readonly string State;
         public readonly bool This;
+
+        public Holder(bool checking, bool counted, byte[] key, long? lastCheck, long? lastFail, long? lastPass, long missed, string name, bool online, string reason, string state, bool @this)
+            : base(Descs.R_HOLDER)
+        {
+            Checking = checking;
+            Counted = counted;
+            Key = key;
+            LastCheck = lastCheck;
+            LastFail = lastFail;
+            LastPass = lastPass;
+            Missed = missed;
+            Name = name;
+            Online = online;
+            Reason = reason;
+            State = state;
+            This = @this;
+        }
 
         internal override void WireValues(Slot[] v)
         {

@@ -30,7 +30,7 @@ internal readonly struct Slot
     /// <summary>
     /// A null object gives the absent default slot, not a present one.
     /// </summary>
-    internal static Slot Of(object o) => o is null ? default : new(0, o);
+    internal static Slot Of(object? o) => o is null ? default : new(0, o);
 }
 
 // Reconstructs one record: v[i] is field i's slot, in the desc's order.

@@ -596,8 +596,8 @@ public static class Wire
                 }
             default:
                 {
-                    var r = (WireRecord)v;
-                    WriteFields(ref o, r.WireDesc, r.Values(), -1);
+                    var nested = (WireRecord)v;
+                    WriteFields(ref o, nested.WireDesc, nested.Values(), -1);
                     break;
                 }
         }

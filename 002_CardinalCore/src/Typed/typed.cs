@@ -264,7 +264,7 @@ namespace Cardinal.Core.Typed
         /// to add return a shared instance, while sized bytes, lists and records get a new one. An
         /// unknown letter throws with the whole string.
         /// </summary>
-        internal static FieldType Of( string s, int at )
+        internal static FieldType Of( string s, int at = 0 )
           => s[at] switch
             {
               'T' => TextT,

@@ -61,7 +61,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
             await LookForNewDevicesAsync(status.Identity);
             // Once there is an identity, these passing pages give way to the page that was shown
             // before.
-            if (Page is Page.Pairing or Page.Removing or Page.Refused)
+            if (Page is Page.Setup or Page.Away or Page.Pairing or Page.Removing or Page.Refused)
                 Page = shownPage ?? Page.Nobody;
             await LoadTalksAsync();
             await LoadCallAsync();

@@ -41,6 +41,8 @@ public static class Server
             {
                 var (reply, then) = world.Answer(device, message, link);
                 await link.SendAsync(reply);
+                link.Ready = true;
+                world.Tell();
                 if (then is not null)
                 {
                     // A stream: what the client sends on it goes to the world, until it closes.
@@ -65,6 +67,8 @@ public sealed class Link(Connection connection)
     readonly SemaphoreSlim one = new(1, 1);
     public Connection Connection { get; } = connection;
     public volatile bool Closed;
+    // Set once the first reply is sent: nothing else may go before it.
+    public volatile bool Ready;
 
     public async Task SendAsync(byte[] message)
     {

@@ -1,0 +1,53 @@
+using Cardinal.Core;
+using Cardinal.Stand;
+
+namespace Cardinal.Tests;
+
+/// <summary>
+/// The backend's stand-in, serving in this process on a socket for each device named, in a folder
+/// of its own; and the steps a person takes on a device before a job begins.
+/// </summary>
+public sealed class Stand : IAsyncDisposable
+{
+    readonly CancellationTokenSource stop = new();
+    readonly Task serving;
+
+    public string Folder { get; } = Directory.CreateTempSubdirectory("cardinal-").FullName;
+
+    public Stand(params string[] devices) =>
+        serving = Server.ServeAsync(new World(), devices.Select(Socket).ToList(), stop.Token);
+
+    public string Socket(string device) => Path.Combine(Folder, device + ".sock");
+
+    /// <summary>The window's model on one device, as the window makes it.</summary>
+    public AppModel Model(string device) =>
+        new(ServiceLink.At(Socket(device))) { SeenDevicesIn = Folder, HostCardsIn = Folder };
+
+    /// <summary>A device's model with a new identity on it, on the page the window shows first.</summary>
+    public async Task<AppModel> Person(string device, string name)
+    {
+        var m = Model(device);
+        await m.RefreshAsync();
+        await m.BeginSetupAsync();
+        var words = m.RecoveryWords.Select(w => w[(w.IndexOf(' ') + 1)..]).ToList();
+        string Asked(string line) => words[int.Parse(line["Word number ".Length..]) - 1];
+        m.WordsWritten();
+        await m.FinishSetupAsync(name, Asked(m.FirstAsked), Asked(m.SecondAsked));
+        return m;
+    }
+
+    /// <summary>One person invites another, who uses the invitation.</summary>
+    public static async Task Meet(AppModel inviting, AppModel invited)
+    {
+        await inviting.MakeInvitationAsync(false, "");
+        await invited.UseInvitationAsync(inviting.Invitation!);
+        await inviting.RefreshAsync();
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        await stop.CancelAsync();
+        await serving;
+        Directory.Delete(Folder, true);
+    }
+}

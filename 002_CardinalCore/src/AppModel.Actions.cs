@@ -44,9 +44,9 @@ public sealed partial class AppModel
         await RefreshAsync();
     }
 
-    /// <summary>The people who could be introduced to the one open, each with their code.
+    /// <summary>The people who could be introduced to the one open, each with their category.
     /// N25.1</summary>
-    public async Task<List<(string Name, Id Id, string Code)>> IntroducibleAsync()
+    public async Task<List<(string Name, Id Id, string Category)>> IntroducibleAsync()
         => (await SharableAsync())
             .Where(p => p.Id != Current?.Id)
             .ToList();

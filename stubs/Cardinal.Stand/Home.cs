@@ -19,7 +19,7 @@ public sealed class Home(string folder)
         if (!File.Exists(StoreFile)) return new(held, "", "none", "");
         var writer = File.ReadAllText(StoreFile).Trim();
         return writer == Mine ? new(held, "", Mine, "")
-            : new(held, $"This store was written by {writer}.", "other", writer);
+            : new(held, "", "other", writer);
     }
 
     /// <summary>Removes the store; the reason it can't, when it is being served.</summary>

@@ -24,6 +24,34 @@ public class StartTests
     }
 
     [Fact]
+    public async Task A_store_an_earlier_Cardinal_wrote_is_started_again_and_the_backend_runs()
+    {
+        var home = Directory.CreateTempSubdirectory("cardinal-").FullName;
+        var socket = Path.Combine(Directory.CreateTempSubdirectory("cardinal-").FullName, "ann.sock");
+        File.WriteAllText(Path.Combine(home, "store"), "earlier");
+        var program = new ServiceProgram(Path.Combine(AppContext.BaseDirectory, "Cardinal.Stand"), [socket],
+            new Dictionary<string, string> { ["CARDINAL_STAND_HOME"] = home });
+        var ann = new AppModel(ServiceLink.At(socket), program);
+        try
+        {
+            Assert.False(await ann.AnswersAsync());
+            await ann.AwayAsync();
+            Assert.Equal(Page.Refused, ann.Page);
+            Assert.Contains("earlier Cardinal", ann.RefusedSays);
+
+            ann.AskToStartAgain();
+            Assert.StartsWith("Start again?", ann.StartAgainAsks);
+            await ann.StartAgainAsync();
+            Assert.Equal((Page.Away, "Starting Cardinal…"), (ann.Page, ann.Away));
+
+            await Until(() => ann.AnswersAsync().Result);
+            await ann.RefreshAsync();
+            Assert.Equal(Page.Setup, ann.Page);
+        }
+        finally { program.Stop(); }
+    }
+
+    [Fact]
     public async Task A_backend_of_another_version_is_named_on_the_away_page()
     {
         var other = new AppModel(new ServiceLink(_ => Task.FromResult<Connection>(new Hello(new Records.HelloReply(5, "0.1.27")))));

@@ -481,7 +481,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     ///
     /// Someone already in the group is left out.
     /// </summary>
-    public async Task<List<(string Category, Id Id, string Name)>> AddableAsync()
+    public async Task<List<(string Name, Id Id, string Category)>> AddableAsync()
     {
         var sharable = await SharableAsync();
         var inIt = Members.Select(m => m.Id).ToHashSet();

@@ -358,7 +358,7 @@ public static class Asked
     /// will, refused by a host once a date is told.
 
     public static GroupRejoin GroupRejoin(Id group) =>
-        new(Ref.Of(group.Hex));
+        new(group.Ref);
 
 
     /// A group made for a call, among the named cards, marked as such.

@@ -26,7 +26,7 @@ public sealed record Invited(string Code, bool HostsOnly, string? MeantFor);
 /// An introduction as one person holds it: "meet" asks whether to meet Whom; "introduced" says Whom
 /// said yes, and asks whether to connect.
 /// </summary>
-public sealed record Introducing(byte[] Id, Person From, Person Whom, string Kind, string? Note);
+public sealed record Introducing(byte[] Id, Person From, Person Whom, string Kind, string? Note, string? Group = null);
 
 public sealed partial class World
 {
@@ -52,14 +52,15 @@ public sealed partial class World
                     false, them.Who.Id, null, false, [], 0, "", null, false, null, 0, NameOf(them), new Nearby(false, false), [],
                     them.Name is not null, them.Refused, RouterOf(d), [], them.Who.Name, [], them.Trusted, [], false, null);
             case Asks.Introductions:
-                return new IntroductionsReply(Owner(d).Introductions.Select(x =>
-                    new Introduction(x.From.Name, "", x.Id, x.Kind, x.Whom.Name, x.Note ?? "")).ToList(), false, null);
+                var me = Owner(d);
+                return new IntroductionsReply(me.Introductions.Select(x =>
+                    new Introduction(x.Group ?? NameTo(me, x.From), x.Group ?? "", x.Id, x.Kind, NameTo(me, x.Whom), x.Note ?? "")).ToList(), false, null);
             case Asks.Introduce i:
                 return Introduce(Owner(d), i);
             case Asks.IntroductionAccept ia:
                 return IntroductionAccept(Owner(d), Bytes(ia.Id));
             case Asks.IntroductionDecline id:
-                var me = Owner(d);
+                me = Owner(d);
                 if (me.Introductions.RemoveAll(x => x.Id.AsSpan().SequenceEqual(Bytes(id.Id))) == 0) throw new Refused("There is no such introduction.");
                 changed = true;
                 return Done;
@@ -159,9 +160,12 @@ public sealed partial class World
         p.Introductions.Remove(x);
         if (x.Kind == "meet")
             // The one introduced is asked in turn; they meet once both have said yes.
-            x.Whom.Introductions.Add(new Introducing(NewId(), x.From, p, "introduced", x.Note));
+            x.Whom.Introductions.Add(new Introducing(NewId(), x.From, p, "introduced", x.Note, x.Group));
         else
-            Meet(p, x.Whom, new Met(x.From.Name, "", "introduced", ""), new Met(x.From.Name, "", "introduced", ""));
+        {
+            var met = new Met(x.Group ?? x.From.Name, x.Group ?? "", x.Group is null ? "introduced" : "group", "");
+            Meet(p, x.Whom, met, met);
+        }
         changed = true;
         return new IntroductionAcceptReply(x.Whom.Name, null!);
     }

@@ -43,6 +43,7 @@ public sealed partial class World
             case Asks.Say s:
                 (p, chat, _) = ChatOf(d, s.Who, s.Group);
                 if (string.IsNullOrEmpty(s.Text) && (s.Attach ?? []).Count == 0) throw new Refused("There is nothing to send.");
+                if (s.Group is not null) Writes(p, s.Group);
                 var files = (s.Attach ?? []).Select(path => (System.IO.Path.GetFileName(path), TypeOf(path), ReadLocal(path))).ToList();
                 if (s.ReplyTo is not null) Find(chat, s.ReplyTo);
                 chat.Said.Add(new Said(NewId(), p, s.Text ?? "", Now, s.ReplyTo is null ? null : Bytes(s.ReplyTo), files) { ReadBy = { [p] = true } });

@@ -45,7 +45,7 @@ public sealed class GroupChangeWindow : Window
         var choices = new List<(RadioButton Choice, string Id)>();
         // Radios follow the order of Succession.Roles, not of roles. Only ids found in both
         // appear, and a null roles list gives no radios.
-        foreach (var (Id, Name, Says) in Succession.Roles.Where(r => roles is not null && roles.Contains(r.Id)))
+        foreach (var (Id, Name, Says) in Succession.Roles.Where(r => roles is not null && roles.Contains(r.Role)))
         {
             // The shared GroupName makes the radios exclusive. Only the one matching now starts
             // ticked.

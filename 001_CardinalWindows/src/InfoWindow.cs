@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace Cardinal.Windows;
 
 // A plain window that says something.
-public sealed class InfoWindow : Window
+public class InfoWindow : Window
 {
     public InfoWindow(string title, IEnumerable<string> lines)
     {

@@ -138,7 +138,7 @@ namespace Cardinal.Windows
                 Succession.RoleAsks(member.Name, talk.Name),
                 "Change",
                 member.RolesOffered,
-                selected: member.Role) { Owner = this };
+                now: member.Role) { Owner = this };
             // The role changes only when one was picked.
             if (window.ShowDialog() == true && window.Role is string role)
                 await model.ChangeRoleAsync(member, role);
@@ -237,7 +237,7 @@ namespace Cardinal.Windows
                 "Keep this group?",
                 "It is listed with groups from now on, for everyone in it, and is no longer a call's. This cannot be undone.",
                 "Keep",
-                named: talk.Stored ?? talk.Name) { Owner = this };
+                name: talk.Stored ?? talk.Name) { Owner = this };
             if (window.ShowDialog() == true)
                 await model.KeepAsync(window.Named ?? "");
         }
@@ -251,7 +251,7 @@ namespace Cardinal.Windows
             PeopleList.UnselectAll();
             About.IsChecked = false;
             // The talk is shown before pinning, so the view starts at the newest message.
-            model.Show(Page.OnTalk, g);
+            model.Show(Page.Chat, g);
             pinned = true;
             ShowContent(true);
             // Focus waits for Loaded priority, so it lands once the page has been laid out.
@@ -300,7 +300,7 @@ namespace Cardinal.Windows
             // With no match, a placeholder person with no id still gives the header a name.
             talk ??= new Person(model.CallName, Id.None, false, false, 0, "");
             // Set on a found talk as well, so its colour comes from the call's name.
-            talk.HueFrom = model.CallName;
+            talk = talk with { HueFrom = model.CallName };
             CallTalk = talk;
         }
 
@@ -547,7 +547,7 @@ namespace Cardinal.Windows
                 MyVideo.Source = mine;
                 mineSize = (photo.Width, photo.Height);
                 // The self-view is only shown on the video page.
-                MyVideoShown.Visibility = model.Page == Page.Video ? Visibility.Visible : Visibility.Collapsed;
+                MyVideoShown.Visibility = model.Page == Page.Call ? Visibility.Visible : Visibility.Collapsed;
             }
             else if (!video.Camera)
             {

@@ -12,9 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Cardinal.App.Noise;
-using Cardinal.App.Notifications;
-using Cardinal.App.Taskbar;
 using Cardinal.Core;
 using Microsoft.Win32;
 
@@ -348,20 +345,34 @@ public partial class MainWindow : Window
         if (!f.Folder)
         {
             Add("Open", () => model.OpenAsync(f));
-            Add("Save as…", () => model.TakeACopyAsync(f));
+            Add("Save as…", () =>
+            {
+                var to = new SaveFileDialog { FileName = f.Name };
+                if (to.ShowDialog(this) == true)
+                    _ = model.SaveAsAsync(f, to.FileName);
+            });
         }
         // Saving to my files is offered only in shared places.
         if (model.Place.Shared)
-            Add("Save to my files", () => model.KeepAsync(f));
-        Add("Share with…", () => model.ShareFileAsync(f));
+            Add("Save to my files", () => model.SaveToMineAsync(f));
+        Add("Share with…", async () =>
+        {
+            var share = new ShareWindow("Share " + f.Name, "Share", await model.SharableAsync()) { Owner = this };
+            if (share.ShowDialog() == true && share.Chosen is (var name, var id))
+                await model.ShareAsync(f, id, name, share.Message);
+        });
         if (FileHistory.OffersVersions(f, model.Place))
         {
             var path = Words.Joined(model.Path, f.Name);
             Add("Versions…",
                 () => new VersionsWindow(model, f.Name, path) { Owner = this }.ShowDialog());
         }
-        Add("Rename", () => model.RenameFileAsync(f));
-        Add("Delete", () => model.RemoveFileAsync(f));
+        Add("Rename", () =>
+        {
+            if (NameWindow.Ask(this, "Rename " + f.Name, f.Name, "Rename") is { } to)
+                _ = model.RenameAsync(f, to);
+        });
+        Add("Delete", () => model.DeleteAsync(f));
         ActionMenu.Show(button, PlacementMode.Bottom, items,
             "What to do with " + f.Name);
     }
@@ -420,16 +431,16 @@ public partial class MainWindow : Window
             && recovery.Action is { } action)
             new HeedWindow(action, recovery.Who, recovery.Caution,
                     model.CautionAsync,
-                    (understood, typed) => model.HeedAsync(action, recovery.Who, understood, typed))
+                    (understood, typed) => model.HeedAsync(action, recovery.Who, understood, typed, ""))
                 { Owner = this }.ShowDialog();
     }
 
     private void OnConfirmChange(object sender, RoutedEventArgs e)
     {
         if ((sender as FrameworkElement)?.Tag is GuardedChange change)
-            new HeedWindow(Heed.Confirmed, change.Who, change.Caution,
+            new HeedWindow(Heed.Change, change.Who, change.Caution,
                     model.CautionAsync, (understood, typed) =>
-                        model.HeedAsync(Heed.Confirmed, change.Who, understood, typed,
+                        model.HeedAsync(Heed.Change, change.Who, understood, typed,
                             change.Fingerprint))
                 { Owner = this }.ShowDialog();
     }

@@ -9,6 +9,7 @@ using System.Windows.Automation.Peers;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using Cardinal.Core;
+using Model = Cardinal.Core.AppModel;
 
 namespace Cardinal.Windows;
 
@@ -143,6 +144,7 @@ public partial class MainWindow : Window {
     if ((int)ChatSizeSlider.Value != TextScale.Stop)
       ChatSizeSlider.Value = TextScale.Stop;
     // The presence line is hidden once the combined text scale reaches 2.2.
+    MessageList.FontSize = SystemFonts.MessageFontSize * TextScale.System * TextScale.Chat;
     PresenceShown = TextScale.System * TextScale.Chat >= 2.2
         ? Visibility.Collapsed : Visibility.Visible;
     SizeBubbles();
@@ -153,7 +155,7 @@ public partial class MainWindow : Window {
       case nameof(Model.Page):
         // The details panel is closed when leaving the conversation, so it does not come back with
         // the next one.
-        if (model.Page != Page.Conversation && About.IsChecked == true)
+        if (model.Page != Page.Chat && About.IsChecked == true)
           About.IsChecked = false;
         if (model.Page == Page.Call) DrawCallTalk();
         KeepDraft();
@@ -203,6 +205,9 @@ public partial class MainWindow : Window {
       case nameof(Model.Note):
         Announce(NoteText);
         break;
+      case nameof(Model.LeaveStep):
+        ShowLeave();
+        break;
     }
     // This runs after every model change, whatever its name.
     NobodyLine = model.Talks.Count == 0
@@ -244,7 +249,7 @@ public partial class MainWindow : Window {
     bool setting = model.Page == Page.Settings;
     ChatsPane.Visibility = setting ? Visibility.Collapsed : Visibility.Visible;
     SettingsPane.Visibility = setting ? Visibility.Visible : Visibility.Collapsed;
-    bool rightShown = model.Page is Page.Conversation or Page.Files or Page.New or Page.Call;
+    bool rightShown = model.Page is Page.Chat or Page.Files or Page.Add or Page.Call;
     bool showContent = rightShown || (setting && contentShown);
     if (!onePane) {
       // The list takes 28% of the width, between 260 and 360.
@@ -262,12 +267,12 @@ public partial class MainWindow : Window {
       // Back shows only in the one-pane frame, and only for pages that are not wide.
       BackShown = shown && !wide ? Visibility.Visible : Visibility.Collapsed;
     }
-    bool detailsShown = About.IsChecked == true && model.Page == Page.Conversation
+    bool detailsShown = About.IsChecked == true && model.Page == Page.Chat
         && ContentPane.Visibility == Visibility.Visible;
     DetailsPane.Visibility = detailsShown ? Visibility.Visible : Visibility.Collapsed;
     // Beside the conversation from DetailsBesideFrom on; over it, on the right, below that.
     if (width >= DetailsBesideFrom) {
-      Grid.SetColumn(DetailsPane, 3);
+      System.Windows.Controls.Grid.SetColumn(DetailsPane, 3);
       DetailsPane.HorizontalAlignment = HorizontalAlignment.Stretch;
       DetailsPane.Width = 340;
       DetailsPane.ClearValue(BackgroundProperty);
@@ -275,7 +280,7 @@ public partial class MainWindow : Window {
       DetailsColumn.Width = GridLength.Auto;
     }
     else {
-      Grid.SetColumn(DetailsPane, 2);
+      System.Windows.Controls.Grid.SetColumn(DetailsPane, 2);
       DetailsPane.HorizontalAlignment = HorizontalAlignment.Right;
       // For example, width 900 with a 52 rail gives 808, cut to 360; width 350 gives 258, raised
       // to 280.
@@ -320,7 +325,7 @@ public partial class MainWindow : Window {
     }
     KeepDraft();
     PeopleList.UnselectAll();
-    model.Show(Page.Chats, null);
+    model.Show(Page.Nobody, null);
     ShowContent(false);
     PeopleList.Focus();
   }
@@ -337,12 +342,12 @@ public partial class MainWindow : Window {
     railing = false;
     switch (chosen) {
       case "Chats": {
-        if (model.Page is not (Page.Chats or Page.Conversation or Page.New))
+        if (model.Page is not (Page.Nobody or Page.Chat or Page.Add))
           PeopleList.UnselectAll();
-        if (model.Page is not (Page.Chats or Page.Conversation or Page.New))
-          model.Show(Page.Chats, null);
+        if (model.Page is not (Page.Nobody or Page.Chat or Page.Add))
+          model.Show(Page.Nobody, null);
         // Content shows when a conversation or a new chat is open, and the list when Chats is.
-        ShowContent(model.Page != Page.Chats);
+        ShowContent(model.Page != Page.Nobody);
         break;
       }
       case "Files":
@@ -361,7 +366,7 @@ public partial class MainWindow : Window {
     // Files lights the second top entry; Join and Settings light the first foot entry; every other
     // page lights the first top entry.
     object shown = model.Page switch {
-      Page.Files => RailTop.Items[1], Page.Join or Page.Settings => RailFoot.Items[0],
+      Page.Files => RailTop.Items[1], Page.Devices or Page.Settings => RailFoot.Items[0],
       _ => RailTop.Items[0] };
     if (RailTop.Items.Contains(shown)) { RailFoot.UnselectAll(); RailTop.SelectedItem = shown; }
     else { RailTop.UnselectAll(); RailFoot.SelectedItem = shown; }
@@ -458,7 +463,7 @@ public partial class MainWindow : Window {
     await Busy(ConnectButton, [AcceptCode],
         () => model.UseInvitationAsync(AcceptCode.Text, "pasted"));
     // Still on the New page means the invitation was not taken; the text stays for correcting.
-    if (model.Page == Page.New) {
+    if (model.Page == Page.Add) {
       AcceptError.Text = Words.InvitationTrouble(model.InvitationTrouble);
       AcceptError.Visibility = Visibility.Visible;
       AcceptCode.Focus();
@@ -475,7 +480,7 @@ public partial class MainWindow : Window {
     // The note before finishing tells a new reason apart from an old one.
     string before = model.Note;
     await model.FinishSetupAsync(PersonName.Text, FirstWord.Text, SecondWord.Text);
-    if (model.Page == Page.SetUp && model.Step == SetupStep.Check
+    if (model.Page == Page.Setup && model.Step == SetupStep.Check
         && model.Note != before && model.Note.Length > 0) {
       CheckError.Text = Words.AsSentence(model.Note);
       CheckError.Visibility = Visibility.Visible;

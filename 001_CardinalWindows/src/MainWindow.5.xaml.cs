@@ -22,13 +22,13 @@ public partial class MainWindow : Window
 		// Alt+Up/Down would never match.
 		Key key = e.Key == Key.System ? e.SystemKey : e.Key;
 		// Returning here leaves e unhandled, so the editing page keeps every key.
-		if (model.Page is Page.Edit or Page.EditControls or Page.Compose)
+		if (model.Page is Page.Setup)
 			return;
 		switch (key)
 		{
 			case Key.F or Key.K when ctrl: // Ctrl+F / Ctrl+K: search
-				if (model.Page is Page.Notes or Page.People)
-					model.Show(Page.Recent);
+				if (model.Page is Page.Settings or Page.Files or Page.Call)
+					model.Show(Page.Nobody);
 				ShowContent(false);
 				Search.Focus();
 				Search.SelectAll();
@@ -71,9 +71,9 @@ public partial class MainWindow : Window
 				About.IsChecked = false;
 				About.Focus();
 				break;
-			// Reads as onePane && (contentShown || Page is Chat or Person).
+			// Reads as onePane && (contentShown || Page is Chat or Add).
 			case Key.Escape when onePane && contentShown || onePane &&
-					model.Page is Page.Chat or Page.Person: // back to the list
+					model.Page is Page.Chat or Page.Add: // back to the list
 				GoBack();
 				break;
 			case Key.F6: // F6: cycle panes (Shift+F6 backwards)

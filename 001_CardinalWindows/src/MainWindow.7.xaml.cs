@@ -5,8 +5,6 @@ using System.Windows;
 using Microsoft.Toolkit.Uwp.Notifications;
 using Microsoft.Win32;
 using Cardinal.Core;
-using Cardinal.Sound;
-using Call = Cardinal.Core.Call;
 
 namespace Cardinal.Windows;
 

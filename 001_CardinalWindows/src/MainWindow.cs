@@ -33,7 +33,7 @@ public partial class MainWindow : Window
     private DateTime theirsLast;
     private string cameraTrouble;
     private bool wholePicture;
-    private (int, int)? theirShape;
+    private (int Width, int Height)? theirShape;
     private (int, int)? mineSize;
     private bool begun;
     private bool quitting;

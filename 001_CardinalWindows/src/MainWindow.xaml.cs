@@ -16,6 +16,7 @@ using System.Windows.Threading;
 using Cardinal.Core;
 using Microsoft.Toolkit.Uwp.Notifications;
 using Microsoft.Win32;
+using Page = Cardinal.Core.Page;
 
 namespace Cardinal.Windows;
 
@@ -110,7 +111,7 @@ public partial class MainWindow : Window
 				Picture? last = t.Last;
 				if (last is not null)
 				{
-					Box into = Crop.For(last.Width, last.Height, (int)box.W, (int)box.H).In(last.Width, last.Height);
+					var into = Crop.For(last.Width, last.Height, (int)box.W, (int)box.H).In(last.Width, last.Height);
 					Picture fitted = Pictures.Cut(last, into);
 					Draw(ref t.Bitmap, fitted);
 					t.Picture.Source = t.Bitmap;
@@ -309,8 +310,7 @@ public partial class MainWindow : Window
 		devicesAgain.Tick += async (_, _) =>
 		{
 			// the camera list moves with what is plugged in
-			if (model.Page == Page.Call ||
-				(model.Page == Page.Settings && model.Step == SetupStep.Cameras))
+			if (model.Page == Page.Call)
 			{
 				await model.RefreshAsync();
 			}
@@ -575,7 +575,7 @@ public partial class MainWindow : Window
 				tellAgain = false;
 				// the conversation attention is on: this window, active, on the
 				// conversation page, with a conversation chosen
-				string? open = IsActive && model.Page == Page.Conversation && model.Current is not null ? Telling.IdOf(model.Current) : null;
+				string? open = IsActive && model.Page == Page.Chat && model.Current is not null ? Telling.IdOf(model.Current) : null;
 				await notices.LookAsync(model.Identity, new List<Talk>(model.Talks)
 					.Concat(model.Groups.Where(g => g.ForCall)).ToArray(), open);
 				notices.Call(model.LastCall, model.LastCallName, open);
@@ -682,7 +682,7 @@ public partial class MainWindow : Window
 		if (PeopleList.SelectedItem is Talk selected && selected.Key == about.Key && selected.Id == about.Id
 			&& model.Current?.Id == about.Id)
 		{
-			model.Show(Page.Conversation, about);
+			model.Show(Page.Chat, about);
 			ShowContent(true);
 			return;
 		}
@@ -697,7 +697,7 @@ public partial class MainWindow : Window
 			&& (model.Current?.Key != t.Key || model.Current?.Id != t.Id))
 		{
 			About.IsChecked = false;
-			model.Show(Page.Conversation, t);
+			model.Show(Page.Chat, t);
 			pinned = true;
 			ShowContent(true);
 			// Focus waits for Loaded priority, so the draft box is laid out on the conversation

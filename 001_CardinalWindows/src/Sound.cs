@@ -2,6 +2,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Channels;
 using Cardinal.Core;
+using NAudio;
 using NAudio.Wave;
 
 namespace Cardinal.Windows;
@@ -92,8 +93,12 @@ public sealed class Sound : IAsyncDisposable
 		var devices = new List<string>();
 		try
 		{
-			for (var number = 0; number < WaveOut.DeviceCount; number++)
-				devices.Add(WaveOut.GetCapabilities(number).ProductName);
+			// WaveOut's own DeviceCount and GetCapabilities are in NAudio.WinForms; these are the calls they make.
+			for (var number = 0; number < WaveInterop.waveOutGetNumDevs(); number++)
+			{
+				MmException.Try(WaveInterop.waveOutGetDevCaps((IntPtr)number, out var caps, System.Runtime.InteropServices.Marshal.SizeOf<WaveOutCapabilities>()), "waveOutGetDevCaps");
+				devices.Add(caps.ProductName);
+			}
 		}
 		catch (NAudio.MmException)
 		{
@@ -220,10 +225,10 @@ public sealed class Sound : IAsyncDisposable
 			await line.ListenAsync(new MediaHeard
 			{
 				Sound = video is null ? mixer.Add : (from, pcm) => { mixer.Add(from, pcm); video.Spoke(from); },
-				Video = video?.Heard,
-				Viewport = video?.HeardViewport,
-				Asked = video?.HeardAsked,
-				Key = video?.HeardKey,
+				Video = video is null ? null : video.Heard,
+				Viewport = video is null ? null : video.HeardViewport,
+				Asked = video is null ? null : video.HeardAsked,
+				Key = video is null ? null : video.HeardKey,
 			}, stop.Token);
 		}
 		catch (Exception error) when (error is OperationCanceledException or IOException) { }

@@ -1,7 +1,12 @@
 using System.Windows;
+using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Shapes;
+using Cardinal.Core;
 
 namespace Cardinal.Windows;
 
@@ -64,31 +69,51 @@ public partial class MainWindow
         Rail = Add(Main, new DockPanel());
         Grid.SetColumn(Rail, 0);
         RailFoot = Add(Rail, new ListBox());
+        DockPanel.SetDock(RailFoot, Dock.Bottom);
+        RailFoot.Items.Add(RailItem("Settings", "\uE713"));
         RailFoot.SelectionChanged += OnRail;
         RailTop = Add(Rail, new ListBox());
+        DockPanel.SetDock(RailTop, Dock.Top);
+        RailTop.Items.Add(RailItem("Chats", "\uE8BD"));
+        RailTop.Items.Add(RailItem("Files", "\uE8B7"));
         RailTop.SelectionChanged += OnRail;
-        AddButton(Rail, OnDismissKept);
+        AddButton(Rail, OnDismissKept, "Dismiss");
 
         // list
         ListPane = Add(Main, new Grid());
         Grid.SetColumn(ListPane, 1);
         ChatsPane = Add(ListPane, new DockPanel());
-        NewChat = AddButton(ChatsPane, OnNewChat);
+        NewChat = AddButton(ChatsPane, OnNewChat, "New chat");
         Search = Add(ChatsPane, new TextBox());
         Search.TextChanged += OnSearch;
         ChatsScroller = Add(ChatsPane, new ScrollViewer());
         StackPanel chats = new StackPanel();
         ChatsScroller.Content = chats;
-        AddButton(chats, OnNetworkNotNow);
-        AddButton(chats, OnNetworkYes);
-        AddButton(chats, OnNetworkNo);
-        AddButton(chats, OnInviteMenu);
-        AddButton(chats, OnUseMenu);
+        StackPanel network = Add(chats, new StackPanel());
+        network.SetBinding(VisibilityProperty, new Binding(nameof(AsksNetworkHere)) { Source = this });
+        AddButton(network, OnNetworkNotNow, "Not now");
+        AddButton(network, OnNetworkYes, "Yes");
+        AddButton(network, OnNetworkNo, "No");
+        AddButton(chats, OnInviteMenu, "Invite someone");
+        AddButton(chats, OnUseMenu, "Use an invitation");
+        // Waiting requests, each with its answers; an answer's Tag is the request it answers.
+        Rows(chats, "Waiting", Each(Text("Text"), Text("Note"),
+            Items("Answers", Each(Press(new Binding("Words"), OnAnswerWaiting,
+                tag: new Binding("DataContext") { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(ItemsControl), 1) }))),
+            Press("More info…", OnWaitingMore, when: "HasMoreInfo")));
+        Rows(chats, "NewDevices", Each(Text("Asks"), Items("Groups", Each(Tick("Name", "Ticked"))),
+            Line(Press("Share", OnShareNewDevice), Press("Not now", OnNotNowNewDevice))));
+        Rows(chats, "KeptChanges", Each(Text("What"), Text("UndoneLine"), Press("Undo", OnUndoKept, when: "Undoable")));
         PeopleList = Add(chats, new ListBox());
+        PeopleList.SetBinding(ItemsControl.ItemsSourceProperty, "Talks");
+        PeopleList.ItemTemplate = Each(Line(Face("."), Text(".")));
         PeopleList.SelectionChanged += OnPerson;
         PeopleList.PreviewMouseWheel += OnChatsWheel;
         CallsPart = Add(chats, new StackPanel());
         CallsList = Add(CallsPart, new PlainItems());
+        CallsList.SetBinding(ItemsControl.ItemsSourceProperty, "Calls");
+        CallsList.ItemTemplate = Each(Line(Face("Face"), Text("Name"), Text("Line")), Line(Press("Open", OnCallRowOpen, when: "IsGroup"),
+            Press(new Binding("CallName"), OnCallRowCall, when: "CanCall"), Press("…", OnCallRowMore, when: "IsGroup")));
 
         SettingsPane = Add(ListPane, new DockPanel());
         SettingsList = Add(SettingsPane, new ListBox());
@@ -99,38 +124,45 @@ public partial class MainWindow
         Grid.SetColumn(ContentPane, 2);
 
         ChatPage = Add(ContentPane, new DockPanel());
-        AddButton(ChatPage, OnBack);
-        About = Add(ChatPage, new ToggleButton());
+        AddButton(ChatPage, OnBack, "Back");
+        Add(ChatPage, new TextBlock()).SetBinding(TextBlock.TextProperty, "Current.Name");
+        About = Add(ChatPage, new ToggleButton { Content = "About" });
         About.Checked += OnDetailsToggled;
         About.Unchecked += OnDetailsToggled;
-        AddButton(ChatPage, OnVideoCall);
-        AddButton(ChatPage, OnCall);
+        AddButton(ChatPage, OnVideoCall, "Video call");
+        AddButton(ChatPage, OnCall, "Call");
         PresenceLine = Add(ChatPage, new TextBlock());
-        AddButton(ChatPage, OnAttach);
-        SendButton = AddButton(ChatPage, OnSend);
+        PresenceLine.SetBinding(TextBlock.TextProperty, "Presence");
+        AddButton(ChatPage, OnAttach, "Attach…");
+        SendButton = AddButton(ChatPage, OnSend, "Send");
         Draft = Add(ChatPage, new TextBox());
         Draft.PreviewKeyDown += OnDraftKey;
         Draft.TextChanged += OnDraftChanged;
-        AddButton(ChatPage, OnSendNoFiles);
-        AddButton(ChatPage, OnStopDoing);
+        AddButton(ChatPage, OnSendNoFiles, "Leave the files out");
+        AddButton(ChatPage, OnStopDoing, "Cancel");
         Scroller = Add(ChatPage, new ScrollViewer());
         Scroller.ScrollChanged += OnScrolled;
         Scroller.SizeChanged += OnConversationSized;
         Scroller.PreviewMouseWheel += OnConversationWheel;
         MessageList = new PlainItems();
         Scroller.Content = MessageList;
+        MessageList.SetBinding(ItemsControl.ItemsSourceProperty, "Messages");
+        MessageList.ItemTemplate = MessageRow();
         SizePill = Add(ChatPage, new Border());
         StackPanel pill = new StackPanel();
         SizePill.Child = pill;
         SizePillText = Add(pill, new TextBlock());
-        AddButton(pill, OnSizeReset);
+        SizePillText.SetBinding(TextBlock.TextProperty, new Binding(nameof(ChatSizeLine)) { Source = this });
+        AddButton(pill, OnSizeReset, "Reset");
         DockPanel files = Add(ChatPage, new DockPanel());
         files.DragEnter += OnFilesDragOver;
         files.DragOver += OnFilesDragOver;
         files.Drop += OnFilesDrop;
-        AddButton(files, OnUp);
-        FilesMore = AddButton(files, OnFilesMore);
+        AddButton(files, OnUp, "Up");
+        FilesMore = AddButton(files, OnFilesMore, "More…");
         ListBox fileList = Add(files, new ListBox());
+        fileList.SetBinding(ItemsControl.ItemsSourceProperty, "Files");
+        fileList.ItemTemplate = Each(Line(Text("Icon"), Text("Name"), Text("Facts"), Press("…", OnFileMenu)));
         fileList.MouseDoubleClick += OnFile;
         fileList.KeyDown += OnFileKey;
 
@@ -138,54 +170,79 @@ public partial class MainWindow
         SettingsPage = Add(ContentPane, new ScrollViewer());
         StackPanel settings = new StackPanel();
         SettingsPage.Content = settings;
-        AddButton(settings, OnBack);
+        AddButton(settings, OnBack, "Back");
         PartProfile = Add(settings, new StackPanel());
-        AddButton(PartProfile, OnSaveMyName);
+        AddButton(PartProfile, OnSaveMyName, "Save");
         Add(PartProfile, new TextBox()).KeyDown += OnMyNameKey;
+        ((TextBox)PartProfile.Children[^1]).SetBinding(TextBox.TextProperty, new Binding("MyName") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         PartDevices = Add(settings, new StackPanel());
-        AddDeviceButton = AddButton(PartDevices, OnAddDevice);
+        AddDeviceButton = AddButton(PartDevices, OnAddDevice, "Add device");
         DeviceCode = Add(PartDevices, new TextBox());
         DeviceAdmin = Add(PartDevices, new CheckBox());
         DeviceAt = new TextBox();
         DeviceAdvanced = Add(PartDevices, new Expander { Content = DeviceAt });
+        Rows(PartDevices, "Devices", Each(Line(Text("Name"), Text("Note"), Text("Seen"), Press("Rename…", OnRenameDevice))));
         PartConversations = Add(settings, new StackPanel());
-        ChatSizeSlider = Add(PartConversations, new Slider());
+        ChatSizeSlider = Add(PartConversations, new Slider
+        {
+            Minimum = 0, Maximum = TextScale.Stops.Length - 1, TickFrequency = 1, IsSnapToTickEnabled = true,
+        });
         ChatSizeSlider.ValueChanged += OnChatSizeSlider;
         PartRecovery = Add(settings, new StackPanel());
-        AddButton(PartRecovery, OnAskGuardians);
-        AddButton(PartRecovery, OnChooseGuardians);
+        AddButton(PartRecovery, OnAskGuardians, "Ask someone…");
+        AddButton(PartRecovery, OnChooseGuardians, "Choose guardians…");
+        Rows(PartRecovery, "OwnChanges", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        Rows(PartRecovery, "MyRecoveries", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        // Those you guard: an invitation for each one's new device, and their recoveries and
+        // changes to agree to, confirm or refuse.
+        Rows(PartRecovery, "Guarding", Each(Text("Line"), Press("Recovery invitation…", OnRecoveryInvitation),
+            Items("Recoveries", Each(Text("."), Line(Press(new Binding("Button"), OnHeed, when: "CanAct"), Press("Never…", OnNever)))),
+            Items("Changes", Each(Text("Line"), Press(new Binding("Button"), OnConfirmChange)))));
         PartStorage = Add(settings, new StackPanel());
         KeepFor = Add(PartStorage, new WrapPanel());
-        KeepDays = Add(KeepFor, new TextBox());
-        AddButton(KeepFor, OnKeepHistory);
-        AddButton(KeepFor, OnKeepAllHistory);
-        AddButton(PartStorage, OnEmptyAll);
-        AddButton(PartStorage, OnEmptyYes);
-        AddButton(PartStorage, OnEmptyCancel);
+        // Outside KeepFor, which ShowKeepFor empties and fills with its radios.
+        KeepDays = Add(PartStorage, new TextBox());
+        AddButton(PartStorage, OnKeepHistory, "Keep");
+        AddButton(PartStorage, OnKeepAllHistory, "Keep everything");
+        Rows(PartStorage, "SpaceUsages", Each(Line(Text("Name"), Text("Line"), Press("Empty…", OnEmptySpace))));
+        AddButton(PartStorage, OnEmptyAll, "Empty everything…");
+        AddButton(PartStorage, OnEmptyYes, "Empty");
+        AddButton(PartStorage, OnEmptyCancel, "Cancel");
         PartHelping = Add(settings, new StackPanel());
+        Rows(PartHelping, "Hostings", HostingRow());
         PartNetwork = Add(settings, new StackPanel());
+        Add(PartNetwork, Ticks("This is my own network", "Network.Mine", OnMyNetwork));
+        Add(PartNetwork, Ticks("Ask routers to pass on messages", "Routers.On", OnAskRouters));
+        Add(PartNetwork, Ticks("This device asks them", "Routers.ThisDevice", OnThisDeviceAsks));
+        Add(PartNetwork, Ticks("Say when I have read a message", "ReadMarkersOn", OnReadMarkers));
         PartPrograms = Add(settings, new StackPanel());
+        Rows(PartPrograms, "Approvals", Each(Text("Heading"),
+            Items("Approvals", Each(Text("Line"), Press(Simplified.Revoke, OnRevokeAccess, when: "CanRevoke")))));
         PartGeneral = Add(settings, new StackPanel());
-        AtLogin = Add(PartGeneral, new Choice());
-        InSendTo = Add(PartGeneral, new Choice());
-        ThemeChoice = Add(PartGeneral, new ComboBox());
+        AtLogin = Add(PartGeneral, new Choice { Content = "Open Cardinal when I sign in" });
+        AtLogin.Click += OnAtLogin;
+        InSendTo = Add(PartGeneral, new Choice { Content = "Cardinal in Explorer's Send to" });
+        InSendTo.Click += OnInSendTo;
+        ThemeChoice = Add(PartGeneral, new ComboBox { ItemsSource = new[] { "As Windows is", "Light", "Dark" } });
         ThemeChoice.SelectionChanged += OnTheme;
         PartAbout = Add(settings, new StackPanel());
 
         // invite and use
         StackPanel invitations = Add(ContentPane, new StackPanel());
-        AddButton(invitations, OnBack);
+        AddButton(invitations, OnBack, "Back");
         InvitePart = Add(invitations, new StackPanel());
         MeantFor = Add(InvitePart, new TextBox());
-        InviteButton = AddButton(InvitePart, OnInvite);
-        AddButton(InvitePart, OnCopy);
-        AddButton(InvitePart, OnShowQr);
+        InviteButton = AddButton(InvitePart, OnInvite, "Make an invitation");
+        AddButton(InvitePart, OnCopy, "Copy");
+        AddButton(InvitePart, OnShowQr, "Show the QR code");
         ShowCode = Add(InvitePart, new ToggleButton());
-        InvitationQr = Add(InvitePart, new Image());
+        InvitationQr = Add(InvitePart, new Image { Width = 240, Height = 240 });
+        RenderOptions.SetBitmapScalingMode(InvitationQr, BitmapScalingMode.NearestNeighbor);
+        InvitationQr.SetBinding(Image.SourceProperty, new Binding("InvitationQr") { Converter = new QrPicture() });
         HostsOnly = Add(InvitePart, new CheckBox());
         Address = Add(InvitePart, new TextBox());
         UsePart = Add(invitations, new StackPanel());
-        ConnectButton = AddButton(UsePart, OnAccept);
+        ConnectButton = AddButton(UsePart, OnAccept, "Connect");
         AcceptCode = Add(UsePart, new TextBox());
         AcceptCode.KeyDown += OnAcceptKey;
         AcceptError = Add(UsePart, new TextBlock());
@@ -198,8 +255,10 @@ public partial class MainWindow
         TheirVideoStage = new Grid();
         TheirVideoRoom.Child = TheirVideoStage;
         TheirVideoClip = Add(TheirVideoStage, new Grid());
-        TheirAvatar = Add(TheirVideoClip, new Avatar());
+        TheirAvatar = Add(TheirVideoClip, new Avatar(96));
+        TheirAvatar.SetBinding(Avatar.TalkProperty, new Binding(nameof(CallTalk)) { Source = this });
         TheirCameraOff = Add(TheirVideoClip, new TextBlock());
+        TheirAvatar.SetBinding(VisibilityProperty, new Binding("Visibility") { Source = TheirCameraOff });
         TheirVideo = Add(TheirVideoClip, new Image());
         FacesRoom = Add(TheirVideoStage, new Canvas());
         MyVideoShown = Add(TheirVideoStage, new Border());
@@ -211,40 +270,44 @@ public partial class MainWindow
         StackPanel sharing = new StackPanel();
         SharingLine.Child = sharing;
         SharingText = Add(sharing, new TextBlock());
-        SharingShow = AddButton(sharing, OnShowVideo);
+        SharingShow = AddButton(sharing, OnShowVideo, "Show video");
         CallAvatar = Add(CallPage, new Avatar());
+        CallAvatar.SetBinding(Avatar.TalkProperty, new Binding(nameof(CallTalk)) { Source = this });
         CallStandingLine = Add(CallPage, new TextBlock());
+        CallStandingLine.SetBinding(TextBlock.TextProperty, "CallStanding");
         RingLines = Add(CallPage, new StackPanel());
-        AddButton(RingLines, OnAnswerSharing);
-        AddButton(RingLines, OnAnswerNotSharing);
+        AddButton(RingLines, OnAnswerSharing, "Answer and share");
+        AddButton(RingLines, OnAnswerNotSharing, "Answer without sharing");
         CallBarGap = Add(CallPage, new Border());
         CallBar = Add(CallPage, new Border());
         CallButtons = new StackPanel();
         CallBar.Child = CallButtons;
-        AddButton(CallButtons, OnAnswer);
-        Mute = Add(CallButtons, new ToggleButton());
+        AddButton(CallButtons, OnAnswer, "Answer");
+        Mute = Add(CallButtons, new ToggleButton { Content = "Mute" });
         Mute.Checked += OnMute;
         Mute.Unchecked += OnMute;
-        CameraButton = Add(CallButtons, new ToggleButton());
+        CameraButton = Add(CallButtons, new ToggleButton { Content = "Camera" });
         CameraButton.Checked += OnCamera;
         CameraButton.Unchecked += OnCamera;
-        SpeakerButton = AddButton(CallButtons, OnSpeaker);
-        VideoButton = AddButton(CallButtons, OnShowVideo);
-        AddPeopleButton = AddButton(CallButtons, OnCallPeople);
-        EndCallButton = AddButton(CallButtons, OnEndCall);
+        SpeakerButton = AddButton(CallButtons, OnSpeaker, "Speaker");
+        VideoButton = AddButton(CallButtons, OnShowVideo, "Show video");
+        AddPeopleButton = AddButton(CallButtons, OnCallPeople, "Add people");
+        EndCallButton = AddButton(CallButtons, OnEndCall, "End call");
+        EndCallButton.SetBinding(ContentControl.ContentProperty, new Binding(nameof(EndCallWords)) { Source = this });
         CallTrouble = Add(CallPage, new TextBlock());
 
         OnCallStrip = Add(ContentPane, new Border());
         StackPanel onCall = new StackPanel();
         OnCallStrip.Child = onCall;
         OnCallText = Add(onCall, new TextBlock());
-        AddButton(onCall, OnBackToCall);
+        AddButton(onCall, OnBackToCall, "Back to the call");
 
         NoteShown = Add(ContentPane, new Border());
         StackPanel note = new StackPanel();
         NoteShown.Child = note;
-        AddButton(note, OnNoteOpen);
+        AddButton(note, OnNoteOpen, "Open");
         NoteText = Add(note, new TextBlock());
+        NoteText.SetBinding(TextBlock.TextProperty, "Note");
 
         // details
         DetailsPane = Add(Main, new Border());
@@ -252,77 +315,92 @@ public partial class MainWindow
         DetailsPane.KeyDown += OnDetailsKey;
         StackPanel details = new StackPanel();
         DetailsPane.Child = details;
-        AddButton(details, OnCloseDetails);
-        AddButton(details, OnCall);
-        AddButton(details, OnVideoCall);
-        AddButton(details, OnTheirFiles);
-        ChatNotify = Add(details, new ComboBox());
+        AddButton(details, OnCloseDetails, "Close");
+        AddButton(details, OnCall, "Call");
+        AddButton(details, OnVideoCall, "Video call");
+        AddButton(details, OnTheirFiles, "Their files");
+        ChatNotify = Add(details, new ComboBox { ItemsSource = new[] { "Notify me", "Quietly", "Off" } });
         ChatNotify.SelectionChanged += OnChatNotify;
-        AddButton(details, OnRename);
+        AddButton(details, OnRename, "Rename");
         Add(details, new TextBox()).KeyDown += OnNamingKey;
-        AddButton(details, OnClearName);
-        AddButton(details, OnSetPicture);
-        AddButton(details, OnClearPicture);
-        AddButton(details, OnHost);
-        AddButton(details, OnIntroduce);
+        ((TextBox)details.Children[^1]).SetBinding(TextBox.TextProperty, new Binding("Naming") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+        AddButton(details, OnClearName, "Clear the name");
+        AddButton(details, OnSetPicture, "Set a picture…");
+        AddButton(details, OnClearPicture, "Clear the picture");
+        AddButton(details, OnHost, "Offer to keep their messages…");
+        AddButton(details, OnIntroduce, "Introduce…");
         StackPanel connection = new StackPanel();
         ConnectionPart = Add(details, new Expander { Content = connection });
         Direct = Add(connection, new RadioButton());
         Direct.Click += OnDirect;
         Add(connection, new RadioButton()).Click += OnHostsOnly;
-        AddButton(details, OnAskRefuse);
-        AddButton(details, OnRefuse);
-        AddButton(details, OnCancelRefuse);
-        AddButton(details, OnCloseDetails);
-        AddButton(details, OnAddPeople);
-        AddButton(details, OnKeepGroup);
-        LeaveButton = AddButton(details, OnAskLeave);
+        Add(connection, Ticks("Tell them where my always-on devices are", "Current.Reach.Shared", OnTellWhere));
+        Rows(connection, "Current.Reach.Named", Each(Line(Text("."), Press("Take out", OnTakeOut))));
+        AddButton(details, OnAskRefuse, "Refuse…");
+        AddButton(details, OnRefuse, "Refuse");
+        AddButton(details, OnCancelRefuse, "Cancel");
+        AddButton(details, OnCloseDetails, "Close");
+        AddButton(details, OnAddPeople, "Add people…");
+        AddButton(details, OnKeepGroup, "Keep this group…");
+        Choice shareHere = Add(details, new Choice { Content = "Share this device in the group" });
+        shareHere.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Told.Shared") { Mode = BindingMode.OneWay });
+        shareHere.Click += OnShareHere;
+        Rows(details, "Members", Each(Line(Text("."), Text("ReachLine")), Line(Press("Meet", OnAskToMeet, when: "Meetable"),
+            Press("Take out…", OnRemoveMember, when: "CanTakeOut"), Press("Role…", OnChangeRole, when: "CanChangeRole"),
+            Press(new Binding("MakeAdminName"), OnMakeAdmin, when: "CanMakeAdmin"))));
+        Rows(details, "GroupNotes", Each(Text("Words"), Press(new Binding("Button"), OnGroupNote, when: "HasButton")));
+        Rows(details, "HostingOfCurrent", HostingRow());
+        Rows(details, "Rejoins", Each(Line(Text("Name"), Text("Line"), Press(Leaving.RejoinButton, OnRejoin))));
+        LeaveButton = AddButton(details, OnAskLeave, "Leave the group…");
         LeaveAsk = Add(details, new Border());
         StackPanel leave = new StackPanel();
         LeaveAsk.Child = leave;
-        WhoLooksAfterText = Add(leave, new TextBlock());
-        WhoLooksAfterWhy = Add(leave, new TextBlock());
-        LeaveChoices = Add(leave, new StackPanel());
-        ChoseAdmins = AddButton(LeaveChoices, OnChoseAdmins);
-        AddButton(LeaveChoices, OnCancelLeave);
-        LeaveWarning = Add(leave, new TextBlock());
-        AddButton(leave, OnLeaveAnyway);
-        AddButton(leave, OnCancelLeave);
-        LeaveAskText = Add(leave, new TextBlock());
-        AddButton(leave, OnLeaveGroup);
-        AddButton(leave, OnCancelLeave);
+        // Each part carries the step it belongs to in its Tag; ShowLeave shows that step's.
+        WhoLooksAfterText = Add(leave, new TextBlock { Tag = LeaveStep.Choose });
+        WhoLooksAfterWhy = Add(leave, new TextBlock { Tag = LeaveStep.Choose });
+        LeaveChoices = Add(leave, new StackPanel { Tag = LeaveStep.Choose });
+        ChoseAdmins = AddButton(LeaveChoices, OnChoseAdmins, "Continue");
+        AddButton(LeaveChoices, OnCancelLeave, "Cancel");
+        LeaveWarning = Add(leave, new TextBlock { Tag = LeaveStep.Warn });
+        AddButton(leave, OnLeaveAnyway, "Leave anyway").Tag = LeaveStep.Warn;
+        AddButton(leave, OnCancelLeave, "Cancel").Tag = LeaveStep.Warn;
+        LeaveAskText = Add(leave, new TextBlock { Tag = LeaveStep.Confirm });
+        AddButton(leave, OnLeaveGroup, "Leave").Tag = LeaveStep.Confirm;
+        AddButton(leave, OnCancelLeave, "Cancel").Tag = LeaveStep.Confirm;
+        Add(leave, new TextBlock()).SetBinding(TextBlock.TextProperty, "LeaveNote");
 
         // starting
         AwayText = Add(Root, new TextBlock());
+        AwayText.SetBinding(TextBlock.TextProperty, "Away");
         StartFailed = Add(Root, new StackPanel());
-        AddButton(StartFailed, OnStartCardinal);
-        AddButton(StartFailed, OnAskStartAgain);
-        AddButton(StartFailed, OnStartAgain);
-        AddButton(StartFailed, OnCancelStartAgain);
+        AddButton(StartFailed, OnStartCardinal, "Start Cardinal");
+        AddButton(StartFailed, OnAskStartAgain, "Start again…");
+        AddButton(StartFailed, OnStartAgain, "Start again");
+        AddButton(StartFailed, OnCancelStartAgain, "Cancel");
 
         StackPanel first = Add(Root, new StackPanel());
         PersonName = Add(first, new TextBox());
-        AddButton(first, OnFirstDevice);
-        AddButton(first, OnJoin);
-        AddButton(first, OnLost);
-        AddButton(first, OnWritten);
+        AddButton(first, OnFirstDevice, "This is my first device");
+        AddButton(first, OnJoin, "I have another device");
+        AddButton(first, OnLost, "I lost my devices");
+        AddButton(first, OnWritten, "I wrote them down");
         FirstWord = Add(first, new TextBox());
         SecondWord = Add(first, new TextBox());
         CheckError = Add(first, new TextBlock());
-        AddButton(first, OnFinish);
-        AddButton(first, OnShowCode);
+        AddButton(first, OnFinish, "Finish");
+        AddButton(first, OnShowCode, "Show the code");
         RecoverInvitation = Add(first, new TextBox());
         RecoverInvitation.KeyDown += OnRecoverInvitationKey;
-        AddButton(first, OnRecoverStart);
-        AddButton(first, OnGuardianHereFirst);
-        AddButton(first, OnRecoverBack);
-        LostWhen = Add(first, new ComboBox());
-        AddButton(first, OnRecoverFinish);
-        AddButton(first, OnAnotherGuardian);
+        AddButton(first, OnRecoverStart, "Start");
+        AddButton(first, OnGuardianHereFirst, "A guardian is here with me");
+        AddButton(first, OnRecoverBack, "Back");
+        LostWhen = Add(first, new ComboBox { ItemsSource = Recovery.LostWhen });
+        AddButton(first, OnRecoverFinish, "Finish");
+        AddButton(first, OnAnotherGuardian, "Add this guardian");
         AnotherInvitation = Add(first, new TextBox());
-        AddButton(first, OnGuardianHere);
-        AddButton(first, OnNewWordsWritten);
-        AddButton(first, OnPairedAgain);
+        AddButton(first, OnGuardianHere, "A guardian is here");
+        AddButton(first, OnNewWordsWritten, "I wrote them down");
+        AddButton(first, OnPairedAgain, "Done");
     }
 
     /// <summary>
@@ -337,9 +415,187 @@ public partial class MainWindow
         return element;
     }
 
-    static Button AddButton(Panel into, RoutedEventHandler click)
+    static readonly BooleanToVisibilityConverter Shows = new();
+
+    /// <summary>
+    /// A list of the model's items at the path, each drawn by the template.
+    /// </summary>
+    static PlainItems Rows(Panel into, string path, DataTemplate each)
     {
-        Button button = Add(into, new Button());
+        PlainItems rows = Add(into, new PlainItems { ItemTemplate = each });
+        rows.SetBinding(ItemsControl.ItemsSourceProperty, path);
+        return rows;
+    }
+
+    /// <summary>
+    /// One item's template: its parts one under another.
+    /// </summary>
+    static DataTemplate Each(params FrameworkElementFactory[] parts) =>
+        new() { VisualTree = Parts(typeof(StackPanel), parts) };
+
+    /// <summary>
+    /// Parts side by side, wrapping when there is no room.
+    /// </summary>
+    static FrameworkElementFactory Line(params FrameworkElementFactory[] parts) => Parts(typeof(WrapPanel), parts);
+
+    static FrameworkElementFactory Parts(Type panel, FrameworkElementFactory[] parts)
+    {
+        FrameworkElementFactory holds = new(panel);
+        holds.SetValue(MarginProperty, new Thickness(0, 2, 0, 4));
+        foreach (FrameworkElementFactory part in parts)
+            holds.AppendChild(part);
+        return holds;
+    }
+
+    /// <summary>
+    /// The item's words at the path; "." is the item itself, as its ToString says it.
+    /// </summary>
+    static FrameworkElementFactory Text(string path)
+    {
+        FrameworkElementFactory text = new(typeof(TextBlock));
+        text.SetBinding(TextBlock.TextProperty, new Binding(path));
+        text.SetValue(TextBlock.TextWrappingProperty, TextWrapping.Wrap);
+        text.SetValue(MarginProperty, new Thickness(0, 0, 8, 0));
+        return text;
+    }
+
+    /// <summary>
+    /// A button of an item: its words as given or bound, shown only while the path when names is
+    /// true, and the item itself in its Tag unless tag names another path or binding.
+    /// </summary>
+    static FrameworkElementFactory Press(object words, RoutedEventHandler click, string? when = null, object? tag = null)
+    {
+        FrameworkElementFactory button = new(typeof(Button));
+        if (words is BindingBase said)
+            button.SetBinding(ContentControl.ContentProperty, said);
+        else
+            button.SetValue(ContentControl.ContentProperty, words);
+        button.SetBinding(TagProperty, tag as BindingBase ?? new Binding(tag as string ?? "."));
+        button.SetValue(MarginProperty, new Thickness(0, 0, 6, 0));
+        button.AddHandler(ButtonBase.ClickEvent, click);
+        if (when != null)
+            button.SetBinding(VisibilityProperty, new Binding(when) { Converter = Shows });
+        return button;
+    }
+
+    /// <summary>
+    /// A tick of an item, kept in step with the item's own value at the path.
+    /// </summary>
+    static FrameworkElementFactory Tick(string words, string ticked)
+    {
+        FrameworkElementFactory tick = new(typeof(CheckBox));
+        tick.SetBinding(ContentControl.ContentProperty, new Binding(words));
+        tick.SetBinding(ToggleButton.IsCheckedProperty, new Binding(ticked) { Mode = BindingMode.TwoWay });
+        return tick;
+    }
+
+    /// <summary>
+    /// A setting's tick, showing what the model says and telling it a click.
+    /// </summary>
+    static CheckBox Ticks(string words, string path, RoutedEventHandler click)
+    {
+        CheckBox tick = new() { Content = words };
+        tick.SetBinding(ToggleButton.IsCheckedProperty, new Binding(path) { Mode = BindingMode.OneWay });
+        tick.Click += click;
+        return tick;
+    }
+
+    static FrameworkElementFactory Face(string path)
+    {
+        FrameworkElementFactory face = new(typeof(Avatar));
+        face.SetBinding(Avatar.TalkProperty, new Binding(path));
+        face.SetValue(MarginProperty, new Thickness(0, 0, 8, 0));
+        return face;
+    }
+
+    ListBoxItem RailItem(string key, string glyph)
+    {
+        TextBlock label = new() { Text = key };
+        label.SetBinding(VisibilityProperty, new Binding(nameof(RailLabels)) { Source = this });
+        ListBoxItem item = new()
+        {
+            Tag = key,
+            Content = new StackPanel { Children = { new TextBlock { Text = glyph, FontFamily = new FontFamily("Segoe Fluent Icons, Segoe MDL2 Assets"), FontSize = 20 }, label } },
+        };
+        AutomationProperties.SetName(item, key);
+        return item;
+    }
+
+    // Someone's hosting: an offer to answer, or one to change or end.
+    DataTemplate HostingRow() => Each(Text("Line"), Text("QuotaLine"), Text("SeesLine"), Line(
+        Press(Hosting.Accept, OnAcceptHost, when: "IsOffer"), Press(Hosting.Decline, OnEndHost, when: "IsOffer"),
+        Press(Hosting.Change, OnOfferHost, when: "CanChange"), Press(Hosting.End, OnEndGuard, when: "Accepted")));
+
+    /// <summary>
+    /// A message: who wrote it, what it answers, its text, its files, which open when clicked, and
+    /// its reactions; a host card's answers and trouble line; and the menu of what to do with it.
+    /// </summary>
+    DataTemplate MessageRow()
+    {
+        FrameworkElementFactory file = Text("Line");
+        file.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnPicture));
+        // The card's column ends with its trouble line, which CardParts finds.
+        FrameworkElementFactory trouble = new(typeof(TextBlock));
+        trouble.SetValue(VisibilityProperty, Visibility.Collapsed);
+        trouble.SetValue(TextBlock.ForegroundProperty, Brushes.Firebrick);
+        FrameworkElementFactory card = Parts(typeof(StackPanel), [Press(Hosting.Accept, OnCardAccept, tag: "Card"),
+            Press(Hosting.Decline, OnCardDecline, tag: "Card"), Press(HostCard.More, OnCardMore, tag: "Card"), trouble]);
+        card.SetBinding(VisibilityProperty, new Binding("IsLiveCard") { Converter = Shows });
+        DataTemplate row = Each(Text("Sender"), Text("Quote"), Text("Text"), Text("Line"),
+            Items("Files", Each(file)), Items("Shown", Each(Press(new Binding("Label"), OnReact))), card);
+        FrameworkElementFactory bubble = row.VisualTree;
+        bubble.Name = "bubble";
+        bubble.SetBinding(MaxWidthProperty, new Binding(nameof(BubbleMax)) { Source = this });
+        bubble.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Left);
+        bubble.SetResourceReference(Panel.BackgroundProperty, "TheirBubbleBrush");
+        bubble.SetValue(ContextMenuProperty, MessageMenu());
+        DataTrigger mine = new() { Binding = new Binding("Mine"), Value = true };
+        mine.Setters.Add(new Setter(Panel.BackgroundProperty, new DynamicResourceExtension("MineBubbleBrush"), "bubble"));
+        mine.Setters.Add(new Setter(HorizontalAlignmentProperty, HorizontalAlignment.Right, "bubble"));
+        row.Triggers.Add(mine);
+        return row;
+    }
+
+    /// <summary>
+    /// One menu for every message, about the one it is opened on (Shift+F10 or the menu key too).
+    /// </summary>
+    ContextMenu MessageMenu()
+    {
+        ContextMenu menu = new();
+        menu.SetBinding(DataContextProperty, new Binding("PlacementTarget.DataContext") { RelativeSource = RelativeSource.Self });
+        foreach (string react in new[] { "👍", "❤️", "😂", "😮", "😢" })
+            menu.Items.Add(Act(react, OnReactMenu));
+        menu.Items.Add(Act("Reply", OnReplyMenu));
+        menu.Items.Add(Act("Copy", OnCopyMenu));
+        menu.Items.Add(Act("Edit", OnEditMenu, "Mine"));
+        menu.Items.Add(Act("Delete for everyone…", OnTakeBackMenu, "Mine"));
+        menu.Items.Add(Act("Make this their picture", OnSetGroupPicture));
+        return menu;
+    }
+
+    static MenuItem Act(string words, RoutedEventHandler click, string? when = null)
+    {
+        MenuItem item = new() { Header = words };
+        item.Click += click;
+        if (when != null)
+            item.SetBinding(VisibilityProperty, new Binding(when) { Converter = Shows });
+        return item;
+    }
+
+    /// <summary>
+    /// The item's own list at the path, each drawn by the template.
+    /// </summary>
+    static FrameworkElementFactory Items(string path, DataTemplate each)
+    {
+        FrameworkElementFactory items = new(typeof(ItemsControl));
+        items.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(path));
+        items.SetValue(ItemsControl.ItemTemplateProperty, each);
+        return items;
+    }
+
+    static Button AddButton(Panel into, RoutedEventHandler click, string words)
+    {
+        Button button = Add(into, new Button { Content = words });
         // Several buttons share one handler, such as OnBack, OnCall and OnCancelLeave, so a
         // handler may run for more than one button.
         button.Click += click;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Cardinal.Core;
+using Page = Cardinal.Core.Page;
 
 namespace Cardinal.Windows;
 
@@ -57,6 +58,7 @@ public partial class MainWindow
         Content = Root;
 
         Main = Add(Root, new Grid());
+        OnPages(Main, false, Page.Away, Page.Refused, Page.Setup);
         RailColumn = new ColumnDefinition();
         ListColumn = new ColumnDefinition();
         DetailsColumn = new ColumnDefinition();
@@ -124,6 +126,7 @@ public partial class MainWindow
         Grid.SetColumn(ContentPane, 2);
 
         ChatPage = Add(ContentPane, new DockPanel());
+        OnPages(ChatPage, true, Page.Chat);
         AddButton(ChatPage, OnBack, "Back");
         Add(ChatPage, new TextBlock()).SetBinding(TextBlock.TextProperty, "Current.Name");
         About = Add(ChatPage, new ToggleButton { Content = "About" });
@@ -148,13 +151,14 @@ public partial class MainWindow
         Scroller.Content = MessageList;
         MessageList.SetBinding(ItemsControl.ItemsSourceProperty, "Messages");
         MessageList.ItemTemplate = MessageRow();
-        SizePill = Add(ChatPage, new Border());
+        SizePill = Add(ChatPage, new Border { Visibility = Visibility.Collapsed });
         StackPanel pill = new StackPanel();
         SizePill.Child = pill;
         SizePillText = Add(pill, new TextBlock());
         SizePillText.SetBinding(TextBlock.TextProperty, new Binding(nameof(ChatSizeLine)) { Source = this });
         AddButton(pill, OnSizeReset, "Reset");
-        DockPanel files = Add(ChatPage, new DockPanel());
+        DockPanel files = Add(ContentPane, new DockPanel());
+        OnPages(files, true, Page.Files);
         files.DragEnter += OnFilesDragOver;
         files.DragOver += OnFilesDragOver;
         files.Drop += OnFilesDrop;
@@ -168,6 +172,7 @@ public partial class MainWindow
 
         // settings
         SettingsPage = Add(ContentPane, new ScrollViewer());
+        OnPages(SettingsPage, true, Page.Settings, Page.Devices);
         StackPanel settings = new StackPanel();
         SettingsPage.Content = settings;
         AddButton(settings, OnBack, "Back");
@@ -229,6 +234,7 @@ public partial class MainWindow
 
         // invite and use
         StackPanel invitations = Add(ContentPane, new StackPanel());
+        OnPages(invitations, true, Page.Add);
         AddButton(invitations, OnBack, "Back");
         InvitePart = Add(invitations, new StackPanel());
         MeantFor = Add(InvitePart, new TextBox());
@@ -249,6 +255,7 @@ public partial class MainWindow
 
         // call
         CallPage = Add(ContentPane, new StackPanel());
+        OnPages(CallPage, true, Page.Call);
         TheirVideoRoom = Add(CallPage, new Border());
         TheirVideoRoom.MouseLeftButtonUp += OnWholePicture;
         TheirVideoRoom.SizeChanged += OnVideoRoomSized;
@@ -296,13 +303,13 @@ public partial class MainWindow
         EndCallButton.SetBinding(ContentControl.ContentProperty, new Binding(nameof(EndCallWords)) { Source = this });
         CallTrouble = Add(CallPage, new TextBlock());
 
-        OnCallStrip = Add(ContentPane, new Border());
+        OnCallStrip = Add(ContentPane, new Border { Visibility = Visibility.Collapsed });
         StackPanel onCall = new StackPanel();
         OnCallStrip.Child = onCall;
         OnCallText = Add(onCall, new TextBlock());
         AddButton(onCall, OnBackToCall, "Back to the call");
 
-        NoteShown = Add(ContentPane, new Border());
+        NoteShown = Add(ContentPane, new Border { Visibility = Visibility.Hidden });
         StackPanel note = new StackPanel();
         NoteShown.Child = note;
         AddButton(note, OnNoteOpen, "Open");
@@ -352,7 +359,7 @@ public partial class MainWindow
         Rows(details, "HostingOfCurrent", HostingRow());
         Rows(details, "Rejoins", Each(Line(Text("Name"), Text("Line"), Press(Leaving.RejoinButton, OnRejoin))));
         LeaveButton = AddButton(details, OnAskLeave, "Leave the group…");
-        LeaveAsk = Add(details, new Border());
+        LeaveAsk = Add(details, new Border { Visibility = Visibility.Collapsed });
         StackPanel leave = new StackPanel();
         LeaveAsk.Child = leave;
         // Each part carries the step it belongs to in its Tag; ShowLeave shows that step's.
@@ -370,15 +377,19 @@ public partial class MainWindow
         Add(leave, new TextBlock()).SetBinding(TextBlock.TextProperty, "LeaveNote");
 
         // starting
-        AwayText = Add(Root, new TextBlock());
+        StackPanel away = Add(Root, new StackPanel());
+        OnPages(away, true, Page.Away, Page.Refused);
+        AwayText = Add(away, new TextBlock());
         AwayText.SetBinding(TextBlock.TextProperty, "Away");
-        StartFailed = Add(Root, new StackPanel());
+        Add(away, new TextBlock()).SetBinding(TextBlock.TextProperty, "RefusedSays");
+        StartFailed = Add(away, new StackPanel());
         AddButton(StartFailed, OnStartCardinal, "Start Cardinal");
         AddButton(StartFailed, OnAskStartAgain, "Start again…");
         AddButton(StartFailed, OnStartAgain, "Start again");
         AddButton(StartFailed, OnCancelStartAgain, "Cancel");
 
         StackPanel first = Add(Root, new StackPanel());
+        OnPages(first, true, Page.Setup);
         PersonName = Add(first, new TextBox());
         AddButton(first, OnFirstDevice, "This is my first device");
         AddButton(first, OnJoin, "I have another device");
@@ -416,6 +427,22 @@ public partial class MainWindow
     }
 
     static readonly BooleanToVisibilityConverter Shows = new();
+
+    /// <summary>
+    /// Shown while the model's page is one of those given, or, with among false, while it is none
+    /// of them.
+    /// </summary>
+    static void OnPages(FrameworkElement part, bool among, params Page[] pages) =>
+        part.SetBinding(VisibilityProperty, new Binding("Page") { Converter = new PageShows(p => pages.Contains(p) == among) });
+
+    sealed class PageShows(Func<Page, bool> shows) : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
+            value is Page page && shows(page) ? Visibility.Visible : Visibility.Collapsed;
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
+            throw new NotSupportedException();
+    }
 
     /// <summary>
     /// A list of the model's items at the path, each drawn by the template.

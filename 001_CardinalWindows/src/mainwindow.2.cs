@@ -390,28 +390,42 @@ public partial class MainWindow
 
         StackPanel first = Add(Root, new StackPanel());
         OnPages(first, true, Page.Setup);
-        PersonName = Add(first, new TextBox());
-        AddButton(first, OnFirstDevice, "This is my first device");
-        AddButton(first, OnJoin, "I have another device");
-        AddButton(first, OnLost, "I lost my devices");
-        AddButton(first, OnWritten, "I wrote them down");
-        FirstWord = Add(first, new TextBox());
-        SecondWord = Add(first, new TextBox());
+        // Each part of setting up shows at its own steps.
+        Steps(AddButton(first, OnFirstDevice, "This is my first device"), SetupStep.Start);
+        Steps(AddButton(first, OnJoin, "I have another device"), SetupStep.Start);
+        Steps(AddButton(first, OnLost, "I lost my devices"), SetupStep.Start);
+        Steps(Rows(first, "RecoveryWords", Each(Text("."))), SetupStep.Words);
+        Steps(AddButton(first, OnWritten, "I wrote them down"), SetupStep.Words);
+        PersonName = Steps(Add(first, new TextBox()), SetupStep.Check);
+        Steps(Shown(first, "FirstAsked"), SetupStep.Check);
+        FirstWord = Steps(Add(first, new TextBox()), SetupStep.Check);
+        Steps(Shown(first, "SecondAsked"), SetupStep.Check);
+        SecondWord = Steps(Add(first, new TextBox()), SetupStep.Check);
         CheckError = Add(first, new TextBlock());
-        AddButton(first, OnFinish, "Finish");
-        AddButton(first, OnShowCode, "Show the code");
-        RecoverInvitation = Add(first, new TextBox());
+        Steps(AddButton(first, OnFinish, "Finish"), SetupStep.Check);
+        Steps(AddButton(first, OnShowCode, "Show the code"), SetupStep.Device);
+        Steps(Shown(first, "PairingCode"), SetupStep.Pairing);
+        Steps(Shown(first, "PairingAt"), SetupStep.Pairing);
+        Steps(Shown(first, "PairingPower"), SetupStep.Pairing);
+        RecoverInvitation = Steps(Add(first, new TextBox()), SetupStep.Recover);
         RecoverInvitation.KeyDown += OnRecoverInvitationKey;
-        AddButton(first, OnRecoverStart, "Start");
-        AddButton(first, OnGuardianHereFirst, "A guardian is here with me");
-        AddButton(first, OnRecoverBack, "Back");
-        LostWhen = Add(first, new ComboBox { ItemsSource = Recovery.LostWhen });
-        AddButton(first, OnRecoverFinish, "Finish");
-        AddButton(first, OnAnotherGuardian, "Add this guardian");
-        AnotherInvitation = Add(first, new TextBox());
-        AddButton(first, OnGuardianHere, "A guardian is here");
-        AddButton(first, OnNewWordsWritten, "I wrote them down");
-        AddButton(first, OnPairedAgain, "Done");
+        Steps(AddButton(first, OnRecoverStart, "Start"), SetupStep.Recover);
+        Steps(AddButton(first, OnGuardianHereFirst, "A guardian is here with me"), SetupStep.Recover);
+        Steps(AddButton(first, OnRecoverBack, "Back"), SetupStep.Recover, SetupStep.Reading);
+        Steps(Shown(first, "RecoverSaid"), SetupStep.Recover, SetupStep.Reading);
+        Steps(Rows(first, "RecoverySteps", Each(Line(Text("Mark"), Text("Words")))), SetupStep.Reading);
+        Steps(Shown(first, "Fingerprint"), SetupStep.Reading);
+        LostWhen = Steps(Add(first, new ComboBox { ItemsSource = Recovery.LostWhen }), SetupStep.Reading);
+        Steps(AddButton(first, OnRecoverFinish, "Finish"), SetupStep.Reading);
+        Steps(Shown(first, "FinishSaid"), SetupStep.Reading);
+        AnotherInvitation = Steps(Add(first, new TextBox()), SetupStep.Reading);
+        Steps(AddButton(first, OnAnotherGuardian, "Add this guardian"), SetupStep.Reading);
+        Steps(AddButton(first, OnGuardianHere, "A guardian is here"), SetupStep.Reading);
+        Steps(Rows(first, "NewWords", Each(Text("."))), SetupStep.Back);
+        Steps(Rows(first, "SetAside", Each(Text("."))), SetupStep.Back);
+        Steps(AddButton(first, OnNewWordsWritten, "I wrote them down"), SetupStep.Back);
+        Steps(Rows(first, "PairList", Each(Text("."))), SetupStep.PairAgain);
+        Steps(AddButton(first, OnPairedAgain, "Done"), SetupStep.PairAgain);
     }
 
     /// <summary>
@@ -433,12 +447,31 @@ public partial class MainWindow
     /// of them.
     /// </summary>
     static void OnPages(FrameworkElement part, bool among, params Page[] pages) =>
-        part.SetBinding(VisibilityProperty, new Binding("Page") { Converter = new PageShows(p => pages.Contains(p) == among) });
+        part.SetBinding(VisibilityProperty, new Binding("Page") { Converter = new When(p => pages.Contains((Page)p) == among) });
 
-    sealed class PageShows(Func<Page, bool> shows) : IValueConverter
+    /// <summary>
+    /// Shown at the setup steps given.
+    /// </summary>
+    static T Steps<T>(T part, params SetupStep[] steps) where T : FrameworkElement
+    {
+        part.SetBinding(VisibilityProperty, new Binding("Step") { Converter = new When(s => steps.Contains((SetupStep)s)) });
+        return part;
+    }
+
+    /// <summary>
+    /// A line of what the model says at the path.
+    /// </summary>
+    static TextBlock Shown(Panel into, string path)
+    {
+        TextBlock line = Add(into, new TextBlock { TextWrapping = TextWrapping.Wrap });
+        line.SetBinding(TextBlock.TextProperty, path);
+        return line;
+    }
+
+    sealed class When(Func<object, bool> shows) : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
-            value is Page page && shows(page) ? Visibility.Visible : Visibility.Collapsed;
+            value != null && shows(value) ? Visibility.Visible : Visibility.Collapsed;
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
             throw new NotSupportedException();

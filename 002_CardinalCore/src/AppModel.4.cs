@@ -9,9 +9,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     /// </summary>
     public async Task OpenVersionAsync(string path, string name, long version)
     {
-        // Each call gets its own folder named by the current tick count, so two opens of the same
-        // version never write to the same file.
-        string here = FileHistory.VersionFile(System.IO.Path.Combine(Kept("open"), DateTime.Now.Ticks.ToString()), path, version, name);
+        string here = FileHistory.VersionFile(Kept("open"), path, version, name);
         Directory.CreateDirectory(System.IO.Path.GetDirectoryName(here)!);
         string at = Where;
         // The file is opened only if the view is still where it was when the save was asked; after

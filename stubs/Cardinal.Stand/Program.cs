@@ -4,7 +4,9 @@
 // people can meet. Its answers come from what the devices asked before; requests the Core never
 // sends are refused as unknown.
 //
-//   Cardinal.Stand <socket> [<socket> …]   serve, one device on each socket
+//   Cardinal.Stand <socket> [<socket> …]   serve, one device on each socket; a socket given as
+//                                          --always-on <socket> is an always-on device's, which
+//                                          can keep messages for its person's contacts and groups
 //   Cardinal.Stand --store                 say what its store holds, as the window asks the backend
 //   Cardinal.Stand --clear                 remove its store, unless it is serving
 //
@@ -26,7 +28,7 @@ switch (args)
         output.Write(store.Clear() is { } why ? Requests.Error(Statuses.Failed, why) : Wire.EncodeReply(new Records.Program.Clear()));
         return 0;
     case []:
-        Console.Error.WriteLine("Cardinal.Stand <socket> [<socket> …] | --store | --clear");
+        Console.Error.WriteLine("Cardinal.Stand [--always-on] <socket> [[--always-on] <socket> …] | --store | --clear");
         return 2;
 }
 if (store.Serve() is { } refused)
@@ -34,5 +36,12 @@ if (store.Serve() is { } refused)
     Console.Error.WriteLine(refused);
     return 1;
 }
-await Server.ServeAsync(new World(), args, CancellationToken.None);
+var world = new World();
+var sockets = new List<string>();
+for (var i = 0; i < args.Length; i++)
+{
+    if (args[i] == "--always-on" && i + 1 < args.Length) world.DeviceAt(args[++i]).AlwaysOn = true;
+    sockets.Add(args[i]);
+}
+await Server.ServeAsync(world, sockets, CancellationToken.None);
 return 0;

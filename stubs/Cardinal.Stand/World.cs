@@ -60,6 +60,7 @@ public sealed partial class World
         Asks.Watch w => Watch(d, link, w.Window == true),
         _ => AnswerSetup(d, request) ?? AnswerContacts(d, request) ?? AnswerMessages(d, request)
             ?? AnswerGroups(d, request) ?? AnswerCalls(d, request)
+            ?? AnswerFiles(d, request) ?? AnswerHosting(d, request)
             ?? throw new Refused(request.WireName + " is not answered here.", Statuses.UnknownRequest),
     };
 

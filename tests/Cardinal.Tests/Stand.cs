@@ -14,10 +14,15 @@ public sealed class Stand : IAsyncDisposable
 
     public string Folder { get; } = Directory.CreateTempSubdirectory("cardinal-").FullName;
 
-    public Stand(params string[] devices) =>
-        serving = Server.ServeAsync(new World(), devices.Select(Socket).ToList(), stop.Token);
+    /// <summary>A device named with a '*' after it ("box*") is always on.</summary>
+    public Stand(params string[] devices)
+    {
+        var world = new World();
+        foreach (var device in devices.Where(d => d.EndsWith('*'))) world.DeviceAt(Socket(device)).AlwaysOn = true;
+        serving = Server.ServeAsync(world, devices.Select(Socket).ToList(), stop.Token);
+    }
 
-    public string Socket(string device) => Path.Combine(Folder, device + ".sock");
+    public string Socket(string device) => Path.Combine(Folder, device.TrimEnd('*') + ".sock");
 
     /// <summary>The window's model on one device, as the window makes it.</summary>
     public AppModel Model(string device) =>
@@ -34,6 +39,17 @@ public sealed class Stand : IAsyncDisposable
         m.WordsWritten();
         await m.FinishSetupAsync(name, Asked(m.FirstAsked), Asked(m.SecondAsked));
         return m;
+    }
+
+    /// <summary>Another device joins this person's identity by the code it shows.</summary>
+    public async Task<AppModel> Join(AppModel admin, string device)
+    {
+        var joining = Model(device);
+        await joining.RefreshAsync();
+        await joining.JoinDevicesAsync();
+        await admin.AddDeviceAsync(joining.PairingCode);
+        await joining.RefreshAsync();
+        return joining;
     }
 
     /// <summary>One person invites another, who uses the invitation.</summary>

@@ -4,8 +4,8 @@ namespace Cardinal.Tests;
 
 public class GroupTests
 {
-    // Ann, with Bo, Cy and Dee among her contacts; Ann makes the group Team of the ones named.
-    static async Task<(Stand, AppModel Ann, Dictionary<string, AppModel> Them)> TeamAsync(params string[] asked)
+    // Ann, with Bo, Cy and Dee among her contacts.
+    internal static async Task<(Stand, AppModel Ann, Dictionary<string, AppModel> Them)> MetAsync()
     {
         var stand = new Stand("ann", "bo", "cy", "dee");
         var ann = await stand.Person("ann", "Ann");
@@ -15,6 +15,13 @@ public class GroupTests
             them[name] = await stand.Person(name.ToLowerInvariant(), name);
             await Stand.Meet(ann, them[name]);
         }
+        return (stand, ann, them);
+    }
+
+    // Ann makes the group Team of the ones named.
+    static async Task<(Stand, AppModel Ann, Dictionary<string, AppModel> Them)> TeamAsync(params string[] asked)
+    {
+        var (stand, ann, them) = await MetAsync();
         await ann.NewGroupAsync("Team", ann.People.Where(p => asked.Contains(p.Name)).Select(p => p.Id).ToList());
         foreach (var name in asked) await JoinAsync(them[name]);
         await ann.RefreshAsync();

@@ -4,7 +4,7 @@ namespace Cardinal.Tests;
 
 public class MessageTests
 {
-    static async Task<(Stand, AppModel Ann, AppModel Bo)> TwoAsync()
+    internal static async Task<(Stand, AppModel Ann, AppModel Bo)> TwoAsync()
     {
         var stand = new Stand("ann", "bo");
         var ann = await stand.Person("ann", "Ann");

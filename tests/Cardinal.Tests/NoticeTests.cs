@@ -65,7 +65,7 @@ public class NoticeTests
     }
 
     // What the toasts were told, in order.
-    sealed class Toasted : IToasts
+    internal sealed class Toasted : IToasts
     {
         public List<string> Said { get; } = [];
         public void Show(string conversation, Shown shown, bool alert) => Said.Add($"show {conversation} {shown.From}: {shown.Text}{(alert ? " alert" : "")}");

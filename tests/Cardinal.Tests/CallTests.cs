@@ -90,7 +90,7 @@ public class CallTests
     [Fact]
     public async Task A_video_call_shows_each_the_picture_of_the_others_camera()
     {
-        Assert.True(Vpx.Available, "The VP8 helper was not found: build native/cardinal_vpx and set CARDINAL_VPX.");
+        Assert.True(Vpx.Available, "The VP8 helper was not found: it is built from native/cardinal_vpx with libvpx.");
         var (stand, ann, bo) = await LiveAsync(true);
         await using var __ = stand;
         Assert.True(ann.CallHasVideo && ann.CallTheyTakeVideo && bo.CallHasVideo && bo.CallTheyTakeVideo);

@@ -454,7 +454,7 @@ public sealed partial class AppModel
     public async Task<string> CautionAsync(string who)
         => (await TryAsync(Asked.GuardingCaution(who))).Done?.Caution ?? "";
 
-    public async Task<string?> HeedAsync(Heed act, string who, bool understood, string typed, string change)
+    public async Task<string?> HeedAsync(Heed act, string who, bool understood, string typed, string change = "")
     {
         var (_, error) = await TryAnyAsync(Asked.Heeded(act, who, understood, typed, change));
         if (error is null)

@@ -48,9 +48,10 @@ public sealed partial class AppModel : INotifyPropertyChanged
                 }
                 return;
             }
-            // Setup steps that wait on the person are left where they are.
+            // Setup steps that wait on the person are left where they are: a finished recovery
+            // gives the identity while its new words and the devices to pair again are shown.
             if (Page == Page.Setup
-                && Step is SetupStep.Name or SetupStep.NameTaken or SetupStep.AskSource)
+                && Step is SetupStep.Name or SetupStep.NameTaken or SetupStep.AskSource or SetupStep.Back or SetupStep.PairAgain)
                 return;
             Sync = Words.Sync(status);
             NotSaved = Words.NotSaved(status);

@@ -212,6 +212,7 @@ public sealed partial class World
             m.Moved = new GroupChange(Now, m.Who == by ? "You" : NameTo(m.Who, by), band.Id,
                 roles.Select(r => new RoleChange(band.Of(r.Who)!.Role, r.Who == m.Who ? "You" : NameTo(m.Who, r.Who), r.Role)).ToList(),
                 null, takenOut.Select(t => NameTo(m.Who, t)).ToList(), "", next.Id);
+        moves.Add(new Move(by, Now, band.Id, next, takenOut.Select(t => (t, band.Of(t)!.Role)).ToList(), roles.Select(r => (r.Who, band.Of(r.Who)!.Role, r.Role)).ToList()));
         foreach (var m in band.Members.Where(m => takenOut.Contains(m.Who))) m.TakenOut = true;
         band.Ended = "you were taken out of it";
         band.Members.RemoveAll(m => !takenOut.Contains(m.Who));

@@ -29,7 +29,7 @@ public sealed partial class World
                 return new ConditionsReply(false, false, d.PluggedIn);
             case Asks.SetupBegin:
                 if (d.Person is not null) throw new Refused("This device already has an identity.");
-                d.Words = Enumerable.Range(0, 12).Select(_ => WordList[RandomNumberGenerator.GetInt32(WordList.Length)]).ToArray();
+                d.Words = Drawn(12);
                 var first = RandomNumberGenerator.GetInt32(12);
                 d.Asked = [first, (first + 1 + RandomNumberGenerator.GetInt32(11)) % 12];
                 return new SetupBeginReply(d.Asked, d.Words);

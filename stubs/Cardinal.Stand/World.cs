@@ -58,7 +58,7 @@ public sealed partial class World
     {
         Asks.Hello => new HelloReply(4, "0.1.27"),
         Asks.Watch w => Watch(d, link, w.Window == true),
-        _ => AnswerSetup(d, request) ?? AnswerContacts(d, request) ?? AnswerMessages(d, request)
+        _ => AnswerSetup(d, request) ?? AnswerGuardians(d, request) ?? AnswerPrograms(d, request) ?? AnswerContacts(d, request) ?? AnswerMessages(d, request)
             ?? AnswerGroups(d, request) ?? AnswerCalls(d, request)
             ?? throw new Refused(request.WireName + " is not answered here.", Statuses.UnknownRequest),
     };

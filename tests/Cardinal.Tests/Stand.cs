@@ -11,13 +11,18 @@ public sealed class Stand : IAsyncDisposable
 {
     readonly CancellationTokenSource stop = new();
     readonly Task serving;
+    readonly World world = new();
 
     public string Folder { get; } = Directory.CreateTempSubdirectory("cardinal-").FullName;
 
     public Stand(params string[] devices) =>
-        serving = Server.ServeAsync(new World(), devices.Select(Socket).ToList(), stop.Token);
+        serving = Server.ServeAsync(world, devices.Select(Socket).ToList(), stop.Token);
 
     public string Socket(string device) => Path.Combine(Folder, device + ".sock");
+
+    /// <summary>A program on this device asks its person something, as the stand-in's --ask gives it.</summary>
+    public void Ask(string device, string program, string asks, string what, params string[] spaces) =>
+        world.Ask(Socket(device), program, asks, what, spaces);
 
     /// <summary>The window's model on one device, as the window makes it.</summary>
     public AppModel Model(string device) =>

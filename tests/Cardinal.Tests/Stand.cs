@@ -11,18 +11,22 @@ public sealed class Stand : IAsyncDisposable
 {
     readonly CancellationTokenSource stop = new();
     readonly Task serving;
+    readonly World world = new();
 
     public string Folder { get; } = Directory.CreateTempSubdirectory("cardinal-").FullName;
 
     /// <summary>A device named with a '*' after it ("box*") is always on.</summary>
     public Stand(params string[] devices)
     {
-        var world = new World();
         foreach (var device in devices.Where(d => d.EndsWith('*'))) world.DeviceAt(Socket(device)).AlwaysOn = true;
         serving = Server.ServeAsync(world, devices.Select(Socket).ToList(), stop.Token);
     }
 
     public string Socket(string device) => Path.Combine(Folder, device.TrimEnd('*') + ".sock");
+
+    /// <summary>A program on this device asks its person something, as the stand-in's --ask gives it.</summary>
+    public void Ask(string device, string program, string asks, string what, params string[] spaces) =>
+        world.Ask(Socket(device), program, asks, what, spaces);
 
     /// <summary>The window's model on one device, as the window makes it.</summary>
     public AppModel Model(string device) =>

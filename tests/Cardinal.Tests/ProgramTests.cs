@@ -36,11 +36,7 @@ public class ProgramTests
     {
         await using var stand = new Stand("ann", "laptop");
         var ann = await stand.Person("ann", "Ann");
-        var laptop = stand.Model("laptop");
-        await laptop.RefreshAsync();
-        await laptop.NameThisDeviceAsync();
-        await laptop.JoinDevicesAsync();
-        await ann.AddDeviceAsync(laptop.PairingCode);
+        var laptop = await stand.Join(ann, "laptop");
         stand.Ask("ann", "/usr/bin/PhotoBook", "space", "to put your pictures in an album", "Trip");
         await ann.RefreshAsync();
         await ann.AnswerAppAsync(ann.AppQuestions.Single(), true);

@@ -39,9 +39,8 @@ public class ContactTests
     [Fact]
     public async Task A_contact_is_renamed_given_back_their_own_name_and_a_picture()
     {
-        await using var stand = new Stand("ann", "bo");
-        var ann = await stand.Person("ann", "Ann");
-        await Stand.Meet(ann, await stand.Person("bo", "Bo"));
+        var (stand, ann, _) = await Stand.ContactsAsync();
+        await using var __ = stand;
         ann.Show(Page.Chat, ann.Talks.Single());
 
         ann.Naming = "Bobby";
@@ -59,9 +58,8 @@ public class ContactTests
     [Fact]
     public async Task A_contact_reached_through_hosts_only_is_not_called_and_a_refused_one_is_hidden()
     {
-        await using var stand = new Stand("ann", "bo");
-        var ann = await stand.Person("ann", "Ann");
-        await Stand.Meet(ann, await stand.Person("bo", "Bo"));
+        var (stand, ann, _) = await Stand.ContactsAsync();
+        await using var __ = stand;
         ann.Show(Page.Chat, ann.Talks.Single());
 
         await ann.RegardAsync("hosts-only");

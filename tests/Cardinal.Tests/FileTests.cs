@@ -4,16 +4,6 @@ namespace Cardinal.Tests;
 
 public class FileTests
 {
-    // Ann and Bo, contacts of each other.
-    static async Task<(Stand, AppModel Ann, AppModel Bo)> TwoAsync()
-    {
-        var stand = new Stand("ann", "bo");
-        var ann = await stand.Person("ann", "Ann");
-        var bo = await stand.Person("bo", "Bo");
-        await Stand.Meet(ann, bo);
-        return (stand, ann, bo);
-    }
-
     // A file on this computer's disk.
     static string OnDisk(Stand stand, string name, string text)
     {
@@ -34,7 +24,7 @@ public class FileTests
     [Fact]
     public async Task Files_shared_with_a_contact_are_browsed_and_opened_on_their_side()
     {
-        var (stand, ann, bo) = await TwoAsync();
+        var (stand, ann, bo) = await Stand.ContactsAsync();
         await using var _ = stand;
         await BrowseAsync(ann, "People", "Bo");
         await ann.AddFilesAsync([OnDisk(stand, "plan.txt", "Monday"), OnDisk(stand, "map.png", "not really a picture")]);
@@ -69,7 +59,7 @@ public class FileTests
     [Fact]
     public async Task Files_and_a_folder_are_added_and_a_folder_with_no_name_or_a_drop_on_a_category_adds_nothing()
     {
-        var (stand, ann, _) = await TwoAsync();
+        var (stand, ann, _) = await Stand.ContactsAsync();
         await using var __ = stand;
         await BrowseAsync(ann);
         await ann.AddFilesAsync([OnDisk(stand, "a.txt", "a"), OnDisk(stand, "b.txt", "b")]);
@@ -92,7 +82,7 @@ public class FileTests
     [Fact]
     public async Task A_file_is_saved_as_saved_to_your_files_shared_renamed_and_deleted()
     {
-        var (stand, ann, bo) = await TwoAsync();
+        var (stand, ann, bo) = await Stand.ContactsAsync();
         await using var _ = stand;
         await BrowseAsync(bo, "People", "Ann");
         await bo.AddFilesAsync([OnDisk(stand, "menu.txt", "soup")]);
@@ -127,7 +117,7 @@ public class FileTests
     [Fact]
     public async Task Versions_are_listed_opened_and_restored_and_a_deleted_file_comes_back()
     {
-        var (stand, ann, _) = await TwoAsync();
+        var (stand, ann, _) = await Stand.ContactsAsync();
         await using var __ = stand;
         await BrowseAsync(ann);
         var notes = OnDisk(stand, "notes.txt", "first");
@@ -167,7 +157,7 @@ public class FileTests
     [Fact]
     public async Task Files_sent_to_Cardinal_go_to_the_folder_shared_with_the_one_picked_or_with_a_message()
     {
-        var (stand, ann, bo) = await TwoAsync();
+        var (stand, ann, bo) = await Stand.ContactsAsync();
         await using var _ = stand;
         var (name, id, _) = (await ann.SharableAsync()).Single();
         await ann.ShareFromDiskAsync([OnDisk(stand, "song.mp3", "la")], id, name, "");

@@ -6,11 +6,7 @@ public class MessageTests
 {
     internal static async Task<(Stand, AppModel Ann, AppModel Bo)> TwoAsync()
     {
-        var stand = new Stand("ann", "bo");
-        var ann = await stand.Person("ann", "Ann");
-        var bo = await stand.Person("bo", "Bo");
-        await Stand.Meet(ann, bo);
-        await bo.RefreshAsync();
+        var (stand, ann, bo) = await Stand.ContactsAsync();
         ann.Show(Page.Chat, ann.Talks.Single());
         bo.Show(Page.Chat, bo.Talks.Single());
         return (stand, ann, bo);

@@ -56,6 +56,17 @@ public sealed class Stand : IAsyncDisposable
         return joining;
     }
 
+    /// <summary>Ann and Bo, each on a device of their own, contacts of each other.</summary>
+    public static async Task<(Stand, AppModel Ann, AppModel Bo)> ContactsAsync()
+    {
+        var stand = new Stand("ann", "bo");
+        var ann = await stand.Person("ann", "Ann");
+        var bo = await stand.Person("bo", "Bo");
+        await Meet(ann, bo);
+        await bo.RefreshAsync();
+        return (stand, ann, bo);
+    }
+
     /// <summary>One person invites another, who uses the invitation.</summary>
     public static async Task Meet(AppModel inviting, AppModel invited)
     {

@@ -204,13 +204,25 @@ public partial class MainWindow : Window
         OnAccept(sender, e);
     }
 
-    // More for the files page: adding files, or a folder.
-    void OnFilesMore(object sender, RoutedEventArgs e) =>
-        ActionMenu.Show(FilesMore, PlacementMode.Bottom, new List<ActionMenu.Item>
+    // More for the files page: adding files, or a folder, and what was deleted here.
+    void OnFilesMore(object sender, RoutedEventArgs e)
+    {
+        var items = new List<ActionMenu.Item>
         {
             new("Add files…", () => OnAddFiles(sender, e), icon: "\uE8E5"),
             new("New folder…", () => OnNewFolder(sender, e), icon: "\uE8F4"),
-        }, "More for these files");
+        };
+        if (FileHistory.OffersDeleted(model.Place))
+            items.Add(new("Deleted files…", () => new DeletedWindow(model, model.Path) { Owner = this }.ShowDialog(), icon: "\uE74D"));
+        ActionMenu.Show(FilesMore, PlacementMode.Bottom, items, "More for these files");
+    }
+
+    // Agreeing to guard the one who asked.
+    async void OnAcceptGuarding(object sender, RoutedEventArgs e)
+    {
+        if ((sender as FrameworkElement)?.Tag is GuardRequest asked)
+            await model.AcceptGuardingAsync(asked);
+    }
 
     // The folder you share with them, on the files page.
     async void OnTheirFiles(object sender, RoutedEventArgs e)

@@ -196,6 +196,8 @@ public partial class MainWindow
         PartRecovery = Add(settings, new StackPanel());
         AddButton(PartRecovery, OnAskGuardians, "Ask someone…");
         AddButton(PartRecovery, OnChooseGuardians, "Choose guardians…");
+        // Those who ask you to guard them.
+        Rows(PartRecovery, "GuardRequests", Each(Line(Text("Line"), Press("Accept", OnAcceptGuarding))));
         Rows(PartRecovery, "OwnChanges", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
         Rows(PartRecovery, "MyRecoveries", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
         // Those you guard: an invitation for each one's new device, and their recoveries and

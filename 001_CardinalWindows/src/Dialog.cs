@@ -37,6 +37,20 @@ public abstract class Dialog : Window
         return line;
     }
 
+    /// <summary>
+    /// A scrolling list, a line for what went wrong, and Close under them.
+    /// </summary>
+    protected (StackPanel List, TextBlock Trouble) Listing()
+    {
+        var list = new StackPanel();
+        Stack.Children.Add(new ScrollViewer { Content = list, MaxHeight = 360, VerticalScrollBarVisibility = ScrollBarVisibility.Auto });
+        var trouble = Trouble();
+        var close = new Button { Content = "Close", IsCancel = true, MinWidth = 90, HorizontalAlignment = HorizontalAlignment.Right };
+        close.Click += (_, _) => Close();
+        Stack.Children.Add(close);
+        return (list, trouble);
+    }
+
     protected static void Tell(TextBlock line, string? text)
     {
         line.Text = text ?? "";

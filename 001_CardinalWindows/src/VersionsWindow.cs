@@ -9,12 +9,7 @@ public sealed class VersionsWindow : Dialog
 {
     public VersionsWindow(AppModel model, string name, string path) : base("Versions of " + name, 460)
     {
-        var list = new StackPanel();
-        Stack.Children.Add(new ScrollViewer { Content = list, MaxHeight = 360, VerticalScrollBarVisibility = ScrollBarVisibility.Auto });
-        var trouble = Trouble();
-        var close = new Button { Content = "Close", IsCancel = true, MinWidth = 90, HorizontalAlignment = HorizontalAlignment.Right };
-        close.Click += (_, _) => Close();
-        Stack.Children.Add(close);
+        var (list, trouble) = Listing();
         Loaded += async (_, _) =>
         {
             var (versions, cannot) = await model.VersionsAsync(path);

@@ -3,7 +3,8 @@
 // trust each other share a folder under People, and a group's members share one under Groups.
 // Files are held in memory: a file put is read from the client's disk, and one saved is written
 // there. Every change of a file keeps a version; what is removed is kept among the deleted until
-// history is emptied or outlives how long it is kept.
+// history is emptied or outlives how long it is kept. A file put from a device is changed from the
+// version that device last took; one changed from an earlier version than its newest keeps both.
 using System.Text;
 using Cardinal.Core.Typed;
 using static Cardinal.Core.Typed.Records;
@@ -17,14 +18,16 @@ public sealed class Shelf
     public List<Gone> Deleted { get; } = new();
 }
 
-/// <summary>A folder, or a file with each version it has had, the newest last.</summary>
+/// <summary>A folder, or a file with each version it has had, the newest last, and the version each device last took.</summary>
 public sealed class Item(bool folder)
 {
     public bool Folder { get; } = folder;
     public List<Made> Versions { get; } = new();
+    public Dictionary<Device, long> Taken { get; } = new();
 }
 
-public sealed record Made(long Number, byte[] Bytes, long Time, Device Device);
+/// <summary>One version of a file, and the version it was changed from where a device changed one.</summary>
+public sealed record Made(long Number, byte[] Bytes, long Time, Device Device, long? From);
 
 /// <summary>What was removed from one path, and all that was under it, by their paths below it.</summary>
 public sealed record Gone(byte[] Id, string Path, long Time, Device Device, List<(string Below, Item Item)> Items);
@@ -50,7 +53,10 @@ public sealed partial class World
                     listed = Categories.Select(c => new Records.File(null!, true, true, null, c, null, null, null, null!, null!)).Concat(listed);
                 return new FilesReply(listed.ToList(), f.Path ?? "", place, false, null);
             case Asks.Conflicts:
-                return new ConflictsReply([], false, null);
+                p = Owner(d);
+                var tops = Categories.SelectMany(c => InCategory(p, c).Select(f => Join(c, f.Name))).Prepend("");
+                return new ConflictsReply(tops.SelectMany(top => Where(p, top).Shelf!.Items.Where(x => TwoVersions(x.Value))
+                    .Select(x => new Conflict([], false, Join(top, x.Key), []))).ToList(), false, null);
             case Asks.Mkdir m:
                 (shelf, inner) = Space(Owner(d), m.Path);
                 if (Name(inner).Trim().Length == 0) throw new Refused("A folder needs a name.");
@@ -69,6 +75,7 @@ public sealed partial class World
                 (shelf, inner) = Space(Owner(d), s.Path);
                 var version = VersionOf(At(shelf, inner), s.Version);
                 WriteLocal(s.To, version.Bytes);
+                At(shelf, inner).Taken[d] = version.Number;
                 return new SaveReply(s.To ?? "", version.Bytes.Length);
             case Asks.Copy c:
                 (shelf, inner) = Space(Owner(d), c.From);
@@ -198,21 +205,28 @@ public sealed partial class World
         : number is null ? file.Versions[^1]
         : file.Versions.FirstOrDefault(v => v.Number == number) ?? throw new Refused("That version is not kept any more.");
 
-    /// <summary>Keeps these bytes as the newest version of the file at the path; its number.</summary>
-    static long Store(Shelf shelf, string path, byte[] bytes, Device d)
+    /// <summary>
+    /// Keeps these bytes as the newest version of the file at the path; its number. A change made on
+    /// the device is one from the version it last took.
+    /// </summary>
+    static long Store(Shelf shelf, string path, byte[] bytes, Device d, bool change = false)
     {
         if (!shelf.Items.TryGetValue(path, out var file)) shelf.Items[path] = file = new Item(false);
         if (file.Folder) throw new Refused($"There is a folder called {Name(path)} already.");
         var number = (file.Versions.LastOrDefault()?.Number ?? 0) + 1;
-        file.Versions.Add(new Made(number, bytes, Now, d));
+        file.Versions.Add(new Made(number, bytes, Now, d, change && file.Taken.TryGetValue(d, out var taken) ? taken : null));
+        file.Taken[d] = number;
         return number;
     }
+
+    /// <summary>Whether a file's newest version was changed from an earlier one than the version before it, which it keeps beside it.</summary>
+    static bool TwoVersions(Item file) => file.Versions is [.., var before, var newest] && newest.From is { } from && from != before.Number;
 
     /// <summary>Puts a file or folder of the client's disk, with all that is in it, in a folder here.</summary>
     static void PutLocal(Shelf shelf, string folder, string from, Device d)
     {
         var path = Join(folder, System.IO.Path.GetFileName(from.TrimEnd('/', '\\')));
-        if (!Directory.Exists(from)) { Store(shelf, path, ReadLocal(from), d); return; }
+        if (!Directory.Exists(from)) { Store(shelf, path, ReadLocal(from), d, change: true); return; }
         Graft(shelf, path, [("", new Item(true))], d);
         foreach (var inside in Directory.EnumerateFileSystemEntries(from)) PutLocal(shelf, path, inside, d);
     }

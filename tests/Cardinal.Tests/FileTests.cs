@@ -45,6 +45,13 @@ public class FileTests
         await bo.OpenAsync(bo.Files[1]);
         Assert.Equal("Monday", File.ReadAllText(opened!));
 
+        // Changed on both sides from the one Bo opened, the file keeps both until one is chosen.
+        await ann.AddFilesAsync([OnDisk(stand, "plan.txt", "Tuesday")]);
+        await bo.AddFilesAsync([OnDisk(stand, "plan.txt", "Monday, at ten")]);
+        Assert.Equal("1 file has two versions. Open it to choose.", bo.TwoVersions);
+        Assert.True(await bo.RestoreVersionAsync("People/Ann/plan.txt", 2));
+        Assert.Equal("", bo.TwoVersions);
+
         // A file taken away since the list was drawn is not opened, and the list catches up.
         opened = null;
         await ann.DeleteAsync(ann.Files.Single(f => f.Name == "plan.txt"));

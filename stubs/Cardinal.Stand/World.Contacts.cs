@@ -17,7 +17,10 @@ public sealed class Known(Person who, Chat chat, Met met)
     public string Picture { get; set; } = "";
     public bool Trusted { get; set; } = true;
     public bool Refused { get; set; }
-    public bool NamesHosts { get; set; }
+    // Whether they are told where this person's always-on devices are: null until it is said;
+    // and those taken out of what they are told.
+    public bool? NamesHosts { get; set; }
+    public HashSet<string> HostsOut { get; } = new();
 }
 
 public sealed record Invited(string Code, bool HostsOnly, string? MeantFor);
@@ -125,12 +128,11 @@ public sealed partial class World
                 k.Refused = true;
                 reach = SharedWith(p, k.Who);
                 break;
-            case "name-hosts" or "no-hosts":
-                k.NamesHosts = c.Setting == "name-hosts";
-                named = HostsNamedTo(p, k);
-                break;
-            case "no-host":
-                named = HostsNamedTo(p, k);
+            case "name-hosts" or "no-hosts" or "no-host":
+                // Telling them again tells them of every always-on device; one is taken out by its name.
+                if (c.Setting == "no-host") k.HostsOut.Add(c.Host ?? "");
+                else { k.NamesHosts = c.Setting == "name-hosts"; k.HostsOut.Clear(); }
+                named = string.Join(", ", HostsNamedTo(p, k));
                 break;
             case null: break;
             default: throw new Refused($"\"{c.Setting}\" is not a setting of a contact.");
@@ -139,9 +141,9 @@ public sealed partial class World
         return new ContactReply("People", NameOf(k), k.Name is not null, k.Picture, reach, k.Who.Name, named);
     }
 
-    /// <summary>Which of their always-on devices a person names to a contact, as text.</summary>
-    static string HostsNamedTo(Person p, Known k) =>
-        k.NamesHosts ? string.Join(", ", p.Devices.Where(x => x.AlwaysOn).Select(x => x.Name)) : "";
+    /// <summary>Which of their always-on devices a person names to a contact.</summary>
+    static IEnumerable<string> HostsNamedTo(Person p, Known k) =>
+        k.NamesHosts == true ? p.Devices.Where(x => x.AlwaysOn && !k.HostsOut.Contains(x.Name)).Select(x => x.Name) : [];
 
     WireRecord Introduce(Person p, Asks.Introduce i)
     {

@@ -36,7 +36,7 @@ public sealed partial class World
                 var me = Owner(d);
                 return new ConversationsReply(me.Contacts.Values.Where(k => !k.Refused).Select(k => new Conversation(
                     Online(k.Who), k.Who.Id, true, Last(me, k.Chat), NameOf(k), false, k.Name is not null, k.Picture,
-                    new ContactReach([], false, false, false), false, k.Who.Name, k.Trusted, Unread(me, k.Chat))).ToList(), false, null);
+                    new ContactReach(HostsNamedTo(me, k).ToList(), k.NamesHosts == false, k.NamesHosts == true, false), false, k.Who.Name, k.Trusted, Unread(me, k.Chat))).ToList(), false, null);
             case Asks.Messages m:
                 var (p, chat, name) = ChatOf(d, m.Who, m.Group);
                 return new MessagesReply(m.Group is null ? null! : Bytes(m.Group), chat.Said.Select(s => MessageOf(p, s)).ToList(), name, false, null!);
@@ -62,9 +62,9 @@ public sealed partial class World
             case Asks.React r:
                 (p, chat, _) = ChatOf(d, r.Who, r.Group);
                 var reacted = Find(chat, r.Id);
-                // The same reaction again takes it back.
-                if (reacted.Reactions.TryGetValue(p, out var had) && had == r.Text) reacted.Reactions.Remove(p);
-                else reacted.Reactions[p] = r.Text ?? "";
+                // No reaction, or the same one again, takes theirs back.
+                if (string.IsNullOrEmpty(r.Text) || reacted.Reactions.GetValueOrDefault(p) == r.Text) reacted.Reactions.Remove(p);
+                else reacted.Reactions[p] = r.Text;
                 changed = true;
                 return Done;
             case Asks.MarkRead mr:

@@ -56,11 +56,20 @@ public class ContactTests
     }
 
     [Fact]
-    public async Task A_contact_reached_through_hosts_only_is_not_called_and_a_refused_one_is_hidden()
+    public async Task A_contact_is_told_where_your_always_on_devices_are_reached_through_hosts_only_is_not_called_and_refused_is_hidden()
     {
-        var (stand, ann, _) = await Stand.ContactsAsync();
-        await using var __ = stand;
+        await using var stand = new Stand("ann", "box*", "bo");
+        var ann = await stand.Person("ann", "Ann");
+        await stand.Join(ann, "box");
+        await Stand.Meet(ann, await stand.Person("bo", "Bo"));
         ann.Show(Page.Chat, ann.Talks.Single());
+
+        await ann.TellWhereAsync(true);
+        Assert.Equal(("Bo is told of box.", true), (ann.Note, ((Person)ann.Current!).Reach.Shared));
+        Assert.Equal(["box"], ((Person)ann.Current!).Reach.Named);
+        await ann.TakeOutAsync("box");
+        Assert.Equal("box no longer keeps messages with Bo. Bo is told of none of your always-on devices.", ann.Note);
+        Assert.Empty(((Person)ann.Current!).Reach.Named);
 
         await ann.RegardAsync("hosts-only");
         Assert.False(((Person)ann.Current!).Trusted);

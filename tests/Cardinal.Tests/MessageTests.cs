@@ -83,6 +83,8 @@ public class MessageTests
         await bo.ReactAsync(bo.Messages[0].Id, "👍");
         await ann.RefreshAsync();
         Assert.Equal("👍", ann.Messages[0].Shown.Single().Label);
+        await bo.ReactAsync(bo.Messages[0].Id, "");
+        Assert.Empty(bo.Messages[0].Shown);
 
         await ann.TakeBackAsync(ann.Messages[1].Id);
         await bo.RefreshAsync();

@@ -1,8 +1,10 @@
 // Part of the stand-in for Cardinal's backend service (see Program.cs): guardians, guarding and
 // recovery. A person asks trusted contacts to guard them, chooses among those who accepted, and
 // changes them once their guardians confirm it. A device without an identity recovers one: the
-// guardians in touch with it agree to the five words it shows, confirm after the wait, and its
-// finish gives it the identity and takes it from every old device, which are to be paired again.
+// guardians in touch with it, once a guardian's device proposes it, agree to the five words it
+// shows and confirm after the wait; their devices then give back what they hold. Its finish gives
+// it the identity and takes it from every old device: those are lost, what they wrote since is set
+// aside, and they are to be paired again.
 using System.Security.Cryptography;
 using Cardinal.Core.Typed;
 using static Cardinal.Core.Typed.Records;
@@ -49,10 +51,16 @@ public sealed class Errand(Device device, string fingerprint)
     public HashSet<Person> Never { get; } = new();
     // The invitations the new device made for guardians beside it.
     public List<string> Codes { get; } = new();
+    // Whether a guardian's device has put it before its guardian, proposing it.
+    public bool Proposed { get; set; }
     // When enough guardians had agreed: the wait runs from then.
     public long? Agreed { get; set; }
     public bool Objected { get; set; }
     public bool Finished { get; set; }
+    // The guardians whose devices gave back what they hold of the person, once it was in effect.
+    public HashSet<Person> GaveBack { get; } = new();
+    // The person's devices its finish took, with what was set aside of each.
+    public List<LostDevice> Lost { get; } = new();
     // The person's recent moves of groups, which its finish keeps for them to look over.
     public List<Move> Kept { get; } = new();
 }
@@ -146,8 +154,8 @@ public sealed partial class World
                 var here = Begun(d) ?? throw new Refused("Begin the recovery first.");
                 here.Codes.Add("card-" + Convert.ToHexStringLower(NewId(8)));
                 return new RecoverInviteReply(here.Codes[^1], here.Fingerprint);
-            case Asks.RecoverFinish:
-                return Finish(d);
+            case Asks.RecoverFinish f:
+                return Finish(d, f.LostAt);
             case Asks.RecoverUndo u:
                 return Undo(Owner(d), u.To ?? []);
             case Asks.RecoverKeptSeen s:
@@ -279,7 +287,15 @@ public sealed partial class World
         var known = errands.Where(e => e.Of == them && e.InTouch.Contains(p)).ToList();
         return new Records.Guarded(true, g.Change is { } c ? [ChangeOf(p, them, c)] : [], g.Delay, Wait(g.Delay), g.Chosen.Count, 0, them.Id,
             NameTo(p, them), known.Where(e => e.Never.Contains(p)).Select(e => e.Fingerprint).ToList(), null!, null!,
-            known.Where(e => !e.Never.Contains(p)).Select(e => RecoveryOf(p, e)).ToList(), g.Threshold, 0, "");
+            known.Where(e => !e.Never.Contains(p)).Select(e => Shown(p, e)).ToList(), g.Threshold, 0, "");
+    }
+
+    /// <summary>A recovery as a guardian's device shows it: showing it proposes it, and once it is in effect the device gives back what it holds.</summary>
+    Recovery Shown(Person p, Errand e)
+    {
+        if (!e.Proposed) (e.Proposed, changed) = (true, true);
+        if (InEffect(e) && e.GaveBack.Add(p)) changed = true;
+        return RecoveryOf(p, e);
     }
 
     Recovery RecoveryOf(Person p, Errand e)
@@ -344,23 +360,27 @@ public sealed partial class World
         var e = d.Person is { } p ? errands.LastOrDefault(x => x.Of == p && x.Finished) : Begun(d);
         if (e is null) return new RecoverReply(null, null, null, null!, null, null, null, null!, null, null, [], [], null, null, false, null, null!, [], []);
         long? threshold = e.Of is { } them ? GuardsOf(them).Threshold : null;
-        return new RecoverReply(e.InTouch.Count > 0, e.Confirmed.Count, e.Endorsed.Count, e.Fingerprint, e.InTouch.Count, e.InTouch.Count, null,
-            e.Of?.Id!, InEffect(e), null, [], [], null, threshold, !e.Finished, e.Finished, "", e.Finished ? KeptOf(e.Of!) : [], []);
+        var lost = e.Finished ? e.Lost : (e.Of?.Devices ?? []).Select(x => new LostDevice(x.Key, x.Name, null)).ToList();
+        return new RecoverReply(e.Proposed, e.Confirmed.Count, e.Endorsed.Count, e.Fingerprint, e.InTouch.Count, e.GaveBack.Count, null,
+            e.Of?.Id!, InEffect(e), null, lost, [], null, threshold, !e.Finished, e.Finished, "", e.Finished ? KeptOf(e.Of!) : [], []);
     }
 
-    WireRecord Finish(Device d)
+    /// <summary>Finishes a recovery. Its old devices are lost: what each wrote since they were lost is counted as set aside, all it wrote where that is not known.</summary>
+    WireRecord Finish(Device d, long? lostAt)
     {
         var e = Begun(d) ?? throw new Refused("There is no recovery to finish here.");
         if (!InEffect(e)) throw new Refused("Not enough of your guardians have confirmed yet.");
         var p = e.Of!;
         var old = p.Devices.ToList();
+        var written = shelves.Values.SelectMany(s => s.Items.Values).SelectMany(i => i.Versions).Where(v => v.Time >= (lostAt ?? 0)).ToList();
+        e.Lost.AddRange(old.Select(x => new LostDevice(x.Key, x.Name, written.Count(v => v.Device == x))));
         foreach (var x in old) x.Person = null;
         p.Devices.Clear();
         Join(p, d, "admin");
         e.Finished = true;
         // Moves made in the week before are kept, for the person to undo any they don't know.
         e.Kept.AddRange(moves.Where(m => m.By == p && m.At > Now - 7 * 86400000L));
-        return new RecoverFinishReply(true, [], old.Select(x => new PairAgain(x.Key, x.Name)).ToList(), string.Join(' ', Drawn(12)), []);
+        return new RecoverFinishReply(true, e.Lost, old.Select(x => new PairAgain(x.Key, x.Name)).ToList(), string.Join(' ', Drawn(12)), []);
     }
 
     IEnumerable<Move> KeptBy(Person p) => errands.Where(e => e.Of == p && e.Finished).SelectMany(e => e.Kept);

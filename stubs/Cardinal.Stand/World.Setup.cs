@@ -53,6 +53,7 @@ public sealed partial class World
                 if (d.Person is not null) throw new Refused("This device already has an identity.");
                 if (s.Device is { } called) d.Name = called;
                 d.PairCode ??= $"{RandomNumberGenerator.GetInt32(1000):000}-{RandomNumberGenerator.GetInt32(1000):000}";
+                changed = true;
                 return new PairShowReply([d.Name], d.PairCode);
             case Asks.PairType t:
                 return PairType(d, t);
@@ -125,5 +126,5 @@ public sealed partial class World
     static Records.Network NetworkOf(Device d) =>
         new(d.NetworkMine is not null ? true : null, d.NetworkMine is null, true, d.NetworkMine == true, "This network", "", d.RouterOn);
 
-    static Router RouterOf(Device d) => new("", d.RouterOn && !d.RouterHere, "", [], NetworkOf(d), d.RouterOn, "", null, d.RouterHere);
+    static Router RouterOf(Device d) => new("", d.RouterOn && !d.RouterHere, "", [], NetworkOf(d), d.RouterOn, "", null, d.RouterOn && d.RouterHere);
 }

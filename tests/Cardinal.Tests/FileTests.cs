@@ -5,7 +5,7 @@ namespace Cardinal.Tests;
 public class FileTests
 {
     // A file on this computer's disk.
-    static string OnDisk(Stand stand, string name, string text)
+    internal static string OnDisk(Stand stand, string name, string text)
     {
         var path = Path.Combine(stand.Folder, "disk", name);
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);

@@ -18,6 +18,9 @@ public class NetworkTests
         Assert.Equal((false, true), (ann.Network.Ask, ann.Network.Mine));
         await ann.SetRoutersAsync(true, false);
         Assert.Equal(new Routers(true, false, true), ann.Routers);
+        // Unticking "This device asks them" leaves it unticked.
+        await ann.SetRoutersAsync(false, true);
+        Assert.Equal(new Routers(false, false, false), ann.Routers);
         await ann.SetRoutersAsync(true, true);
         Assert.Equal(new Routers(true, true, false), ann.Routers);
         await ann.SetReadMarkersAsync(false);

@@ -17,24 +17,38 @@ public class RecoveryTests
         await bo.AnswerAsync(bo.Waiting.Single(), bo.Waiting.Single().Answers[0]);
         await ann.RefreshAsync();
         await ann.ChangeRoleAsync(ann.Members.Single(m => m.Name == "Bo"), "reader");
+        // Her computer, which she will say she lost within the last hour, has put two files in since.
+        await ann.AddFilesAsync([FileTests.OnDisk(stand, "plan.txt", "Monday"), FileTests.OnDisk(stand, "map.png", "")]);
 
         var mine = await GuardianTests.LostAsync(stand, "new");
         bo.Show(Page.Devices);
         await bo.RefreshAsync();
         Assert.True(await mine.StartRecoveryAsync((await bo.RecoveryInvitationAsync(bo.Guarding.Single()))!));
         Assert.Equal((SetupStep.Reading, "1 guardian is in touch."), (mine.Step, mine.RecoverySteps[0].Words));
+        // Each step ticks as it happens: Bo's device proposes the recovery as it shows it to him.
+        string Ticks() => string.Concat(mine.RecoverySteps.Select(s => s.Mark));
+        List<string> ticked = [Ticks()];
+        await bo.RefreshAsync();
+        await mine.PollRecoveryAsync();
+        ticked.Add(Ticks());
         // Cy, here with her, takes up the invitation the new computer makes.
         await cy.UseInvitationAsync((await mine.InviteGuardianHereAsync(false))!);
         Assert.Equal(Guardians.RecoveryOf, cy.Note);
         foreach (var act in new[] { Heed.Endorse, Heed.Confirm })
+        {
             foreach (var guardian in new[] { bo, cy })
                 Assert.Null(await guardian.HeedAsync(act, "Ann", true, mine.Fingerprint));
+            await mine.PollRecoveryAsync();
+            ticked.Add(Ticks());
+        }
+        Assert.Equal(["✓○○○○○", "✓✓○○○○", "✓✓✓○○○", "✓✓✓✓✓✓"], ticked);
 
-        await mine.PollRecoveryAsync();
-        Assert.True(mine.Finishing && mine.RecoveryHeld);
-        await mine.FinishRecoveryAsync(0, false);
+        // She is asked when she lost her computer, and what it wrote since is set aside.
+        Assert.True(mine.Finishing && mine.RecoveryHeld && mine.AsksWhenLost);
+        await mine.FinishRecoveryAsync(Array.IndexOf(Recovery.LostWhen, "Within the last hour"), false);
         Assert.Equal((SetupStep.Back, 12), (mine.Step, mine.NewWords.Count));
         Assert.Equal(["ann"], mine.PairList.Select(p => p.Name));
+        Assert.Equal(["2 things written with ann are set aside, not kept, since they may not be yours."], mine.SetAside);
         // The identity is here now, but the new words and the devices to pair again wait for her.
         await mine.RefreshAsync();
         Assert.Equal((Page.Setup, SetupStep.Back), (mine.Page, mine.Step));

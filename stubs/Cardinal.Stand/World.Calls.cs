@@ -17,7 +17,7 @@ public sealed class Party(Person who, byte[] voice)
     public List<byte[]> Formats { get; set; } = new();
     public bool? Camera { get; set; }
     // The call-media connections of their devices.
-    public List<Link> Media { get; } = new();
+    public List<(Device Device, Link Link)> Media { get; } = new();
 }
 
 /// <summary>A call between two contacts, or a group's. The one who called is the first party.</summary>
@@ -51,7 +51,7 @@ public sealed partial class World
                 var p = Owner(d);
                 // A call that found them busy is the caller's to hear of.
                 var ended = calls.LastOrDefault(c => c.How is not null && c.Of(p) is not null && (c.How != "busy" || c.Parties[0].Who == p));
-                return new CallReply(CallOf(p) is { } now ? CallTo(p, now) : null!, ended is null ? null! : EndedTo(p, ended));
+                return new CallReply(CallOf(p) is { } now ? CallTo(p, now, d) : null!, ended is null ? null! : EndedTo(p, ended));
             case Asks.CallStart s:
                 return Start(Owner(d), s);
             case Asks.CallAnswer a:
@@ -76,8 +76,8 @@ public sealed partial class World
                 p = Owner(d);
                 call = CallOf(p);
                 me = call?.Of(p) is { State: "live" } on ? on : throw new Refused("You are not on a call.");
-                me.Media.Add(link);
-                then = bytes => Relay(call!, me, bytes);
+                me.Media.Add((d, link));
+                then = bytes => Relay(call!, me, d, bytes);
                 return Done;
             case Asks.ClipCopy c:
                 p = Owner(d);
@@ -161,13 +161,14 @@ public sealed partial class World
 
     static Party Other(Calling call, Person p) => call.Parties.First(x => x.Who != p);
 
-    Records.Call CallTo(Person p, Calling call)
+    /// <summary>The call as one device of this person sees it. Their own voice is among the others' while another of their devices is on it.</summary>
+    Records.Call CallTo(Person p, Calling call, Device d)
     {
         var me = call.Of(p)!;
         var b = call.Band;
         var other = b is null ? Other(call, p) : null;
-        var voices = call.Parties.Where(x => x != me && x.State == "live")
-            .Select(x => new Voice(p.Contacts.ContainsKey(x.Who), x.Who.Id, NameTo(p, x.Who), "", x.Voice, false, x.Camera == true)).ToList();
+        var voices = call.Parties.Where(x => x.State == "live" && (x != me || x.Media.Any(m => m.Device != d && !m.Link.Closed)))
+            .Select(x => new Voice(p.Contacts.ContainsKey(x.Who), x.Who.Id, NameTo(p, x.Who), "", x.Voice, x == me, x.Camera == true)).ToList();
         return new Records.Call(null!, b?.Id!, call.Id, null, b?.Name ?? NameTo(p, other!.Who), call.Parties[0].Formats,
             call.Parties.Count(x => x.State == "live"), "", call.Live == 0 ? null : (Now - call.Live) / 1000, me.State, me.Formats,
             other?.Who.Id!, voices, other?.Formats!, other?.Camera, b is null ? null! : MemberOf(p, b, b.Of(call.Parties[0].Who)!),
@@ -181,10 +182,10 @@ public sealed partial class World
 
     /// <summary>
     /// What one device on a call sends on its call media: sound, pictures and viewports go to the
-    /// others on the call from the sender's voice; a key or a level asked of one voice goes to
-    /// that voice alone, a level as the sizes of it that are wanted.
+    /// others on the call, and to its person's other devices on it, from the sender's voice; a key
+    /// or a level asked of one voice goes to that voice alone, a level as the sizes of it that are wanted.
     /// </summary>
-    void Relay(Calling call, Party from, byte[] bytes)
+    void Relay(Calling call, Party from, Device device, byte[] bytes)
     {
         WireRecord heard;
         try { heard = Wire.Read(bytes, CallMedia.Kinds); }
@@ -192,7 +193,7 @@ public sealed partial class World
         List<(Link, byte[])> sends = new();
         lock (gate)
         {
-            var to = call.Parties.Where(x => x != from && x.State == "live").ToList();
+            var to = call.Parties.Where(x => x.State == "live").ToList();
             var named = heard switch { CallMedia.Key k => k.From, CallMedia.Level l => l.From, _ => null };
             if (named is not null) to = to.Where(x => x.Voice.AsSpan().SequenceEqual(named)).ToList();
             if (heard is CallMedia.Level level) foreach (var x in to) call.Levels[(x, from)] = level.Level_;
@@ -210,7 +211,7 @@ public sealed partial class World
                 };
                 if (said is null) continue;
                 var message = Wire.EncodeMessage(said);
-                sends.AddRange(x.Media.Where(l => l.Ready && !l.Closed).Select(l => (l, message)));
+                sends.AddRange(x.Media.Where(m => m.Device != device && m.Link.Ready && !m.Link.Closed).Select(m => (m.Link, message)));
             }
         }
         Tell();

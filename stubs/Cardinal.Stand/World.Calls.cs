@@ -172,7 +172,7 @@ public sealed partial class World
             call.Parties.Count(x => x.State == "live"), "", call.Live == 0 ? null : (Now - call.Live) / 1000, me.State, me.Formats,
             other?.Who.Id!, voices, other?.Formats!, other?.Camera, b is null ? null! : MemberOf(p, b, b.Of(call.Parties[0].Who)!),
             b?.Current.Where(m => m.Role is "owner" or "admin").Select(m => MemberOf(p, b, m)).ToList()!,
-            b?.Offers.Any(o => o.Who == p), null!, b?.ForCall);
+            b?.Offers.Any(o => o.Who == p), b is null ? null! : ReachOf(p, b, b.Of(p)), b?.ForCall);
     }
 
     CallEnded EndedTo(Person p, Calling call) => call.Band is { } b

@@ -1,7 +1,8 @@
 // Part of the stand-in for Cardinal's backend service (see Program.cs): groups, each with its
 // members and their roles as each member sees them, and one conversation that every member sees.
 // Taking someone out, or changing what someone may do, moves the group on: it carries on under a
-// new id with what it had, and ends for the one taken out.
+// new id with what it had, and ends for the one taken out; what a member writes to it as it moves
+// on is held back for them there, to send again.
 using Cardinal.Core.Typed;
 using static Cardinal.Core.Typed.Records;
 
@@ -19,6 +20,10 @@ public sealed class Membership(Person who, string role)
     public List<string> Added { get; } = new();
     // The move they have not yet marked seen.
     public GroupChange? Moved { get; set; }
+    // What they wrote to the group as it moved on, held back here; and the moves made on one of
+    // their devices that their others are yet to confirm.
+    public Chat Held { get; set; } = new();
+    public List<(GroupChange Change, Device On)> ToConfirm { get; set; } = new();
     public bool In => !Left && !TakenOut;
 }
 
@@ -52,7 +57,7 @@ public sealed partial class World
             case Asks.Groups:
                 var p = Owner(d);
                 return new GroupsReply(
-                    bands.Where(b => b.Of(p) is { Left: false }).Select(b => GroupOf(p, b)).ToList(),
+                    bands.Where(b => b.Of(p) is { Left: false }).Select(b => GroupOf(d, b)).ToList(),
                     bands.SelectMany(b => b.Offers.Where(o => o.Who == p).Select(o => new Offer(NameTo(p, o.From), b.Id, b.Current.Count(),
                         b.Name, ReachOf(p, b, null), b.ForCall, b.LastCall!))).ToList(),
                     false, null,
@@ -74,7 +79,7 @@ public sealed partial class World
                 band = Band(j.Group);
                 if (band.Offers.RemoveAll(o => o.Who == p) == 0) throw new Refused($"You are not asked into {band.Name}.");
                 Join(band, p, j.Reach == true);
-                return new GroupJoinReply(band.Id, band.Name, j.Reach == true, false);
+                return new GroupJoinReply(band.Id, band.Name, j.Reach == true, Waiting(band.Of(p)!));
             case Asks.GroupDecline x:
                 p = Owner(d);
                 band = Band(x.Group);
@@ -98,19 +103,19 @@ public sealed partial class World
                 mine.Shares = r.Share == true;
                 mine.Added.Clear();
                 changed = true;
-                return new GroupReachReply(mine.Shares, false, false);
+                return new GroupReachReply(mine.Shares, Waiting(mine), false);
             case Asks.GroupRemove x:
                 (band, me) = Admin(d, x.Group);
                 var out_ = Named(me.Who, band, x.Who);
                 if (me.Role != "owner" || out_.Role == "owner") throw new Refused("Only the owner takes someone out, and not another owner.");
-                var next = MoveOn(band, me.Who, [out_.Who], []);
+                var next = MoveOn(band, me.Who, [out_.Who], [], d);
                 return new GroupRemoveReply(next.Id, [], band.Id);
             case Asks.GroupRole x:
                 (band, me) = Admin(d, x.Group);
                 var changing = Named(me.Who, band, x.Who);
                 if (!Cardinal.Core.Succession.RolesOffered(me.Role, changing.Role).Contains(x.Role ?? "") && !(x.Role == "admin" && me.Role is "owner" or "admin"))
                     throw new Refused($"You can't make {changing.Who.Name} {x.Role} in {band.Name}.");
-                next = MoveOn(band, me.Who, [], [(changing.Who, x.Role!)]);
+                next = MoveOn(band, me.Who, [], [(changing.Who, x.Role!)], d);
                 return new GroupRoleReply(next.Id, band.Id);
             case Asks.GroupConnect c:
                 p = Owner(d);
@@ -124,18 +129,29 @@ public sealed partial class World
                 changed = true;
                 return Done;
             case Asks.GroupPostAgain x:
-                Member(Owner(d), Band(x.Group));
-                // Nothing written here is ever held back, so there is nothing to send again.
-                return new GroupPostAgainReply(0);
+                band = Band(x.Group);
+                mine = Member(Owner(d), band);
+                Writes(mine.Who, x.Group!);
+                var posted = mine.Held.Said.Count;
+                band.Chat.Said.AddRange(mine.Held.Said);
+                mine.Held.Said.Clear();
+                changed = true;
+                return new GroupPostAgainReply(posted);
             case Asks.GroupConfirmMove x:
-                Member(Owner(d), Band(x.Group));
-                return new GroupConfirmMoveReply(0);
+                mine = Member(Owner(d), Band(x.Group));
+                var kept = mine.ToConfirm.RemoveAll(c => (x.Moves ?? []).Any(id => id.AsSpan().SequenceEqual(c.Change.Group)));
+                changed = true;
+                return new GroupConfirmMoveReply(kept);
             case Asks.GroupLeaving l:
                 p = Owner(d);
                 band = Band(l.Group);
                 mine = Member(p, band);
                 var admins = band.Current.Where(m => m.Who != p && m.Role is "owner" or "admin").Select(m => NameTo(p, m.Who)).ToList();
-                return new GroupLeavingReply(admins, mine.Role == "owner" && admins.Count == 0 && band.Current.Count() > 1, band.Id, band.Name, []);
+                // Those whom only the always-on devices they share here carry messages between.
+                var others = band.Current.Select(m => m.Who).Where(x => x != p).ToList();
+                var relayed = Carries(mine) ? others.SelectMany((a, i) => others.Skip(i + 1).Where(b => OnlyThrough(p, band, a, b))
+                    .Select(b => new RelayedFor(NameTo(p, a), a.Id, NameTo(p, b), b.Id))).ToList() : [];
+                return new GroupLeavingReply(admins, mine.Role == "owner" && admins.Count == 0 && band.Current.Count() > 1, band.Id, band.Name, relayed);
             case Asks.GroupLeave l:
                 return Leave(Owner(d), Band(l.Group), l.Admins ?? []);
             case Asks.GroupRejoin r:
@@ -197,21 +213,23 @@ public sealed partial class World
 
     /// <summary>
     /// The group carries on under a new id without those taken out and with the roles changed;
-    /// the old one stays, ended, for those taken out.
+    /// the old one stays, ended, for those taken out. A move made on one of the mover's devices is
+    /// put to their others, to confirm.
     /// </summary>
-    Band MoveOn(Band band, Person by, List<Person> takenOut, List<(Person Who, string Role)> roles)
+    Band MoveOn(Band band, Person by, List<Person> takenOut, List<(Person Who, string Role)> roles, Device? on = null)
     {
         var chat = new Chat();
         chat.Said.AddRange(band.Chat.Said);
         var next = new Band(NewId(), band.Name, band.ForCall, chat) { Was = band.Id, LastCall = band.LastCall };
         foreach (var m in band.Members.Where(m => !takenOut.Contains(m.Who)))
             next.Members.Add(new Membership(m.Who, roles.FirstOrDefault(r => r.Who == m.Who).Role ?? m.Role)
-                { Left = m.Left, TakenOut = m.TakenOut, Shares = m.Shares });
+                { Left = m.Left, TakenOut = m.TakenOut, Shares = m.Shares, Held = m.Held, ToConfirm = m.ToConfirm });
         next.Offers.AddRange(band.Offers);
         foreach (var m in next.Members)
             m.Moved = new GroupChange(Now, m.Who == by ? "You" : NameTo(m.Who, by), band.Id,
                 roles.Select(r => new RoleChange(band.Of(r.Who)!.Role, r.Who == m.Who ? "You" : NameTo(m.Who, r.Who), r.Role)).ToList(),
-                null, takenOut.Select(t => NameTo(m.Who, t)).ToList(), "", next.Id);
+                null, takenOut.Select(t => NameTo(m.Who, t)).ToList(), m.Who == by ? on?.Name ?? "" : "", next.Id);
+        if (on is not null && next.Of(by) is { } mover) mover.ToConfirm.Add((mover.Moved!, on));
         moves.Add(new Move(by, Now, band.Id, next, takenOut.Select(t => (t, band.Of(t)!.Role)).ToList(), roles.Select(r => (r.Who, band.Of(r.Who)!.Role, r.Role)).ToList()));
         foreach (var m in band.Members.Where(m => takenOut.Contains(m.Who))) m.TakenOut = true;
         band.Ended = "you were taken out of it";
@@ -235,16 +253,38 @@ public sealed partial class World
         return new GroupLeaveReply(admins.Select(m => NameTo(p, m.Who)).ToList());
     }
 
-    Records.Group GroupOf(Person p, Band b)
+    Records.Group GroupOf(Device d, Band b)
     {
+        var p = Owner(d);
         var m = b.Of(p)!;
         var ended = b.Ended is not null && m.TakenOut ? b.Ended : null;
-        return new Records.Group(m.Role is "owner" or "admin", [], [], ended!, b.Id, 0, true, Last(p, b.Chat), b.Current.Count(), m.Moved!,
-            b.Name, 0, ReachOf(p, b, m), m.Role, Unread(p, b.Chat), b.Was!, [], [], b.ForCall, b.LastCall!);
+        return new Records.Group(m.Role is "owner" or "admin", [], [], ended!, b.Id, m.Held.Said.Count, true, Last(p, b.Chat), b.Current.Count(), m.Moved!,
+            b.Name, 0, ReachOf(p, b, m), m.Role, Unread(p, b.Chat), b.Was!, [], m.ToConfirm.Where(c => c.On != d).Select(c => c.Change).ToList(), b.ForCall, b.LastCall!);
     }
 
-    GroupReach ReachOf(Person p, Band b, Membership? m) =>
-        new(m?.Added.ToList() ?? [], false, false, m is not null, m?.Shares == true, false, p.Devices.Where(x => x.AlwaysOn).Select(x => x.Name).ToList(), []);
+    /// <summary>
+    /// How this person is reached in a group; one not in it yet is asked to share their always-on
+    /// devices there where some in it would reach them only through those.
+    /// </summary>
+    GroupReach ReachOf(Person p, Band b, Membership? m)
+    {
+        var what = p.Devices.Where(x => x.AlwaysOn).Select(x => x.Name).ToList();
+        var who = m is null && what.Count > 0 ? b.Current.Where(x => OnlyThrough(p, b, x.Who, p)).Select(x => NameTo(p, x.Who)).ToList() : [];
+        return new(m?.Added.ToList() ?? [], who.Count > 0, false, m is not null, m?.Shares == true, m is not null && Waiting(m), what, who);
+    }
+
+    /// <summary>Whether a member's always-on devices carry messages in the group: shared there, and one of them connected.</summary>
+    bool Carries(Membership m) => m.Shares && m.Who.Devices.Any(x => x.AlwaysOn && Online(x));
+
+    /// <summary>Whether a member's sharing waits for an always-on device of theirs to connect and take it up.</summary>
+    bool Waiting(Membership m) => m.Shares && m.Who.Devices.Any(x => x.AlwaysOn) && !Carries(m);
+
+    /// <summary>
+    /// Whether one in a group reaches another only through the always-on devices this person shares
+    /// there, or would: they are not contacts, and nobody else's carry messages there.
+    /// </summary>
+    bool OnlyThrough(Person p, Band b, Person from, Person to) =>
+        !from.Contacts.ContainsKey(to) && !b.Current.Any(x => x.Who != p && Carries(x));
 
     Member MemberOf(Person p, Band b, Membership m)
     {
@@ -258,10 +298,14 @@ public sealed partial class World
             through is null ? "" : NameTo(p, through));
     }
 
-    /// <summary>The group conversation a request names, for one of its members.</summary>
+    /// <summary>
+    /// The group conversation a request names, for one of its members; for one who was in it as it
+    /// moved on, what they wrote to it since, held back where it carries on.
+    /// </summary>
     (Person, Chat, string) GroupChat(Person p, Ref group)
     {
         var band = Band(group);
+        if (Next(band, p) is { } next) return (p, next.Of(p)!.Held, next.Name);
         if (band.Of(p) is null) throw new Refused("You are not in that group.");
         return (p, band.Chat, band.Name);
     }
@@ -270,9 +314,14 @@ public sealed partial class World
     void Writes(Person p, Ref group)
     {
         var band = Band(group);
+        band = Next(band, p) ?? band;
         if (band.Ended is not null || band.Of(p) is not { In: true } m) throw new Refused($"Nothing new can be written in {band.Name}.");
         if (m.Role == "reader") throw new Refused(Cardinal.Core.Succession.ReaderLine(band.Name));
     }
+
+    /// <summary>Where a group moved on to, for one who was in it then and is not in what is left of it.</summary>
+    Band? Next(Band band, Person p) =>
+        band.Of(p) is null ? bands.FirstOrDefault(b => b.Was is { } was && was.AsSpan().SequenceEqual(band.Id) && b.Of(p) is { In: true }) : null;
 
     /// <summary>The groups where this person shares their always-on devices and the other is a member.</summary>
     IReadOnlyList<GroupShown> SharedWith(Person p, Person other) =>

@@ -147,9 +147,12 @@ public class CallTests
         Assert.Equal(("ringing", ""), (bo.CallState, bo.RingJoins));
         await bo.AnswerAsync();
 
+        // Bo, not Dee's contact, would reach Dee only through Dee's always-on box: Dee is asked to share it.
+        await stand.Join(dee, "box");
         await ann.AddToGroupCallAsync([IdOf("Dee")]);
         await dee.RefreshAsync();
-        await dee.AnswerAsync();
+        Assert.Equal(("Bo can't reach you through box. Share your always-on devices with the group so they can?", false), (dee.RingAsk, dee.ShowsAnswer));
+        await dee.AnswerAsync(reach: true);
         await cy.RefreshAsync();
         Assert.Equal("", cy.CallState);
         await ann.RefreshAsync();

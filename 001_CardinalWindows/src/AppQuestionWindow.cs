@@ -10,6 +10,7 @@ public sealed class AppQuestionWindow : Dialog
 {
     private readonly ListBox spaces = new() { MaxHeight = 200, Margin = new(0, 0, 0, 8) };
     private readonly List<(CheckBox Box, Id Id)> people = [];
+    private readonly ComboBox roles = new() { ItemsSource = Simplified.Roles.Select(r => r.Says).ToList(), Margin = new(0, 4, 0, 8) };
 
     public AppQuestion Question { get; }
 
@@ -22,7 +23,7 @@ public sealed class AppQuestionWindow : Dialog
 
     public IReadOnlyList<Id>? People => Question.AsksShare ? people.Where(p => p.Box.IsChecked == true).Select(p => p.Id).ToList() : null;
 
-    public string? Role => Question.AsksShare ? Question.Role : null;
+    public string? Role => Question.AsksShare ? Simplified.Roles[roles.SelectedIndex].Role : null;
 
     public AppQuestionWindow(AppQuestion q, List<(string Name, Id Id, string House)> sharable) : base(q.Title, 440)
     {
@@ -46,6 +47,8 @@ public sealed class AppQuestionWindow : Dialog
                 people.Add((box, id));
                 Stack.Children.Add(box);
             }
+            roles.SelectedIndex = q.RoleAt;
+            Stack.Children.Add(roles);
         }
         var yes = Buttons(q.Yes, (_, _) => Answer(true), Simplified.DontAllow, (_, _) => Answer(false));
         void Can() => yes.IsEnabled = q.CanSayYes(Space, People?.Count ?? 0);

@@ -474,14 +474,13 @@ public partial class MainWindow : Window {
 
   async void OnFirstDevice(object sender, RoutedEventArgs e) => await model.BeginSetupAsync();
   void OnWritten(object sender, RoutedEventArgs e) => model.WordsWritten();
-  // A new note left on the checking step is the reason the words were not accepted.
+  // A note left on the checking step is the reason the words were not accepted.
   async void OnFinish(object sender, RoutedEventArgs e) {
     CheckError.Visibility = Visibility.Collapsed;
-    // The note before finishing tells a new reason apart from an old one.
-    string before = model.Note;
+    // Emptied first, so a note after finishing is this try's reason, even the same one again.
+    model.Say("");
     await model.FinishSetupAsync(PersonName.Text, FirstWord.Text, SecondWord.Text);
-    if (model.Page == Page.Setup && model.Step == SetupStep.Check
-        && model.Note != before && model.Note.Length > 0) {
+    if (model.Page == Page.Setup && model.Step == SetupStep.Check && model.Note.Length > 0) {
       CheckError.Text = Words.AsSentence(model.Note);
       CheckError.Visibility = Visibility.Visible;
     }

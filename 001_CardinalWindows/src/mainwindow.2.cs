@@ -384,7 +384,7 @@ public partial class MainWindow
         AwayText = Add(away, new TextBlock());
         AwayText.SetBinding(TextBlock.TextProperty, "Away");
         Add(away, new TextBlock()).SetBinding(TextBlock.TextProperty, "RefusedSays");
-        StartFailed = Add(away, new StackPanel());
+        StartFailed = Add(away, new StackPanel { Visibility = Visibility.Collapsed });
         AddButton(StartFailed, OnStartCardinal, "Start Cardinal");
         AddButton(StartFailed, OnAskStartAgain, "Start again…");
         AddButton(StartFailed, OnStartAgain, "Start again");

@@ -63,6 +63,16 @@ public class StartTests
         Assert.Equal((Page.Away, "Cardinal's service on this computer is older than this window. Update the service."), (old.Page, old.Away));
     }
 
+    [Fact]
+    public async Task A_backend_just_found_away_is_given_25_seconds_before_the_window_offers_to_start_it()
+    {
+        var ann = new AppModel(ServiceLink.At(Path.Combine(Directory.CreateTempSubdirectory("cardinal-").FullName, "ann.sock")));
+        await ann.AwayAsync();
+        Assert.Equal((Page.Away, "Starting Cardinal…"), (ann.Page, ann.Away));
+        // The window shows Start Cardinal only once DateTime.UtcNow - AwaySince passes 25 seconds.
+        Assert.InRange(DateTime.UtcNow - ann.AwaySince, TimeSpan.Zero, TimeSpan.FromSeconds(25));
+    }
+
     public static async Task Until(Func<bool> seen)
     {
         for (var waited = 0; !seen(); waited += 20)

@@ -93,6 +93,7 @@ public partial class MainWindow
         ChatsScroller.Content = chats;
         StackPanel network = Add(chats, new StackPanel());
         network.SetBinding(VisibilityProperty, new Binding(nameof(AsksNetworkHere)) { Source = this });
+        Add(network, new TextBlock { Text = "Is this network your own?", TextWrapping = TextWrapping.Wrap });
         AddButton(network, OnNetworkNotNow, "Not now");
         AddButton(network, OnNetworkYes, "Yes");
         AddButton(network, OnNetworkNo, "No");
@@ -141,8 +142,10 @@ public partial class MainWindow
         Draft = Add(ChatPage, new TextBox());
         Draft.PreviewKeyDown += OnDraftKey;
         Draft.TextChanged += OnDraftChanged;
-        AddButton(ChatPage, OnSendNoFiles, "Leave the files out");
-        AddButton(ChatPage, OnStopDoing, "Cancel");
+        Said(ChatPage, "AttachedLine");
+        While(AddButton(ChatPage, OnSendNoFiles, "Leave the files out"), "AttachedLine", Filled);
+        Said(ChatPage, "Doing");
+        While(AddButton(ChatPage, OnStopDoing, "Cancel"), "Doing", Filled);
         Scroller = Add(ChatPage, new ScrollViewer());
         Scroller.ScrollChanged += OnScrolled;
         Scroller.SizeChanged += OnConversationSized;
@@ -233,6 +236,7 @@ public partial class MainWindow
         ThemeChoice = Add(PartGeneral, new ComboBox { ItemsSource = new[] { "As Windows is", "Light", "Dark" } });
         ThemeChoice.SelectionChanged += OnTheme;
         PartAbout = Add(settings, new StackPanel());
+        Add(PartAbout, new TextBlock()).SetBinding(TextBlock.TextProperty, new Binding(nameof(VersionLine)) { Source = this });
 
         // invite and use
         StackPanel invitations = Add(ContentPane, new StackPanel());
@@ -243,8 +247,9 @@ public partial class MainWindow
         InviteButton = AddButton(InvitePart, OnInvite, "Make an invitation");
         AddButton(InvitePart, OnCopy, "Copy");
         AddButton(InvitePart, OnShowQr, "Show the QR code");
-        ShowCode = Add(InvitePart, new ToggleButton());
-        InvitationQr = Add(InvitePart, new Image { Width = 240, Height = 240 });
+        ShowCode = Add(InvitePart, new ToggleButton { Content = "Show the invitation's text" });
+        Shown(InvitePart, "Invitation").SetBinding(VisibilityProperty, new Binding("IsChecked") { Source = ShowCode, Converter = Shows });
+        InvitationQr = While(Add(InvitePart, new Image { Width = 240, Height = 240 }), "ShowingQr");
         RenderOptions.SetBitmapScalingMode(InvitationQr, BitmapScalingMode.NearestNeighbor);
         InvitationQr.SetBinding(Image.SourceProperty, new Binding("InvitationQr") { Converter = new QrPicture() });
         HostsOnly = Add(InvitePart, new CheckBox());
@@ -282,6 +287,7 @@ public partial class MainWindow
         SharingShow = AddButton(sharing, OnShowVideo, "Show video");
         CallAvatar = Add(CallPage, new Avatar());
         CallAvatar.SetBinding(Avatar.TalkProperty, new Binding(nameof(CallTalk)) { Source = this });
+        Said(CallPage, "CallName");
         CallStandingLine = Add(CallPage, new TextBlock());
         CallStandingLine.SetBinding(TextBlock.TextProperty, "CallStanding");
         RingLines = Add(CallPage, new StackPanel());
@@ -300,7 +306,8 @@ public partial class MainWindow
         CameraButton.Unchecked += OnCamera;
         SpeakerButton = AddButton(CallButtons, OnSpeaker, "Speaker");
         VideoButton = AddButton(CallButtons, OnShowVideo, "Show video");
-        AddPeopleButton = AddButton(CallButtons, OnCallPeople, "Add people");
+        AddPeopleButton = While(AddButton(CallButtons, OnCallPeople, "Add people"), "AddPeopleShown");
+        AddPeopleButton.SetBinding(IsEnabledProperty, "AddPeopleEnabled");
         EndCallButton = AddButton(CallButtons, OnEndCall, "End call");
         EndCallButton.SetBinding(ContentControl.ContentProperty, new Binding(nameof(EndCallWords)) { Source = this });
         CallTrouble = Add(CallPage, new TextBlock());
@@ -340,14 +347,20 @@ public partial class MainWindow
         AddButton(details, OnIntroduce, "Introduce…");
         StackPanel connection = new StackPanel();
         ConnectionPart = Add(details, new Expander { Content = connection });
-        Direct = Add(connection, new RadioButton());
+        // The contact's reach: directly while they are trusted, else through always-on devices only.
+        Direct = Add(connection, new RadioButton { Content = "Directly" });
+        Direct.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Trusted") { Mode = BindingMode.OneWay });
         Direct.Click += OnDirect;
-        Add(connection, new RadioButton()).Click += OnHostsOnly;
+        RadioButton throughHosts = Add(connection, new RadioButton { Content = "Through always-on devices only" });
+        throughHosts.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Trusted") { Mode = BindingMode.OneWay, Converter = new Not() });
+        throughHosts.Click += OnHostsOnly;
         Add(connection, Ticks("Tell them where my always-on devices are", "Current.Reach.Shared", OnTellWhere));
         Rows(connection, "Current.Reach.Named", Each(Line(Text("."), Press("Take out", OnTakeOut))));
         AddButton(details, OnAskRefuse, "Refuse…");
-        AddButton(details, OnRefuse, "Refuse");
-        AddButton(details, OnCancelRefuse, "Cancel");
+        StackPanel refuse = While(Add(details, new StackPanel()), "RefuseAsks", Filled);
+        Shown(refuse, "RefuseAsks");
+        AddButton(refuse, OnRefuse, "Refuse");
+        AddButton(refuse, OnCancelRefuse, "Cancel");
         AddButton(details, OnCloseDetails, "Close");
         AddButton(details, OnAddPeople, "Add people…");
         AddButton(details, OnKeepGroup, "Keep this group…");
@@ -380,15 +393,20 @@ public partial class MainWindow
 
         // starting
         StackPanel away = Add(Root, new StackPanel());
-        OnPages(away, true, Page.Away, Page.Refused);
+        OnPages(away, true, Page.Away);
         AwayText = Add(away, new TextBlock());
         AwayText.SetBinding(TextBlock.TextProperty, "Away");
-        Add(away, new TextBlock()).SetBinding(TextBlock.TextProperty, "RefusedSays");
         StartFailed = Add(away, new StackPanel { Visibility = Visibility.Collapsed });
         AddButton(StartFailed, OnStartCardinal, "Start Cardinal");
-        AddButton(StartFailed, OnAskStartAgain, "Start again…");
-        AddButton(StartFailed, OnStartAgain, "Start again");
-        AddButton(StartFailed, OnCancelStartAgain, "Cancel");
+        // Refused: why, and starting again where it may, asked first.
+        StackPanel refused = Add(Root, new StackPanel());
+        OnPages(refused, true, Page.Refused);
+        Add(refused, new TextBlock()).SetBinding(TextBlock.TextProperty, "RefusedSays");
+        While(AddButton(refused, OnAskStartAgain, "Start again…"), "CanStartAgain");
+        StackPanel startAgain = While(Add(refused, new StackPanel()), "StartAgainAsks", Filled);
+        Shown(startAgain, "StartAgainAsks");
+        AddButton(startAgain, OnStartAgain, "Start again");
+        AddButton(startAgain, OnCancelStartAgain, "Cancel");
 
         StackPanel first = Add(Root, new StackPanel());
         OnPages(first, true, Page.Setup);
@@ -470,10 +488,39 @@ public partial class MainWindow
         return line;
     }
 
+    /// <summary>
+    /// A line of what the model says at the path, collapsed while it says nothing.
+    /// </summary>
+    static TextBlock Said(Panel into, string path) => While(Shown(into, path), path, Filled);
+
+    /// <summary>
+    /// Shown only while the model's flag at the path is true, or as the converter given says.
+    /// </summary>
+    static T While<T>(T part, string path, IValueConverter? shows = null) where T : FrameworkElement
+    {
+        part.SetBinding(VisibilityProperty, new Binding(path) { Converter = shows ?? Shows });
+        return part;
+    }
+
     sealed class When(Func<object, bool> shows) : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
             value != null && shows(value) ? Visibility.Visible : Visibility.Collapsed;
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
+            throw new NotSupportedException();
+    }
+
+    // Shown while the model's words at the path are not empty.
+    static readonly When Filled = new(said => said is string { Length: > 0 });
+
+    /// <summary>
+    /// The model's flag the other way round: a part greyed, or a choice ticked, while it is false.
+    /// </summary>
+    sealed class Not : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
+            value is not true;
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
             throw new NotSupportedException();
@@ -611,6 +658,8 @@ public partial class MainWindow
         bubble.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Left);
         bubble.SetResourceReference(Panel.BackgroundProperty, "TheirBubbleBrush");
         bubble.SetValue(ContextMenuProperty, MessageMenu());
+        // Takes keyboard focus, so Shift+F10 or the menu key opens its menu.
+        bubble.SetValue(FocusableProperty, true);
         DataTrigger mine = new() { Binding = new Binding("Mine"), Value = true };
         mine.Setters.Add(new Setter(Panel.BackgroundProperty, new DynamicResourceExtension("MineBubbleBrush"), "bubble"));
         mine.Setters.Add(new Setter(HorizontalAlignmentProperty, HorizontalAlignment.Right, "bubble"));

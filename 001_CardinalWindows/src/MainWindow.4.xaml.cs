@@ -161,7 +161,6 @@ public partial class MainWindow : Window {
         KeepDraft();
         SyncRail();
         Lay();
-        ShowCallStrip();
         break;
       case nameof(Model.Current):
         KeepDraft();
@@ -197,7 +196,6 @@ public partial class MainWindow : Window {
         break;
       case nameof(Model.CallStanding):
         Announce(CallStandingLine);
-        ShowCallStrip();
         break;
       case nameof(Model.Presence):
         Announce(PresenceLine);

@@ -66,14 +66,6 @@ public partial class MainWindow : Window
             drafts[draftOf] = Draft.Text;
     }
 
-    // While a call goes on under another page, a strip says so and leads back to it.
-    void ShowCallStrip()
-    {
-        var aside = model.CallState.Length > 0 && model.Page != Page.Call;
-        OnCallStrip.Visibility = aside ? Visibility.Visible : Visibility.Collapsed;
-        OnCallText.Text = model.CallStanding;
-    }
-
     void OnBackToCall(object sender, RoutedEventArgs e) => model.BackToCall();
 
     // The question about this network is asked once: "Not now" sets it aside for good.
@@ -171,14 +163,19 @@ public partial class MainWindow : Window
         ChatsScroller.ScrollToVerticalOffset(ChatsScroller.VerticalOffset - e.Delta);
     }
 
-    void OnNewChat(object sender, RoutedEventArgs e) =>
-        ActionMenu.Show((UIElement)sender, PlacementMode.Bottom, new List<ActionMenu.Item>
+    void OnNewChat(object sender, RoutedEventArgs e)
+    {
+        var items = new List<ActionMenu.Item>
         {
             new("Invite someone", () => OnInviteMenu(sender, e), icon: "\uE8FA"),
             new("Use an invitation", () => OnUseMenu(sender, e), icon: "\uE71B"),
             new("New group", () => OnNewGroup(sender, e), icon: "\uE902"),
-            new("New group call", OnNewGroupCall, icon: "\uE717"),
-        }, "New chat");
+        };
+        // Group calls only where the service has them.
+        if (model.CallGroupsHere)
+            items.Add(new("New group call", OnNewGroupCall, icon: "\uE717"));
+        ActionMenu.Show((UIElement)sender, PlacementMode.Bottom, items, "New chat");
+    }
 
     void OnInviteMenu(object sender, RoutedEventArgs e) => ShowNew(true);
 

@@ -91,6 +91,9 @@ public partial class MainWindow
         ChatsScroller = Add(ChatsPane, new ScrollViewer());
         StackPanel chats = new StackPanel();
         ChatsScroller.Content = chats;
+        Said(chats, "Sync");
+        Said(chats, "NotSaved");
+        While(Add(chats, new TextBlock { Text = "This computer's Bluetooth is too old for Cardinal to use.", TextWrapping = TextWrapping.Wrap }), "BluetoothTooOld");
         StackPanel network = Add(chats, new StackPanel());
         network.SetBinding(VisibilityProperty, new Binding(nameof(AsksNetworkHere)) { Source = this });
         Add(network, new TextBlock { Text = "Is this network your own?", TextWrapping = TextWrapping.Wrap });
@@ -130,16 +133,22 @@ public partial class MainWindow
         OnPages(ChatPage, true, Page.Chat);
         AddButton(ChatPage, OnBack, "Back");
         Add(ChatPage, new TextBlock()).SetBinding(TextBlock.TextProperty, "Current.Name");
-        About = Add(ChatPage, new ToggleButton { Content = "About" });
+        About = Add(ChatPage, new ToggleButton());
+        About.SetBinding(ContentControl.ContentProperty, "SideButton");
         About.Checked += OnDetailsToggled;
         About.Unchecked += OnDetailsToggled;
         AddButton(ChatPage, OnVideoCall, "Video call");
-        AddButton(ChatPage, OnCall, "Call");
+        AddButton(ChatPage, OnCall, "Call").SetBinding(ContentControl.ContentProperty, "CallButton");
         PresenceLine = Add(ChatPage, new TextBlock());
         PresenceLine.SetBinding(TextBlock.TextProperty, "Presence");
+        foreach (string line in new[] { "Met", "ReachNowLine", "NeighbourLine", "RecoveredLine", "UnreadableLine",
+            "LeftTheGroup", "TakenOutLine", "NoRouteLine", "ReaderLine" })
+            Said(ChatPage, line);
         AddButton(ChatPage, OnAttach, "Attach…");
         SendButton = AddButton(ChatPage, OnSend, "Send");
+        SendButton.SetBinding(IsEnabledProperty, "CanWrite");
         Draft = Add(ChatPage, new TextBox());
+        Draft.SetBinding(IsEnabledProperty, "CanWrite");
         Draft.PreviewKeyDown += OnDraftKey;
         Draft.TextChanged += OnDraftChanged;
         Said(ChatPage, "AttachedLine");
@@ -167,6 +176,9 @@ public partial class MainWindow
         files.Drop += OnFilesDrop;
         AddButton(files, OnUp, "Up");
         FilesMore = AddButton(files, OnFilesMore, "More…");
+        Said(files, "FilesTitle");
+        Said(files, "FilesNote");
+        Said(files, "TwoVersions");
         ListBox fileList = Add(files, new ListBox());
         fileList.SetBinding(ItemsControl.ItemsSourceProperty, "Files");
         fileList.ItemTemplate = Each(Line(Text("Icon"), Text("Name"), Text("Facts"), Press("…", OnFileMenu)));
@@ -197,37 +209,57 @@ public partial class MainWindow
         });
         ChatSizeSlider.ValueChanged += OnChatSizeSlider;
         PartRecovery = Add(settings, new StackPanel());
-        AddButton(PartRecovery, OnAskGuardians, "Ask someone…");
-        AddButton(PartRecovery, OnChooseGuardians, "Choose guardians…");
+        // Your own guardians, while this identity can be recovered at all.
+        StackPanel guardians = While(Add(PartRecovery, new StackPanel()), "HasGuardians");
+        Said(guardians, "GuardiansLine");
+        Said(guardians, "ReadyLine");
+        Said(guardians, "FrozenLine");
+        AddButton(guardians, OnAskGuardians, "Ask someone…");
+        AddButton(guardians, OnChooseGuardians, "Choose guardians…").SetBinding(ContentControl.ContentProperty, "ChooseButton");
+        Rows(guardians, "OwnChanges", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        Rows(guardians, "MyRecoveries", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        // Guarding others, while there is anything to do about it.
+        StackPanel guarding = While(Add(PartRecovery, new StackPanel()), "GuardsAnyone");
         // Those who ask you to guard them.
-        Rows(PartRecovery, "GuardRequests", Each(Line(Text("Line"), Press("Accept", OnAcceptGuarding))));
-        Rows(PartRecovery, "OwnChanges", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
-        Rows(PartRecovery, "MyRecoveries", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        Rows(guarding, "GuardRequests", Each(Line(Text("Line"), Press("Accept", OnAcceptGuarding))));
+        Rows(guarding, "AcceptedGuarding", Each(Text(".")));
+        Rows(guarding, "NoLongerGuarding", Each(Text(".")));
         // Those you guard: an invitation for each one's new device, and their recoveries and
         // changes to agree to, confirm or refuse.
-        Rows(PartRecovery, "Guarding", Each(Text("Line"), Press("Recovery invitation…", OnRecoveryInvitation),
+        Rows(guarding, "Guarding", Each(Text("Line"), Press("Recovery invitation…", OnRecoveryInvitation),
             Items("Recoveries", Each(Text("."), Line(Press(new Binding("Button"), OnHeed, when: "CanAct"), Press("Never…", OnNever)))),
             Items("Changes", Each(Text("Line"), Press(new Binding("Button"), OnConfirmChange)))));
         PartStorage = Add(settings, new StackPanel());
         KeepFor = Add(PartStorage, new WrapPanel());
         // Outside KeepFor, which ShowKeepFor empties and fills with its radios.
         KeepDays = Add(PartStorage, new TextBox());
+        // The period this device keeps history for, "forever" or a number of days.
+        KeepDays.SetBinding(TextBox.TextProperty, new Binding("KeepsHistory") { Mode = BindingMode.OneWay });
         AddButton(PartStorage, OnKeepHistory, "Keep");
         AddButton(PartStorage, OnKeepAllHistory, "Keep everything");
-        Rows(PartStorage, "SpaceUsages", Each(Line(Text("Name"), Text("Line"), Press("Empty…", OnEmptySpace))));
+        // What each chat holds here, then the rest, while this device can count it.
+        DataTemplate usage = Each(Line(Text("Name"), Text("Line"), Press("Empty…", OnEmptySpace)));
+        While(Rows(PartStorage, "ChatUsages", usage), "CountsHistory");
+        While(Rows(PartStorage, "OtherUsages", usage), "CountsHistory");
         AddButton(PartStorage, OnEmptyAll, "Empty everything…");
-        AddButton(PartStorage, OnEmptyYes, "Empty");
-        AddButton(PartStorage, OnEmptyCancel, "Cancel");
+        StackPanel empty = While(Add(PartStorage, new StackPanel()), "EmptyAsked", Filled);
+        Shown(empty, "EmptyAsked");
+        AddButton(empty, OnEmptyYes, "Empty");
+        AddButton(empty, OnEmptyCancel, "Cancel");
+        Said(PartStorage, "HistorySaid");
         PartHelping = Add(settings, new StackPanel());
-        Rows(PartHelping, "Hostings", HostingRow());
+        Said(PartHelping, "HostingCanLine");
+        Said(PartHelping, "HostingNone");
+        While(Rows(PartHelping, "Hostings", HostingRow()), "ShowsHostingList");
         PartNetwork = Add(settings, new StackPanel());
         Add(PartNetwork, Ticks("This is my own network", "Network.Mine", OnMyNetwork));
         Add(PartNetwork, Ticks("Ask routers to pass on messages", "Routers.On", OnAskRouters));
         Add(PartNetwork, Ticks("This device asks them", "Routers.ThisDevice", OnThisDeviceAsks));
-        Add(PartNetwork, Ticks("Say when I have read a message", "ReadMarkersOn", OnReadMarkers));
+        While(Add(PartNetwork, Ticks("Say when I have read a message", "ReadMarkersOn", OnReadMarkers)), "ReadMarkersSaid");
         PartPrograms = Add(settings, new StackPanel());
-        Rows(PartPrograms, "Approvals", Each(Text("Heading"),
-            Items("Approvals", Each(Text("Line"), Press(Simplified.Revoke, OnRevokeAccess, when: "CanRevoke")))));
+        Said(PartPrograms, "ApprovalsLine");
+        While(Rows(PartPrograms, "Approvals", Each(Text("Heading"),
+            Items("Approvals", Each(Text("Line"), Press(Simplified.Revoke, OnRevokeAccess, when: "CanRevoke"))))), "SimplifiedHere");
         PartGeneral = Add(settings, new StackPanel());
         AtLogin = Add(PartGeneral, new Choice { Content = "Open Cardinal when I sign in" });
         AtLogin.Click += OnAtLogin;
@@ -246,7 +278,9 @@ public partial class MainWindow
         MeantFor = Add(InvitePart, new TextBox());
         InviteButton = AddButton(InvitePart, OnInvite, "Make an invitation");
         AddButton(InvitePart, OnCopy, "Copy");
-        AddButton(InvitePart, OnShowQr, "Show the QR code");
+        // What to do with an invitation, once there is one.
+        While(Shown(InvitePart, "InvitationReadyLine"), "Invitation", Filled);
+        AddButton(InvitePart, OnShowQr, "Show the QR code").SetBinding(ContentControl.ContentProperty, "QrButton");
         ShowCode = Add(InvitePart, new ToggleButton { Content = "Show the invitation's text" });
         Shown(InvitePart, "Invitation").SetBinding(VisibilityProperty, new Binding("IsChecked") { Source = ShowCode, Converter = Shows });
         InvitationQr = While(Add(InvitePart, new Image { Width = 240, Height = 240 }), "ShowingQr");
@@ -290,14 +324,19 @@ public partial class MainWindow
         Said(CallPage, "CallName");
         CallStandingLine = Add(CallPage, new TextBlock());
         CallStandingLine.SetBinding(TextBlock.TextProperty, "CallStanding");
-        RingLines = Add(CallPage, new StackPanel());
+        Said(CallPage, "CallCount");
+        Said(CallPage, "RingWith");
+        Said(CallPage, "RingLookedAfter");
+        Said(CallPage, "RingJoins");
+        RingLines = While(Add(CallPage, new StackPanel()), "RingAsks");
+        Shown(RingLines, "RingAsk");
         AddButton(RingLines, OnAnswerSharing, "Answer and share");
         AddButton(RingLines, OnAnswerNotSharing, "Answer without sharing");
         CallBarGap = Add(CallPage, new Border());
         CallBar = Add(CallPage, new Border());
         CallButtons = new StackPanel();
         CallBar.Child = CallButtons;
-        AddButton(CallButtons, OnAnswer, "Answer");
+        While(AddButton(CallButtons, OnAnswer, "Answer"), "ShowsAnswer");
         Mute = Add(CallButtons, new ToggleButton { Content = "Mute" });
         Mute.Checked += OnMute;
         Mute.Unchecked += OnMute;
@@ -312,10 +351,12 @@ public partial class MainWindow
         EndCallButton.SetBinding(ContentControl.ContentProperty, new Binding(nameof(EndCallWords)) { Source = this });
         CallTrouble = Add(CallPage, new TextBlock());
 
-        OnCallStrip = Add(ContentPane, new Border { Visibility = Visibility.Collapsed });
+        // While a call goes on under another page, a strip says so and leads back to it.
+        OnCallStrip = While(Add(ContentPane, new Border()), "CallAside");
         StackPanel onCall = new StackPanel();
         OnCallStrip.Child = onCall;
         OnCallText = Add(onCall, new TextBlock());
+        OnCallText.SetBinding(TextBlock.TextProperty, "CallStanding");
         AddButton(onCall, OnBackToCall, "Back to the call");
 
         NoteShown = Add(ContentPane, new Border { Visibility = Visibility.Hidden });
@@ -332,7 +373,7 @@ public partial class MainWindow
         StackPanel details = new StackPanel();
         DetailsPane.Child = details;
         AddButton(details, OnCloseDetails, "Close");
-        AddButton(details, OnCall, "Call");
+        AddButton(details, OnCall, "Call").SetBinding(ContentControl.ContentProperty, "CallButton");
         AddButton(details, OnVideoCall, "Video call");
         AddButton(details, OnTheirFiles, "Their files");
         ChatNotify = Add(details, new ComboBox { ItemsSource = new[] { "Notify me", "Quietly", "Off" } });
@@ -343,7 +384,14 @@ public partial class MainWindow
         AddButton(details, OnClearName, "Clear the name");
         AddButton(details, OnSetPicture, "Set a picture…");
         AddButton(details, OnClearPicture, "Clear the picture");
-        AddButton(details, OnHost, "Offer to keep their messages…");
+        // Keeping their messages, and their keeping yours: the offer while it may be made.
+        StackPanel hosting = While(Add(details, new StackPanel()), "ShowsHosting");
+        StackPanel offer = While(Add(hosting, new StackPanel()), "OffersHost");
+        Button host = AddButton(offer, OnHost, "");
+        host.SetBinding(ContentControl.ContentProperty, "HostButtonLine");
+        host.SetBinding(IsEnabledProperty, "CanHost");
+        Said(offer, "HostUnder");
+        Rows(hosting, "HostingOfCurrent", HostingRow());
         AddButton(details, OnIntroduce, "Introduce…");
         StackPanel connection = new StackPanel();
         ConnectionPart = Add(details, new Expander { Content = connection });
@@ -354,16 +402,16 @@ public partial class MainWindow
         RadioButton throughHosts = Add(connection, new RadioButton { Content = "Through always-on devices only" });
         throughHosts.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Trusted") { Mode = BindingMode.OneWay, Converter = new Not() });
         throughHosts.Click += OnHostsOnly;
-        Add(connection, Ticks("Tell them where my always-on devices are", "Current.Reach.Shared", OnTellWhere));
-        Rows(connection, "Current.Reach.Named", Each(Line(Text("."), Press("Take out", OnTakeOut))));
+        While(Add(connection, Ticks("Tell them where my always-on devices are", "Current.Reach.Shared", OnTellWhere)), "ShowsHosts");
+        While(Rows(connection, "Current.Reach.Named", Each(Line(Text("."), Press("Take out", OnTakeOut)))), "ShowsHosts");
         AddButton(details, OnAskRefuse, "Refuse…");
         StackPanel refuse = While(Add(details, new StackPanel()), "RefuseAsks", Filled);
         Shown(refuse, "RefuseAsks");
         AddButton(refuse, OnRefuse, "Refuse");
         AddButton(refuse, OnCancelRefuse, "Cancel");
         AddButton(details, OnCloseDetails, "Close");
-        AddButton(details, OnAddPeople, "Add people…");
-        AddButton(details, OnKeepGroup, "Keep this group…");
+        While(AddButton(details, OnAddPeople, "Add people…"), "CanAddPeople");
+        While(AddButton(details, OnKeepGroup, "Keep this group…"), "CanKeep");
         Choice shareHere = Add(details, new Choice { Content = "Share this device in the group" });
         shareHere.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Told.Shared") { Mode = BindingMode.OneWay });
         shareHere.Click += OnShareHere;
@@ -371,7 +419,6 @@ public partial class MainWindow
             Press("Take out…", OnRemoveMember, when: "CanTakeOut"), Press("Role…", OnChangeRole, when: "CanChangeRole"),
             Press(new Binding("MakeAdminName"), OnMakeAdmin, when: "CanMakeAdmin"))));
         Rows(details, "GroupNotes", Each(Text("Words"), Press(new Binding("Button"), OnGroupNote, when: "HasButton")));
-        Rows(details, "HostingOfCurrent", HostingRow());
         Rows(details, "Rejoins", Each(Line(Text("Name"), Text("Line"), Press(Leaving.RejoinButton, OnRejoin))));
         LeaveButton = AddButton(details, OnAskLeave, "Leave the group…");
         LeaveAsk = Add(details, new Border { Visibility = Visibility.Collapsed });
@@ -402,6 +449,7 @@ public partial class MainWindow
         StackPanel refused = Add(Root, new StackPanel());
         OnPages(refused, true, Page.Refused);
         Add(refused, new TextBlock()).SetBinding(TextBlock.TextProperty, "RefusedSays");
+        Said(refused, "StillWaiting");
         While(AddButton(refused, OnAskStartAgain, "Start again…"), "CanStartAgain");
         StackPanel startAgain = While(Add(refused, new StackPanel()), "StartAgainAsks", Filled);
         Shown(startAgain, "StartAgainAsks");
@@ -423,6 +471,8 @@ public partial class MainWindow
         SecondWord = Steps(Add(first, new TextBox()), SetupStep.Check);
         CheckError = Add(first, new TextBlock());
         Steps(AddButton(first, OnFinish, "Finish"), SetupStep.Check);
+        Steps(Add(first, new TextBox()), SetupStep.Device)
+            .SetBinding(TextBox.TextProperty, new Binding("DeviceName") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         Steps(AddButton(first, OnShowCode, "Show the code"), SetupStep.Device);
         Steps(Shown(first, "PairingCode"), SetupStep.Pairing);
         Steps(Shown(first, "PairingAt"), SetupStep.Pairing);
@@ -431,16 +481,22 @@ public partial class MainWindow
         RecoverInvitation.KeyDown += OnRecoverInvitationKey;
         Steps(AddButton(first, OnRecoverStart, "Start"), SetupStep.Recover);
         Steps(AddButton(first, OnGuardianHereFirst, "A guardian is here with me"), SetupStep.Recover);
-        Steps(AddButton(first, OnRecoverBack, "Back"), SetupStep.Recover, SetupStep.Reading);
+        Steps(AddButton(first, OnRecoverBack, "Back"), SetupStep.Recover, SetupStep.Reading)
+            .SetBinding(IsEnabledProperty, new Binding("RecoveryBusy") { Converter = new Not() });
         Steps(Shown(first, "RecoverSaid"), SetupStep.Recover, SetupStep.Reading);
-        Steps(Rows(first, "RecoverySteps", Each(Line(Text("Mark"), Text("Words")))), SetupStep.Reading);
-        Steps(Shown(first, "Fingerprint"), SetupStep.Reading);
-        LostWhen = Steps(Add(first, new ComboBox { ItemsSource = Recovery.LostWhen }), SetupStep.Reading);
-        Steps(AddButton(first, OnRecoverFinish, "Finish"), SetupStep.Reading);
-        Steps(Shown(first, "FinishSaid"), SetupStep.Reading);
-        AnotherInvitation = Steps(Add(first, new TextBox()), SetupStep.Reading);
-        Steps(AddButton(first, OnAnotherGuardian, "Add this guardian"), SetupStep.Reading);
-        Steps(AddButton(first, OnGuardianHere, "A guardian is here"), SetupStep.Reading);
+        // The reading step, greyed while the recovery finishes.
+        StackPanel reading = Steps(Add(first, new StackPanel()), SetupStep.Reading);
+        reading.SetBinding(IsEnabledProperty, new Binding("RecoveryBusy") { Converter = new Not() });
+        Rows(reading, "RecoverySteps", Each(Line(Text("Mark"), Text("Words"))));
+        Shown(reading, "Fingerprint");
+        LostWhen = While(Add(reading, new ComboBox { ItemsSource = Recovery.LostWhen }), "AsksWhenLost");
+        AddButton(reading, OnRecoverFinish, "Finish");
+        Shown(reading, "FinishSaid");
+        // Another guardian, while more of them can still help.
+        StackPanel more = While(Add(reading, new StackPanel()), "MoreGuardians");
+        AnotherInvitation = Add(more, new TextBox());
+        AddButton(more, OnAnotherGuardian, "Add this guardian");
+        AddButton(more, OnGuardianHere, "A guardian is here");
         Steps(Rows(first, "NewWords", Each(Text("."))), SetupStep.Back);
         Steps(Rows(first, "SetAside", Each(Text("."))), SetupStep.Back);
         Steps(AddButton(first, OnNewWordsWritten, "I wrote them down"), SetupStep.Back);

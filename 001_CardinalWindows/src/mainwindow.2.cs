@@ -86,7 +86,7 @@ public partial class MainWindow
         Grid.SetColumn(ListPane, 1);
         ChatsPane = Add(ListPane, new DockPanel());
         NewChat = AddButton(ChatsPane, OnNewChat, "New chat");
-        Search = Add(ChatsPane, new TextBox());
+        Search = Labelled(ChatsPane, "Search chats", new TextBox());
         Search.TextChanged += OnSearch;
         ChatsScroller = Add(ChatsPane, new ScrollViewer());
         StackPanel chats = new StackPanel();
@@ -147,7 +147,7 @@ public partial class MainWindow
         AddButton(ChatPage, OnAttach, "Attach…");
         SendButton = AddButton(ChatPage, OnSend, "Send");
         SendButton.SetBinding(IsEnabledProperty, "CanWrite");
-        Draft = Add(ChatPage, new TextBox());
+        Draft = Labelled(ChatPage, "Message", new TextBox());
         Draft.SetBinding(IsEnabledProperty, "CanWrite");
         Draft.PreviewKeyDown += OnDraftKey;
         Draft.TextChanged += OnDraftChanged;
@@ -193,17 +193,18 @@ public partial class MainWindow
         AddButton(settings, OnBack, "Back");
         PartProfile = Add(settings, new StackPanel());
         AddButton(PartProfile, OnSaveMyName, "Save");
-        Add(PartProfile, new TextBox()).KeyDown += OnMyNameKey;
+        Labelled(PartProfile, "Your name", new TextBox()).KeyDown += OnMyNameKey;
         ((TextBox)PartProfile.Children[^1]).SetBinding(TextBox.TextProperty, new Binding("MyName") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         PartDevices = Add(settings, new StackPanel());
         AddDeviceButton = AddButton(PartDevices, OnAddDevice, "Add device");
-        DeviceCode = Add(PartDevices, new TextBox());
-        DeviceAdmin = Add(PartDevices, new CheckBox());
+        DeviceCode = Labelled(PartDevices, "The code the new device shows", new TextBox());
+        DeviceAdmin = Add(PartDevices, new CheckBox { Content = "It can add and remove your devices too" });
         DeviceAt = new TextBox();
-        DeviceAdvanced = Add(PartDevices, new Expander { Content = DeviceAt });
+        DeviceAdvanced = Add(PartDevices, new Expander { Header = "Where it is, if it cannot be found", Content = DeviceAt });
+        AutomationProperties.SetLabeledBy(DeviceAt, DeviceAdvanced);
         Rows(PartDevices, "Devices", Each(Line(Text("Name"), Text("Note"), Text("Seen"), Press("Rename…", OnRenameDevice))));
         PartConversations = Add(settings, new StackPanel());
-        ChatSizeSlider = Add(PartConversations, new Slider
+        ChatSizeSlider = Labelled(PartConversations, "Text size in chats", new Slider
         {
             Minimum = 0, Maximum = TextScale.Stops.Length - 1, TickFrequency = 1, IsSnapToTickEnabled = true,
         });
@@ -232,7 +233,7 @@ public partial class MainWindow
         PartStorage = Add(settings, new StackPanel());
         KeepFor = Add(PartStorage, new WrapPanel());
         // Outside KeepFor, which ShowKeepFor empties and fills with its radios.
-        KeepDays = Add(PartStorage, new TextBox());
+        KeepDays = Labelled(PartStorage, "Days to keep history, or forever", new TextBox());
         // The period this device keeps history for, "forever" or a number of days.
         KeepDays.SetBinding(TextBox.TextProperty, new Binding("KeepsHistory") { Mode = BindingMode.OneWay });
         AddButton(PartStorage, OnKeepHistory, "Keep");
@@ -275,7 +276,7 @@ public partial class MainWindow
         OnPages(invitations, true, Page.Add);
         AddButton(invitations, OnBack, "Back");
         InvitePart = Add(invitations, new StackPanel());
-        MeantFor = Add(InvitePart, new TextBox());
+        MeantFor = Labelled(InvitePart, Simplified.MeantFor, new TextBox());
         InviteButton = AddButton(InvitePart, OnInvite, "Make an invitation");
         AddButton(InvitePart, OnCopy, "Copy");
         // What to do with an invitation, once there is one.
@@ -286,11 +287,11 @@ public partial class MainWindow
         InvitationQr = While(Add(InvitePart, new Image { Width = 240, Height = 240 }), "ShowingQr");
         RenderOptions.SetBitmapScalingMode(InvitationQr, BitmapScalingMode.NearestNeighbor);
         InvitationQr.SetBinding(Image.SourceProperty, new Binding("InvitationQr") { Converter = new QrPicture() });
-        HostsOnly = Add(InvitePart, new CheckBox());
-        Address = Add(InvitePart, new TextBox());
+        HostsOnly = Add(InvitePart, new CheckBox { Content = "They reach me through my always-on devices only" });
+        Address = Labelled(InvitePart, "Where they can reach this device (optional)", new TextBox());
         UsePart = Add(invitations, new StackPanel());
         ConnectButton = AddButton(UsePart, OnAccept, "Connect");
-        AcceptCode = Add(UsePart, new TextBox());
+        AcceptCode = Labelled(UsePart, "The invitation you were given", new TextBox());
         AcceptCode.KeyDown += OnAcceptKey;
         AcceptError = Add(UsePart, new TextBlock());
 
@@ -379,7 +380,7 @@ public partial class MainWindow
         ChatNotify = Add(details, new ComboBox { ItemsSource = new[] { "Notify me", "Quietly", "Off" } });
         ChatNotify.SelectionChanged += OnChatNotify;
         AddButton(details, OnRename, "Rename");
-        Add(details, new TextBox()).KeyDown += OnNamingKey;
+        Labelled(details, "What you call them", new TextBox()).KeyDown += OnNamingKey;
         ((TextBox)details.Children[^1]).SetBinding(TextBox.TextProperty, new Binding("Naming") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         AddButton(details, OnClearName, "Clear the name");
         AddButton(details, OnSetPicture, "Set a picture…");
@@ -394,7 +395,7 @@ public partial class MainWindow
         Rows(hosting, "HostingOfCurrent", HostingRow());
         AddButton(details, OnIntroduce, "Introduce…");
         StackPanel connection = new StackPanel();
-        ConnectionPart = Add(details, new Expander { Content = connection });
+        ConnectionPart = Add(details, new Expander { Header = "How they reach you", Content = connection });
         // The contact's reach: directly while they are trusted, else through always-on devices only.
         Direct = Add(connection, new RadioButton { Content = "Directly" });
         Direct.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Trusted") { Mode = BindingMode.OneWay });
@@ -464,20 +465,23 @@ public partial class MainWindow
         Steps(AddButton(first, OnLost, "I lost my devices"), SetupStep.Start);
         Steps(Rows(first, "RecoveryWords", Each(Text("."))), SetupStep.Words);
         Steps(AddButton(first, OnWritten, "I wrote them down"), SetupStep.Words);
-        PersonName = Steps(Add(first, new TextBox()), SetupStep.Check);
-        Steps(Shown(first, "FirstAsked"), SetupStep.Check);
+        PersonName = Steps(Labelled(first, "Your name", new TextBox()), SetupStep.Check);
+        // Each word's box is named by the line that says which word it is.
+        TextBlock firstAsked = Steps(Shown(first, "FirstAsked"), SetupStep.Check);
         FirstWord = Steps(Add(first, new TextBox()), SetupStep.Check);
-        Steps(Shown(first, "SecondAsked"), SetupStep.Check);
+        AutomationProperties.SetLabeledBy(FirstWord, firstAsked);
+        TextBlock secondAsked = Steps(Shown(first, "SecondAsked"), SetupStep.Check);
         SecondWord = Steps(Add(first, new TextBox()), SetupStep.Check);
+        AutomationProperties.SetLabeledBy(SecondWord, secondAsked);
         CheckError = Add(first, new TextBlock());
         Steps(AddButton(first, OnFinish, "Finish"), SetupStep.Check);
-        Steps(Add(first, new TextBox()), SetupStep.Device)
+        Steps(Labelled(first, "This device's name", new TextBox()), SetupStep.Device)
             .SetBinding(TextBox.TextProperty, new Binding("DeviceName") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         Steps(AddButton(first, OnShowCode, "Show the code"), SetupStep.Device);
         Steps(Shown(first, "PairingCode"), SetupStep.Pairing);
         Steps(Shown(first, "PairingAt"), SetupStep.Pairing);
         Steps(Shown(first, "PairingPower"), SetupStep.Pairing);
-        RecoverInvitation = Steps(Add(first, new TextBox()), SetupStep.Recover);
+        RecoverInvitation = Steps(Labelled(first, Recovery.AskingHow, new TextBox()), SetupStep.Recover);
         RecoverInvitation.KeyDown += OnRecoverInvitationKey;
         Steps(AddButton(first, OnRecoverStart, "Start"), SetupStep.Recover);
         Steps(AddButton(first, OnGuardianHereFirst, "A guardian is here with me"), SetupStep.Recover);
@@ -489,12 +493,12 @@ public partial class MainWindow
         reading.SetBinding(IsEnabledProperty, new Binding("RecoveryBusy") { Converter = new Not() });
         Rows(reading, "RecoverySteps", Each(Line(Text("Mark"), Text("Words"))));
         Shown(reading, "Fingerprint");
-        LostWhen = While(Add(reading, new ComboBox { ItemsSource = Recovery.LostWhen }), "AsksWhenLost");
+        LostWhen = While(Labelled(reading, "When did you lose them?", new ComboBox { ItemsSource = Recovery.LostWhen }), "AsksWhenLost");
         AddButton(reading, OnRecoverFinish, "Finish");
         Shown(reading, "FinishSaid");
         // Another guardian, while more of them can still help.
         StackPanel more = While(Add(reading, new StackPanel()), "MoreGuardians");
-        AnotherInvitation = Add(more, new TextBox());
+        AnotherInvitation = Labelled(more, Recovery.AnotherHow, new TextBox());
         AddButton(more, OnAnotherGuardian, "Add this guardian");
         AddButton(more, OnGuardianHere, "A guardian is here");
         Steps(Rows(first, "NewWords", Each(Text("."))), SetupStep.Back);
@@ -542,6 +546,18 @@ public partial class MainWindow
         TextBlock line = Add(into, new TextBlock { TextWrapping = TextWrapping.Wrap });
         line.SetBinding(TextBlock.TextProperty, path);
         return line;
+    }
+
+    /// <summary>
+    /// A control after the words that say what it is, which a screen reader reads as its name;
+    /// the words are shown while the control is.
+    /// </summary>
+    static T Labelled<T>(Panel into, string words, T control) where T : FrameworkElement
+    {
+        TextBlock label = Add(into, new TextBlock { Text = words, TextWrapping = TextWrapping.Wrap });
+        label.SetBinding(VisibilityProperty, new Binding(nameof(Visibility)) { Source = control });
+        AutomationProperties.SetLabeledBy(control, label);
+        return Add(into, control);
     }
 
     /// <summary>

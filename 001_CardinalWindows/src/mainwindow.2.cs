@@ -86,13 +86,17 @@ public partial class MainWindow
         Grid.SetColumn(ListPane, 1);
         ChatsPane = Add(ListPane, new DockPanel());
         NewChat = AddButton(ChatsPane, OnNewChat, "New chat");
-        Search = Add(ChatsPane, new TextBox());
+        Search = Labelled(ChatsPane, "Search chats", new TextBox());
         Search.TextChanged += OnSearch;
         ChatsScroller = Add(ChatsPane, new ScrollViewer());
         StackPanel chats = new StackPanel();
         ChatsScroller.Content = chats;
+        Said(chats, "Sync");
+        Said(chats, "NotSaved");
+        While(Add(chats, new TextBlock { Text = "This computer's Bluetooth is too old for Cardinal to use.", TextWrapping = TextWrapping.Wrap }), "BluetoothTooOld");
         StackPanel network = Add(chats, new StackPanel());
         network.SetBinding(VisibilityProperty, new Binding(nameof(AsksNetworkHere)) { Source = this });
+        Add(network, new TextBlock { Text = "Is this network your own?", TextWrapping = TextWrapping.Wrap });
         AddButton(network, OnNetworkNotNow, "Not now");
         AddButton(network, OnNetworkYes, "Yes");
         AddButton(network, OnNetworkNo, "No");
@@ -129,20 +133,28 @@ public partial class MainWindow
         OnPages(ChatPage, true, Page.Chat);
         AddButton(ChatPage, OnBack, "Back");
         Add(ChatPage, new TextBlock()).SetBinding(TextBlock.TextProperty, "Current.Name");
-        About = Add(ChatPage, new ToggleButton { Content = "About" });
+        About = Add(ChatPage, new ToggleButton());
+        About.SetBinding(ContentControl.ContentProperty, "SideButton");
         About.Checked += OnDetailsToggled;
         About.Unchecked += OnDetailsToggled;
         AddButton(ChatPage, OnVideoCall, "Video call");
-        AddButton(ChatPage, OnCall, "Call");
+        AddButton(ChatPage, OnCall, "Call").SetBinding(ContentControl.ContentProperty, "CallButton");
         PresenceLine = Add(ChatPage, new TextBlock());
         PresenceLine.SetBinding(TextBlock.TextProperty, "Presence");
+        foreach (string line in new[] { "Met", "ReachNowLine", "NeighbourLine", "RecoveredLine", "UnreadableLine",
+            "LeftTheGroup", "TakenOutLine", "NoRouteLine", "ReaderLine" })
+            Said(ChatPage, line);
         AddButton(ChatPage, OnAttach, "Attach…");
         SendButton = AddButton(ChatPage, OnSend, "Send");
-        Draft = Add(ChatPage, new TextBox());
+        SendButton.SetBinding(IsEnabledProperty, "CanWrite");
+        Draft = Labelled(ChatPage, "Message", new TextBox());
+        Draft.SetBinding(IsEnabledProperty, "CanWrite");
         Draft.PreviewKeyDown += OnDraftKey;
         Draft.TextChanged += OnDraftChanged;
-        AddButton(ChatPage, OnSendNoFiles, "Leave the files out");
-        AddButton(ChatPage, OnStopDoing, "Cancel");
+        Said(ChatPage, "AttachedLine");
+        While(AddButton(ChatPage, OnSendNoFiles, "Leave the files out"), "AttachedLine", Filled);
+        Said(ChatPage, "Doing");
+        While(AddButton(ChatPage, OnStopDoing, "Cancel"), "Doing", Filled);
         Scroller = Add(ChatPage, new ScrollViewer());
         Scroller.ScrollChanged += OnScrolled;
         Scroller.SizeChanged += OnConversationSized;
@@ -164,6 +176,9 @@ public partial class MainWindow
         files.Drop += OnFilesDrop;
         AddButton(files, OnUp, "Up");
         FilesMore = AddButton(files, OnFilesMore, "More…");
+        Said(files, "FilesTitle");
+        Said(files, "FilesNote");
+        Said(files, "TwoVersions");
         ListBox fileList = Add(files, new ListBox());
         fileList.SetBinding(ItemsControl.ItemsSourceProperty, "Files");
         fileList.ItemTemplate = Each(Line(Text("Icon"), Text("Name"), Text("Facts"), Press("…", OnFileMenu)));
@@ -178,53 +193,74 @@ public partial class MainWindow
         AddButton(settings, OnBack, "Back");
         PartProfile = Add(settings, new StackPanel());
         AddButton(PartProfile, OnSaveMyName, "Save");
-        Add(PartProfile, new TextBox()).KeyDown += OnMyNameKey;
+        Labelled(PartProfile, "Your name", new TextBox()).KeyDown += OnMyNameKey;
         ((TextBox)PartProfile.Children[^1]).SetBinding(TextBox.TextProperty, new Binding("MyName") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         PartDevices = Add(settings, new StackPanel());
         AddDeviceButton = AddButton(PartDevices, OnAddDevice, "Add device");
-        DeviceCode = Add(PartDevices, new TextBox());
-        DeviceAdmin = Add(PartDevices, new CheckBox());
+        DeviceCode = Labelled(PartDevices, "The code the new device shows", new TextBox());
+        DeviceAdmin = Add(PartDevices, new CheckBox { Content = "It can add and remove your devices too" });
         DeviceAt = new TextBox();
-        DeviceAdvanced = Add(PartDevices, new Expander { Content = DeviceAt });
+        DeviceAdvanced = Add(PartDevices, new Expander { Header = "Where it is, if it cannot be found", Content = DeviceAt });
+        AutomationProperties.SetLabeledBy(DeviceAt, DeviceAdvanced);
         Rows(PartDevices, "Devices", Each(Line(Text("Name"), Text("Note"), Text("Seen"), Press("Rename…", OnRenameDevice))));
         PartConversations = Add(settings, new StackPanel());
-        ChatSizeSlider = Add(PartConversations, new Slider
+        ChatSizeSlider = Labelled(PartConversations, "Text size in chats", new Slider
         {
             Minimum = 0, Maximum = TextScale.Stops.Length - 1, TickFrequency = 1, IsSnapToTickEnabled = true,
         });
         ChatSizeSlider.ValueChanged += OnChatSizeSlider;
         PartRecovery = Add(settings, new StackPanel());
-        AddButton(PartRecovery, OnAskGuardians, "Ask someone…");
-        AddButton(PartRecovery, OnChooseGuardians, "Choose guardians…");
+        // Your own guardians, while this identity can be recovered at all.
+        StackPanel guardians = While(Add(PartRecovery, new StackPanel()), "HasGuardians");
+        Said(guardians, "GuardiansLine");
+        Said(guardians, "ReadyLine");
+        Said(guardians, "FrozenLine");
+        AddButton(guardians, OnAskGuardians, "Ask someone…");
+        AddButton(guardians, OnChooseGuardians, "Choose guardians…").SetBinding(ContentControl.ContentProperty, "ChooseButton");
+        Rows(guardians, "OwnChanges", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        Rows(guardians, "MyRecoveries", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        // Guarding others, while there is anything to do about it.
+        StackPanel guarding = While(Add(PartRecovery, new StackPanel()), "GuardsAnyone");
         // Those who ask you to guard them.
-        Rows(PartRecovery, "GuardRequests", Each(Line(Text("Line"), Press("Accept", OnAcceptGuarding))));
-        Rows(PartRecovery, "OwnChanges", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
-        Rows(PartRecovery, "MyRecoveries", Each(Text("Line"), Press("It is not me", OnObject, when: "CanObject", tag: "Fingerprint")));
+        Rows(guarding, "GuardRequests", Each(Line(Text("Line"), Press("Accept", OnAcceptGuarding))));
+        Rows(guarding, "AcceptedGuarding", Each(Text(".")));
+        Rows(guarding, "NoLongerGuarding", Each(Text(".")));
         // Those you guard: an invitation for each one's new device, and their recoveries and
         // changes to agree to, confirm or refuse.
-        Rows(PartRecovery, "Guarding", Each(Text("Line"), Press("Recovery invitation…", OnRecoveryInvitation),
+        Rows(guarding, "Guarding", Each(Text("Line"), Press("Recovery invitation…", OnRecoveryInvitation),
             Items("Recoveries", Each(Text("."), Line(Press(new Binding("Button"), OnHeed, when: "CanAct"), Press("Never…", OnNever)))),
             Items("Changes", Each(Text("Line"), Press(new Binding("Button"), OnConfirmChange)))));
         PartStorage = Add(settings, new StackPanel());
         KeepFor = Add(PartStorage, new WrapPanel());
         // Outside KeepFor, which ShowKeepFor empties and fills with its radios.
-        KeepDays = Add(PartStorage, new TextBox());
+        KeepDays = Labelled(PartStorage, "Days to keep history, or forever", new TextBox());
+        // The period this device keeps history for, "forever" or a number of days.
+        KeepDays.SetBinding(TextBox.TextProperty, new Binding("KeepsHistory") { Mode = BindingMode.OneWay });
         AddButton(PartStorage, OnKeepHistory, "Keep");
         AddButton(PartStorage, OnKeepAllHistory, "Keep everything");
-        Rows(PartStorage, "SpaceUsages", Each(Line(Text("Name"), Text("Line"), Press("Empty…", OnEmptySpace))));
+        // What each chat holds here, then the rest, while this device can count it.
+        DataTemplate usage = Each(Line(Text("Name"), Text("Line"), Press("Empty…", OnEmptySpace)));
+        While(Rows(PartStorage, "ChatUsages", usage), "CountsHistory");
+        While(Rows(PartStorage, "OtherUsages", usage), "CountsHistory");
         AddButton(PartStorage, OnEmptyAll, "Empty everything…");
-        AddButton(PartStorage, OnEmptyYes, "Empty");
-        AddButton(PartStorage, OnEmptyCancel, "Cancel");
+        StackPanel empty = While(Add(PartStorage, new StackPanel()), "EmptyAsked", Filled);
+        Shown(empty, "EmptyAsked");
+        AddButton(empty, OnEmptyYes, "Empty");
+        AddButton(empty, OnEmptyCancel, "Cancel");
+        Said(PartStorage, "HistorySaid");
         PartHelping = Add(settings, new StackPanel());
-        Rows(PartHelping, "Hostings", HostingRow());
+        Said(PartHelping, "HostingCanLine");
+        Said(PartHelping, "HostingNone");
+        While(Rows(PartHelping, "Hostings", HostingRow()), "ShowsHostingList");
         PartNetwork = Add(settings, new StackPanel());
         Add(PartNetwork, Ticks("This is my own network", "Network.Mine", OnMyNetwork));
         Add(PartNetwork, Ticks("Ask routers to pass on messages", "Routers.On", OnAskRouters));
         Add(PartNetwork, Ticks("This device asks them", "Routers.ThisDevice", OnThisDeviceAsks));
-        Add(PartNetwork, Ticks("Say when I have read a message", "ReadMarkersOn", OnReadMarkers));
+        While(Add(PartNetwork, Ticks("Say when I have read a message", "ReadMarkersOn", OnReadMarkers)), "ReadMarkersSaid");
         PartPrograms = Add(settings, new StackPanel());
-        Rows(PartPrograms, "Approvals", Each(Text("Heading"),
-            Items("Approvals", Each(Text("Line"), Press(Simplified.Revoke, OnRevokeAccess, when: "CanRevoke")))));
+        Said(PartPrograms, "ApprovalsLine");
+        While(Rows(PartPrograms, "Approvals", Each(Text("Heading"),
+            Items("Approvals", Each(Text("Line"), Press(Simplified.Revoke, OnRevokeAccess, when: "CanRevoke"))))), "SimplifiedHere");
         PartGeneral = Add(settings, new StackPanel());
         AtLogin = Add(PartGeneral, new Choice { Content = "Open Cardinal when I sign in" });
         AtLogin.Click += OnAtLogin;
@@ -233,25 +269,29 @@ public partial class MainWindow
         ThemeChoice = Add(PartGeneral, new ComboBox { ItemsSource = new[] { "As Windows is", "Light", "Dark" } });
         ThemeChoice.SelectionChanged += OnTheme;
         PartAbout = Add(settings, new StackPanel());
+        Add(PartAbout, new TextBlock()).SetBinding(TextBlock.TextProperty, new Binding(nameof(VersionLine)) { Source = this });
 
         // invite and use
         StackPanel invitations = Add(ContentPane, new StackPanel());
         OnPages(invitations, true, Page.Add);
         AddButton(invitations, OnBack, "Back");
         InvitePart = Add(invitations, new StackPanel());
-        MeantFor = Add(InvitePart, new TextBox());
+        MeantFor = Labelled(InvitePart, Simplified.MeantFor, new TextBox());
         InviteButton = AddButton(InvitePart, OnInvite, "Make an invitation");
         AddButton(InvitePart, OnCopy, "Copy");
-        AddButton(InvitePart, OnShowQr, "Show the QR code");
-        ShowCode = Add(InvitePart, new ToggleButton());
-        InvitationQr = Add(InvitePart, new Image { Width = 240, Height = 240 });
+        // What to do with an invitation, once there is one.
+        While(Shown(InvitePart, "InvitationReadyLine"), "Invitation", Filled);
+        AddButton(InvitePart, OnShowQr, "Show the QR code").SetBinding(ContentControl.ContentProperty, "QrButton");
+        ShowCode = Add(InvitePart, new ToggleButton { Content = "Show the invitation's text" });
+        Shown(InvitePart, "Invitation").SetBinding(VisibilityProperty, new Binding("IsChecked") { Source = ShowCode, Converter = Shows });
+        InvitationQr = While(Add(InvitePart, new Image { Width = 240, Height = 240 }), "ShowingQr");
         RenderOptions.SetBitmapScalingMode(InvitationQr, BitmapScalingMode.NearestNeighbor);
         InvitationQr.SetBinding(Image.SourceProperty, new Binding("InvitationQr") { Converter = new QrPicture() });
-        HostsOnly = Add(InvitePart, new CheckBox());
-        Address = Add(InvitePart, new TextBox());
+        HostsOnly = Add(InvitePart, new CheckBox { Content = "They reach me through my always-on devices only" });
+        Address = Labelled(InvitePart, "Where they can reach this device (optional)", new TextBox());
         UsePart = Add(invitations, new StackPanel());
         ConnectButton = AddButton(UsePart, OnAccept, "Connect");
-        AcceptCode = Add(UsePart, new TextBox());
+        AcceptCode = Labelled(UsePart, "The invitation you were given", new TextBox());
         AcceptCode.KeyDown += OnAcceptKey;
         AcceptError = Add(UsePart, new TextBlock());
 
@@ -282,16 +322,22 @@ public partial class MainWindow
         SharingShow = AddButton(sharing, OnShowVideo, "Show video");
         CallAvatar = Add(CallPage, new Avatar());
         CallAvatar.SetBinding(Avatar.TalkProperty, new Binding(nameof(CallTalk)) { Source = this });
+        Said(CallPage, "CallName");
         CallStandingLine = Add(CallPage, new TextBlock());
         CallStandingLine.SetBinding(TextBlock.TextProperty, "CallStanding");
-        RingLines = Add(CallPage, new StackPanel());
+        Said(CallPage, "CallCount");
+        Said(CallPage, "RingWith");
+        Said(CallPage, "RingLookedAfter");
+        Said(CallPage, "RingJoins");
+        RingLines = While(Add(CallPage, new StackPanel()), "RingAsks");
+        Shown(RingLines, "RingAsk");
         AddButton(RingLines, OnAnswerSharing, "Answer and share");
         AddButton(RingLines, OnAnswerNotSharing, "Answer without sharing");
         CallBarGap = Add(CallPage, new Border());
         CallBar = Add(CallPage, new Border());
         CallButtons = new StackPanel();
         CallBar.Child = CallButtons;
-        AddButton(CallButtons, OnAnswer, "Answer");
+        While(AddButton(CallButtons, OnAnswer, "Answer"), "ShowsAnswer");
         Mute = Add(CallButtons, new ToggleButton { Content = "Mute" });
         Mute.Checked += OnMute;
         Mute.Unchecked += OnMute;
@@ -300,15 +346,18 @@ public partial class MainWindow
         CameraButton.Unchecked += OnCamera;
         SpeakerButton = AddButton(CallButtons, OnSpeaker, "Speaker");
         VideoButton = AddButton(CallButtons, OnShowVideo, "Show video");
-        AddPeopleButton = AddButton(CallButtons, OnCallPeople, "Add people");
+        AddPeopleButton = While(AddButton(CallButtons, OnCallPeople, "Add people"), "AddPeopleShown");
+        AddPeopleButton.SetBinding(IsEnabledProperty, "AddPeopleEnabled");
         EndCallButton = AddButton(CallButtons, OnEndCall, "End call");
         EndCallButton.SetBinding(ContentControl.ContentProperty, new Binding(nameof(EndCallWords)) { Source = this });
         CallTrouble = Add(CallPage, new TextBlock());
 
-        OnCallStrip = Add(ContentPane, new Border { Visibility = Visibility.Collapsed });
+        // While a call goes on under another page, a strip says so and leads back to it.
+        OnCallStrip = While(Add(ContentPane, new Border()), "CallAside");
         StackPanel onCall = new StackPanel();
         OnCallStrip.Child = onCall;
         OnCallText = Add(onCall, new TextBlock());
+        OnCallText.SetBinding(TextBlock.TextProperty, "CallStanding");
         AddButton(onCall, OnBackToCall, "Back to the call");
 
         NoteShown = Add(ContentPane, new Border { Visibility = Visibility.Hidden });
@@ -325,32 +374,45 @@ public partial class MainWindow
         StackPanel details = new StackPanel();
         DetailsPane.Child = details;
         AddButton(details, OnCloseDetails, "Close");
-        AddButton(details, OnCall, "Call");
+        AddButton(details, OnCall, "Call").SetBinding(ContentControl.ContentProperty, "CallButton");
         AddButton(details, OnVideoCall, "Video call");
         AddButton(details, OnTheirFiles, "Their files");
         ChatNotify = Add(details, new ComboBox { ItemsSource = new[] { "Notify me", "Quietly", "Off" } });
         ChatNotify.SelectionChanged += OnChatNotify;
         AddButton(details, OnRename, "Rename");
-        Add(details, new TextBox()).KeyDown += OnNamingKey;
+        Labelled(details, "What you call them", new TextBox()).KeyDown += OnNamingKey;
         ((TextBox)details.Children[^1]).SetBinding(TextBox.TextProperty, new Binding("Naming") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         AddButton(details, OnClearName, "Clear the name");
         AddButton(details, OnSetPicture, "Set a picture…");
         AddButton(details, OnClearPicture, "Clear the picture");
-        AddButton(details, OnHost, "Offer to keep their messages…");
+        // Keeping their messages, and their keeping yours: the offer while it may be made.
+        StackPanel hosting = While(Add(details, new StackPanel()), "ShowsHosting");
+        StackPanel offer = While(Add(hosting, new StackPanel()), "OffersHost");
+        Button host = AddButton(offer, OnHost, "");
+        host.SetBinding(ContentControl.ContentProperty, "HostButtonLine");
+        host.SetBinding(IsEnabledProperty, "CanHost");
+        Said(offer, "HostUnder");
+        Rows(hosting, "HostingOfCurrent", HostingRow());
         AddButton(details, OnIntroduce, "Introduce…");
         StackPanel connection = new StackPanel();
-        ConnectionPart = Add(details, new Expander { Content = connection });
-        Direct = Add(connection, new RadioButton());
+        ConnectionPart = Add(details, new Expander { Header = "How they reach you", Content = connection });
+        // The contact's reach: directly while they are trusted, else through always-on devices only.
+        Direct = Add(connection, new RadioButton { Content = "Directly" });
+        Direct.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Trusted") { Mode = BindingMode.OneWay });
         Direct.Click += OnDirect;
-        Add(connection, new RadioButton()).Click += OnHostsOnly;
-        Add(connection, Ticks("Tell them where my always-on devices are", "Current.Reach.Shared", OnTellWhere));
-        Rows(connection, "Current.Reach.Named", Each(Line(Text("."), Press("Take out", OnTakeOut))));
+        RadioButton throughHosts = Add(connection, new RadioButton { Content = "Through always-on devices only" });
+        throughHosts.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Trusted") { Mode = BindingMode.OneWay, Converter = new Not() });
+        throughHosts.Click += OnHostsOnly;
+        While(Add(connection, Ticks("Tell them where my always-on devices are", "Current.Reach.Shared", OnTellWhere)), "ShowsHosts");
+        While(Rows(connection, "Current.Reach.Named", Each(Line(Text("."), Press("Take out", OnTakeOut)))), "ShowsHosts");
         AddButton(details, OnAskRefuse, "Refuse…");
-        AddButton(details, OnRefuse, "Refuse");
-        AddButton(details, OnCancelRefuse, "Cancel");
+        StackPanel refuse = While(Add(details, new StackPanel()), "RefuseAsks", Filled);
+        Shown(refuse, "RefuseAsks");
+        AddButton(refuse, OnRefuse, "Refuse");
+        AddButton(refuse, OnCancelRefuse, "Cancel");
         AddButton(details, OnCloseDetails, "Close");
-        AddButton(details, OnAddPeople, "Add people…");
-        AddButton(details, OnKeepGroup, "Keep this group…");
+        While(AddButton(details, OnAddPeople, "Add people…"), "CanAddPeople");
+        While(AddButton(details, OnKeepGroup, "Keep this group…"), "CanKeep");
         Choice shareHere = Add(details, new Choice { Content = "Share this device in the group" });
         shareHere.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Current.Told.Shared") { Mode = BindingMode.OneWay });
         shareHere.Click += OnShareHere;
@@ -358,7 +420,6 @@ public partial class MainWindow
             Press("Take out…", OnRemoveMember, when: "CanTakeOut"), Press("Role…", OnChangeRole, when: "CanChangeRole"),
             Press(new Binding("MakeAdminName"), OnMakeAdmin, when: "CanMakeAdmin"))));
         Rows(details, "GroupNotes", Each(Text("Words"), Press(new Binding("Button"), OnGroupNote, when: "HasButton")));
-        Rows(details, "HostingOfCurrent", HostingRow());
         Rows(details, "Rejoins", Each(Line(Text("Name"), Text("Line"), Press(Leaving.RejoinButton, OnRejoin))));
         LeaveButton = AddButton(details, OnAskLeave, "Leave the group…");
         LeaveAsk = Add(details, new Border { Visibility = Visibility.Collapsed });
@@ -380,15 +441,21 @@ public partial class MainWindow
 
         // starting
         StackPanel away = Add(Root, new StackPanel());
-        OnPages(away, true, Page.Away, Page.Refused);
+        OnPages(away, true, Page.Away);
         AwayText = Add(away, new TextBlock());
         AwayText.SetBinding(TextBlock.TextProperty, "Away");
-        Add(away, new TextBlock()).SetBinding(TextBlock.TextProperty, "RefusedSays");
-        StartFailed = Add(away, new StackPanel());
+        StartFailed = Add(away, new StackPanel { Visibility = Visibility.Collapsed });
         AddButton(StartFailed, OnStartCardinal, "Start Cardinal");
-        AddButton(StartFailed, OnAskStartAgain, "Start again…");
-        AddButton(StartFailed, OnStartAgain, "Start again");
-        AddButton(StartFailed, OnCancelStartAgain, "Cancel");
+        // Refused: why, and starting again where it may, asked first.
+        StackPanel refused = Add(Root, new StackPanel());
+        OnPages(refused, true, Page.Refused);
+        Add(refused, new TextBlock()).SetBinding(TextBlock.TextProperty, "RefusedSays");
+        Said(refused, "StillWaiting");
+        While(AddButton(refused, OnAskStartAgain, "Start again…"), "CanStartAgain");
+        StackPanel startAgain = While(Add(refused, new StackPanel()), "StartAgainAsks", Filled);
+        Shown(startAgain, "StartAgainAsks");
+        AddButton(startAgain, OnStartAgain, "Start again");
+        AddButton(startAgain, OnCancelStartAgain, "Cancel");
 
         StackPanel first = Add(Root, new StackPanel());
         OnPages(first, true, Page.Setup);
@@ -398,31 +465,42 @@ public partial class MainWindow
         Steps(AddButton(first, OnLost, "I lost my devices"), SetupStep.Start);
         Steps(Rows(first, "RecoveryWords", Each(Text("."))), SetupStep.Words);
         Steps(AddButton(first, OnWritten, "I wrote them down"), SetupStep.Words);
-        PersonName = Steps(Add(first, new TextBox()), SetupStep.Check);
-        Steps(Shown(first, "FirstAsked"), SetupStep.Check);
+        PersonName = Steps(Labelled(first, "Your name", new TextBox()), SetupStep.Check);
+        // Each word's box is named by the line that says which word it is.
+        TextBlock firstAsked = Steps(Shown(first, "FirstAsked"), SetupStep.Check);
         FirstWord = Steps(Add(first, new TextBox()), SetupStep.Check);
-        Steps(Shown(first, "SecondAsked"), SetupStep.Check);
+        AutomationProperties.SetLabeledBy(FirstWord, firstAsked);
+        TextBlock secondAsked = Steps(Shown(first, "SecondAsked"), SetupStep.Check);
         SecondWord = Steps(Add(first, new TextBox()), SetupStep.Check);
+        AutomationProperties.SetLabeledBy(SecondWord, secondAsked);
         CheckError = Add(first, new TextBlock());
         Steps(AddButton(first, OnFinish, "Finish"), SetupStep.Check);
+        Steps(Labelled(first, "This device's name", new TextBox()), SetupStep.Device)
+            .SetBinding(TextBox.TextProperty, new Binding("DeviceName") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
         Steps(AddButton(first, OnShowCode, "Show the code"), SetupStep.Device);
         Steps(Shown(first, "PairingCode"), SetupStep.Pairing);
         Steps(Shown(first, "PairingAt"), SetupStep.Pairing);
         Steps(Shown(first, "PairingPower"), SetupStep.Pairing);
-        RecoverInvitation = Steps(Add(first, new TextBox()), SetupStep.Recover);
+        RecoverInvitation = Steps(Labelled(first, Recovery.AskingHow, new TextBox()), SetupStep.Recover);
         RecoverInvitation.KeyDown += OnRecoverInvitationKey;
         Steps(AddButton(first, OnRecoverStart, "Start"), SetupStep.Recover);
         Steps(AddButton(first, OnGuardianHereFirst, "A guardian is here with me"), SetupStep.Recover);
-        Steps(AddButton(first, OnRecoverBack, "Back"), SetupStep.Recover, SetupStep.Reading);
+        Steps(AddButton(first, OnRecoverBack, "Back"), SetupStep.Recover, SetupStep.Reading)
+            .SetBinding(IsEnabledProperty, new Binding("RecoveryBusy") { Converter = new Not() });
         Steps(Shown(first, "RecoverSaid"), SetupStep.Recover, SetupStep.Reading);
-        Steps(Rows(first, "RecoverySteps", Each(Line(Text("Mark"), Text("Words")))), SetupStep.Reading);
-        Steps(Shown(first, "Fingerprint"), SetupStep.Reading);
-        LostWhen = Steps(Add(first, new ComboBox { ItemsSource = Recovery.LostWhen }), SetupStep.Reading);
-        Steps(AddButton(first, OnRecoverFinish, "Finish"), SetupStep.Reading);
-        Steps(Shown(first, "FinishSaid"), SetupStep.Reading);
-        AnotherInvitation = Steps(Add(first, new TextBox()), SetupStep.Reading);
-        Steps(AddButton(first, OnAnotherGuardian, "Add this guardian"), SetupStep.Reading);
-        Steps(AddButton(first, OnGuardianHere, "A guardian is here"), SetupStep.Reading);
+        // The reading step, greyed while the recovery finishes.
+        StackPanel reading = Steps(Add(first, new StackPanel()), SetupStep.Reading);
+        reading.SetBinding(IsEnabledProperty, new Binding("RecoveryBusy") { Converter = new Not() });
+        Rows(reading, "RecoverySteps", Each(Line(Text("Mark"), Text("Words"))));
+        Shown(reading, "Fingerprint");
+        LostWhen = While(Labelled(reading, "When did you lose them?", new ComboBox { ItemsSource = Recovery.LostWhen }), "AsksWhenLost");
+        AddButton(reading, OnRecoverFinish, "Finish");
+        Shown(reading, "FinishSaid");
+        // Another guardian, while more of them can still help.
+        StackPanel more = While(Add(reading, new StackPanel()), "MoreGuardians");
+        AnotherInvitation = Labelled(more, Recovery.AnotherHow, new TextBox());
+        AddButton(more, OnAnotherGuardian, "Add this guardian");
+        AddButton(more, OnGuardianHere, "A guardian is here");
         Steps(Rows(first, "NewWords", Each(Text("."))), SetupStep.Back);
         Steps(Rows(first, "SetAside", Each(Text("."))), SetupStep.Back);
         Steps(AddButton(first, OnNewWordsWritten, "I wrote them down"), SetupStep.Back);
@@ -470,10 +548,51 @@ public partial class MainWindow
         return line;
     }
 
+    /// <summary>
+    /// A control after the words that say what it is, which a screen reader reads as its name;
+    /// the words are shown while the control is.
+    /// </summary>
+    static T Labelled<T>(Panel into, string words, T control) where T : FrameworkElement
+    {
+        TextBlock label = Add(into, new TextBlock { Text = words, TextWrapping = TextWrapping.Wrap });
+        label.SetBinding(VisibilityProperty, new Binding(nameof(Visibility)) { Source = control });
+        AutomationProperties.SetLabeledBy(control, label);
+        return Add(into, control);
+    }
+
+    /// <summary>
+    /// A line of what the model says at the path, collapsed while it says nothing.
+    /// </summary>
+    static TextBlock Said(Panel into, string path) => While(Shown(into, path), path, Filled);
+
+    /// <summary>
+    /// Shown only while the model's flag at the path is true, or as the converter given says.
+    /// </summary>
+    static T While<T>(T part, string path, IValueConverter? shows = null) where T : FrameworkElement
+    {
+        part.SetBinding(VisibilityProperty, new Binding(path) { Converter = shows ?? Shows });
+        return part;
+    }
+
     sealed class When(Func<object, bool> shows) : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
             value != null && shows(value) ? Visibility.Visible : Visibility.Collapsed;
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
+            throw new NotSupportedException();
+    }
+
+    // Shown while the model's words at the path are not empty.
+    static readonly When Filled = new(said => said is string { Length: > 0 });
+
+    /// <summary>
+    /// The model's flag the other way round: a part greyed, or a choice ticked, while it is false.
+    /// </summary>
+    sealed class Not : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
+            value is not true;
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
             throw new NotSupportedException();
@@ -611,6 +730,8 @@ public partial class MainWindow
         bubble.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Left);
         bubble.SetResourceReference(Panel.BackgroundProperty, "TheirBubbleBrush");
         bubble.SetValue(ContextMenuProperty, MessageMenu());
+        // Takes keyboard focus, so Shift+F10 or the menu key opens its menu.
+        bubble.SetValue(FocusableProperty, true);
         DataTrigger mine = new() { Binding = new Binding("Mine"), Value = true };
         mine.Setters.Add(new Setter(Panel.BackgroundProperty, new DynamicResourceExtension("MineBubbleBrush"), "bubble"));
         mine.Setters.Add(new Setter(HorizontalAlignmentProperty, HorizontalAlignment.Right, "bubble"));

@@ -26,11 +26,17 @@ public sealed class Item(bool folder)
     public Dictionary<Device, long> Taken { get; } = new();
 }
 
-/// <summary>One version of a file, and the version it was changed from where a device changed one.</summary>
-public sealed record Made(long Number, byte[] Bytes, long Time, Device Device, long? From);
+/// <summary>One version of a file, and the version it was changed from where a device changed one; who wrote it stays after the device is lost.</summary>
+public sealed record Made(long Number, byte[] Bytes, long Time, Device Device, long? From)
+{
+    public Person? By { get; } = Device.Person;
+}
 
-/// <summary>What was removed from one path, and all that was under it, by their paths below it.</summary>
-public sealed record Gone(byte[] Id, string Path, long Time, Device Device, List<(string Below, Item Item)> Items);
+/// <summary>What was removed from one path, and all that was under it, by their paths below it; who removed it stays after the device is lost.</summary>
+public sealed record Gone(byte[] Id, string Path, long Time, Device Device, List<(string Below, Item Item)> Items)
+{
+    public Person? By { get; } = Device.Person;
+}
 
 public sealed partial class World
 {
@@ -115,7 +121,7 @@ public sealed partial class World
                 (shelf, inner) = Space(p, h.Path);
                 var file = At(shelf, inner);
                 return new HistoryReply(h.Path ?? "", file.Versions.Select(v => new Records.Version(v == file.Versions[^1], v.Device.Name, true,
-                    v.Bytes.Length, v.Time, v.Number, v.Device.Person == p ? null! : NameTo(p, v.Device.Person!))).ToList(), false, null);
+                    v.Bytes.Length, v.Time, v.Number, v.By == p ? null! : NameTo(p, v.By!))).ToList(), false, null);
             case Asks.Restore r:
                 (shelf, inner) = Space(Owner(d), r.Path);
                 var number = Store(shelf, inner, VersionOf(At(shelf, inner), r.Version).Bytes, d);
@@ -125,7 +131,7 @@ public sealed partial class World
                 p = Owner(d);
                 (shelf, inner, _) = Where(p, x.Path);
                 return new DeletedReply((shelf?.Deleted ?? []).Where(g => Up(g.Path) == inner).Select(g => new DeletedFile(
-                    g.Device.Person == p ? g.Device.Name : NameTo(p, g.Device.Person!), g.Items[0].Item.Folder, g.Id, g.Device.Person == p,
+                    g.By == p ? g.Device.Name : NameTo(p, g.By!), g.Items[0].Item.Folder, g.Id, g.By == p,
                     Name(g.Path), Held(g.Items.Select(i => i.Item), false), g.Time)).ToList(), x.Path ?? "", false, null);
             case Asks.Undelete u:
                 return Undelete(Owner(d), u);

@@ -14,7 +14,7 @@ public class FileTests
     }
 
     // Opens the files page and the folders named, one inside the other, as a double-click does.
-    static async Task BrowseAsync(AppModel m, params string[] folders)
+    internal static async Task BrowseAsync(AppModel m, params string[] folders)
     {
         m.Show(Page.Files);
         await m.RefreshAsync();

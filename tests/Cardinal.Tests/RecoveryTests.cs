@@ -17,8 +17,11 @@ public class RecoveryTests
         await bo.AnswerAsync(bo.Waiting.Single(), bo.Waiting.Single().Answers[0]);
         await ann.RefreshAsync();
         await ann.ChangeRoleAsync(ann.Members.Single(m => m.Name == "Bo"), "reader");
-        // Her computer, which she will say she lost within the last hour, has put two files in since.
+        // Her computer, which she will say she lost within the last hour, has put two files in since, and deleted one.
         await ann.AddFilesAsync([FileTests.OnDisk(stand, "plan.txt", "Monday"), FileTests.OnDisk(stand, "map.png", "")]);
+        await FileTests.BrowseAsync(ann);
+        await ann.AddFilesAsync([FileTests.OnDisk(stand, "old.txt", "")]);
+        await ann.DeleteAsync(ann.Files.Single(f => f.Name == "old.txt"));
 
         var mine = await GuardianTests.LostAsync(stand, "new");
         bo.Show(Page.Devices);
@@ -58,6 +61,9 @@ public class RecoveryTests
         await mine.PairedAgainAsync();
         Assert.Equal((Page.Nobody, ann.Identity), (mine.Page, mine.Identity));
         Assert.Equal(["Bo", "Cy", "Team"], mine.Talks.Select(t => t.Name).Order());
+        // What the lost computer wrote and deleted is still listed as hers.
+        Assert.Equal([1L], (await mine.VersionsAsync("plan.txt")).Versions.Select(v => v.Version));
+        Assert.Equal([("old.txt", true)], (await mine.DeletedAsync("")).Files.Select(f => (f.Name, f.Mine)));
 
         var kept = mine.KeptChanges.Single();
         Assert.StartsWith("Another of your old devices moved Team on: Bo is now a reader", kept.What);

@@ -33,8 +33,9 @@ public sealed class ChooseWindow : Window
         ok.Click += (_, _) => { DialogResult = true; };
         var cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 90 };
 
-        // Any edit to the name sets the button from the name alone.
-        name.TextChanged += (_, _) => ok.IsEnabled = GroupName.Length > 0;
+        // The button asks for both a name, where one is asked for, and enough people ticked.
+        void Can() => ok.IsEnabled = (!named || GroupName.Length > 0) && Chosen.Count >= atLeast;
+        name.TextChanged += (_, _) => Can();
         foreach (var (Name, Id, _) in all)
         {
             var box = new CheckBox { Content = Name, Margin = new(0, 3, 0, 3) };
@@ -44,8 +45,8 @@ public sealed class ChooseWindow : Window
             {
                 // Checked and Unchecked fire after IsChecked changes, so the recount includes this
                 // box. With atLeast 2, ticking a second person enables the button.
-                box.Checked += (_, _) => ok.IsEnabled = Chosen.Count >= atLeast;
-                box.Unchecked += (_, _) => ok.IsEnabled = Chosen.Count >= atLeast;
+                box.Checked += (_, _) => Can();
+                box.Unchecked += (_, _) => Can();
             }
         }
 

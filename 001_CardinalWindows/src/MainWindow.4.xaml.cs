@@ -493,8 +493,10 @@ public partial class MainWindow : Window {
     // windows.
     if (asking is not null) {
       if (model.AppQuestions.Contains(asking.Question)) return;
-      asking.Withdraw();
+      // The slot is cleared before closing, as the closed window asks the next question itself.
+      var withdrawn = asking;
       asking = null;
+      withdrawn.Withdraw();
     }
     if (model.AppQuestions.FirstOrDefault() is not { } q) return;
     List<(string, Id, string)> sharable = q.AsksShare ? await model.SharableAsync() : [];

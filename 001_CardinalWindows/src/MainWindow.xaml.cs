@@ -516,8 +516,8 @@ public partial class MainWindow : Window
 					await SayViewportAsync();
 				}
 			}
-			catch (IOException) { }
-			catch (ServiceError) { }
+			catch (IOException) { model.Say("Cardinal is not running"); }
+			catch (ServiceError error) { model.Say(error.Message); }
 			return;
 		}
 		listening.Stop();

@@ -476,8 +476,9 @@ public sealed partial class AppModel : INotifyPropertyChanged
     private void Gone()
     {
         // AwaySince is stamped only on entering Away, so time is counted from the first loss
-        // rather than from each retry; the model starts on Away, so its first loss is stamped too.
-        if (Page != Page.Away || AwaySince == default) AwaySince = DateTime.UtcNow;
+        // rather than from each retry; the model starts on Away, so its first loss is stamped too,
+        // as is a loss after a slow answer.
+        if (Page != Page.Away || AwaySince == default || AwaySince == DateTime.MaxValue) AwaySince = DateTime.UtcNow;
         if (Page != Page.Refused)
         {
             Away = pf!.Taken ?? "Starting Cardinal…";

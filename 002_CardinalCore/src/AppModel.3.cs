@@ -228,6 +228,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         }
         catch (ServiceError)
         {
+            if (Current is not Person p || p.Id != id) return;
             // When the service fails, the lines are cleared and the presence falls back to the
             // header.
             ReachNowLine = ""; NeighbourLine = "";

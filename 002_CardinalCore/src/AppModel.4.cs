@@ -164,10 +164,11 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task AddFilesAsync(IReadOnlyList<string> from)
     {
         int added = 0;
+        string one = "";
         foreach (string f in from)
-            if (await Do(() => pf!.AskAsync(Asked.Put(f, Path)))) added++;
+            if (await Do(() => pf!.AskAsync(Asked.Put(f, Path)))) { added++; one = f; }
         // For example, three files given with two accepted gives "Added 2 files".
-        Note = added == 1 ? "Added " + System.IO.Path.GetFileName(from[0]) : $"Added {added} files";
+        Note = added == 1 ? "Added " + System.IO.Path.GetFileName(one) : $"Added {added} files";
         await RefreshAsync();
     }
 

@@ -533,7 +533,7 @@ public sealed partial class AppModel
 
     public bool MoreGuardians { get => moreGuardians; private set => Set(ref moreGuardians, value); }
 
-    public bool RecoveryHeld { get; private set; }
+    public bool RecoveryHeld { get => recoveryHeld; private set => Set(ref recoveryHeld, value); }
 
     public bool RecoveryBusy { get => recoveryBusy; private set => Set(ref recoveryBusy, value); }
 

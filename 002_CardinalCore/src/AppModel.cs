@@ -177,7 +177,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (group is { } g)
         {
             // The group's own name when one is filed.
-            if (Calls.FirstOrDefault(r => r.Id == g) is { } mine) shown = mine.Name;
+            if (Groups.FirstOrDefault(r => r.Id == g) is { } mine) shown = mine.Name;
             // Known members come first from callMembers. Next, a live call on the same group
             // reuses the members it already had, which saves an ask. Only then is the service
             // asked, and a failed ask gives an empty list.
@@ -519,6 +519,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     bool asksWhenLost;
     bool moreGuardians = true;
     bool recoveryBusy;
+    bool recoveryHeld;
     bool recoveryAsking;
     string approvalsLine = "";
     string invitationReadyLine = Simplified.InvitationReady(null);

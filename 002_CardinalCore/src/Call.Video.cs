@@ -325,7 +325,8 @@ public sealed class CallVideo : IAsyncDisposable
                     }
                     else
                     {
-                    encoder ??= new Vp8Encoder(Width, Height, Fps, Kbps, KeyEvery);
+                    try { encoder ??= new Vp8Encoder(Width, Height, Fps, Kbps, KeyEvery); }
+                    catch (InvalidOperationException) { Volatile.Write(ref trouble, "Cardinal cannot use this computer's camera, so they cannot see you."); continue; }
                     // Never asked for a key here, so two-person key frames come only from
                     // KeyEvery.
                     if (encoder.Encode(Pictures.ToI420(camera), false) is { } encoded)

@@ -268,5 +268,9 @@ public sealed class CallLine : IAsyncDisposable
     /// </summary>
     private static Id VoiceOf(byte[]? from) => from is { } bytes ? new Id(bytes) : Id.None;
 
-    public ValueTask DisposeAsync() => stream.DisposeAsync();
+    public async ValueTask DisposeAsync()
+    {
+        await stream.DisposeAsync();
+        encoder.Dispose();
+    }
 }

@@ -139,7 +139,7 @@ public sealed class Vp8Reassembler
             seq = top + d;
             // A jump over 3000 either way is taken as a restart, with numbering begun from the raw
             // number.
-            if (Math.Abs(d) > Far)
+            if (Math.Abs((int)d) > Far)
             {
                 Reset();
                 ssrc = source;

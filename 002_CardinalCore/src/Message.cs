@@ -146,7 +146,7 @@ public sealed record Message(
             laid.Add(message with
             {
                 DayBefore = dayBefore,
-                StartsRun = i == 0 || dayBefore.Length > 0 || !Joins(said[i - 1], message),
+                StartsRun = i == 0 || dayBefore.Length > 0 || !Joins(said[i - 1], message) || said[i - 1].State != message.State && message.Mine,
                 EndsRun = i == said.Count - 1 || !Joins(message, said[i + 1]) || said[i + 1].State != message.State && message.Mine
             });
         }

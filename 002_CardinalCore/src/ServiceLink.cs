@@ -163,6 +163,7 @@ public sealed class ServiceLink
             R? page = null;
             Args<R> asked = args;
             ServiceError? tooLarge = null;
+            bool whole = false;
             // Refused pages count toward MostPages as well as answered ones.
             for (int pages = 0; pages < MostPages; pages++)
             {
@@ -174,7 +175,7 @@ public sealed class ServiceLink
                 catch (ServiceError refused) when (Wire.Past(asked, refused) is { } past)
                 {
                     // A page the service refused, with the cut to go on from.
-                    LeftOut++;
+                    Interlocked.Increment(ref leftOut);
                     tooLarge = refused;
                     asked = Wire.From(args, past);
                     continue;
@@ -197,6 +198,7 @@ public sealed class ServiceLink
                 // not part.
                 if (next is null || !parted)
                 {
+                    whole = true;
                     break;
                 }
 
@@ -204,6 +206,7 @@ public sealed class ServiceLink
             }
 
             // page is null only if every request was refused, and then the last refusal is thrown.
+            if (page is not null && !whole) throw new ServiceError($"{args.RequestName}: more than {MostPages} pages");
             return page is null ? throw tooLarge ?? new ServiceError(args.RequestName + ": no answer") : Wire.Whole(args, page);
         }
         finally
@@ -230,7 +233,8 @@ public sealed class ServiceLink
     }
 
     /// <summary>How many pages the service refused and that were skipped.</summary>
-    public int LeftOut { get; internal set; }
+    public int LeftOut => leftOut;
+    int leftOut;
 
     /// <summary>How many of this link's requests are waiting past their patience now.</summary>
     public int Late => Volatile.Read(ref late);

@@ -114,6 +114,7 @@ public sealed class ServiceProgram(
             return;
         try
         {
+            running?.Dispose();
             running = Process.Start(Info(startArguments ?? []));
         }
         catch (System.ComponentModel.Win32Exception)
@@ -135,6 +136,7 @@ public sealed class ServiceProgram(
 
         // Also cleared when the process had already exited by itself, so Running stays false and
         // Start can run it again.
+        running?.Dispose();
         running = null;
     }
 }

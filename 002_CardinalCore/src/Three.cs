@@ -276,9 +276,9 @@ public sealed record Place(string Kind = "", Id? Who = null, string? Name = null
         switch (Kind)
         {
             case "category":
-                // Only a path exactly equal to Groups gets the groups wording. Every other
-                // category gets the people wording.
-                return (name, path == Groups
+                // Only a path named Groups gets the groups wording. Every other category gets the
+                // people wording.
+                return (name, name == Groups
                     ? "A folder for each group you're in"
                     : "A folder for each person you know, shared with them");
             case "shared":

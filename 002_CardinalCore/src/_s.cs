@@ -296,6 +296,8 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // CallLive fires only when the state changes into or out of "live", not on every look.
         if (state == "live" && was != "live")
             CallLive?.Invoke(true);
+        else if (state != "live" && was == "live")
+            CallLive?.Invoke(false);
     }
 
     private async Task LoadTalksAsync()

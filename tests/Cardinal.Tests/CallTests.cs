@@ -121,6 +121,13 @@ public class CallTests
             var circle = Enumerable.Range(0, seen.Width * seen.Height).Count(i => TestCamera.IsCircle(seen.Bgra[4 * i + 2], seen.Bgra[4 * i + 1], seen.Bgra[4 * i]));
             Assert.InRange(circle, 4500, 7500);
         }
+
+        // A sender that starts again half the numbers away is a new start: its key frame is shown.
+        var restarted = new Vp8Reassembler();
+        var packet = new Vp8Packetizer(7).Packets([0], 1)[0];
+        Assert.Single(restarted.Push(packet));
+        packet[2] ^= 0x80;
+        Assert.Single(restarted.Push(packet));
     }
 
     [Fact]

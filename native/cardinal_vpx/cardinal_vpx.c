@@ -1,7 +1,7 @@
 /*
  * cardinal_vpx: Cardinal's native VP8 helper, over libvpx.
  *
- * Vpx in 002_CardinalCore/src/VpxInterop.cs calls these eight functions: an
+ * Vpx in Cardinal.Core/src/VpxInterop.cs calls these eight functions: an
  * encoder that takes I420 pictures and gives VP8 frames, and a decoder that
  * gives each frame's picture as BGRA.
  */

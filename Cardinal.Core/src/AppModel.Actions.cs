@@ -13,7 +13,7 @@ public sealed partial class AppModel
         Cardinal.Core.Typed.Records.GroupRejoinReply? reply = null;
         bool ok = await Do(async () =>
         {
-            reply = await pf.AskAsync<Cardinal.Core.Typed.Records.GroupRejoinReply>(Asked.GroupRejoin(r.Group));
+            reply = await service.AskAsync<Cardinal.Core.Typed.Records.GroupRejoinReply>(Asked.GroupRejoin(r.Group));
         });
         if (ok)
         {
@@ -34,7 +34,7 @@ public sealed partial class AppModel
         {
             return;
         }
-        bool ok = await Do(() => pf.AskAsync<Cardinal.Core.Typed.Records.GroupConnectReply>(Asked.GroupConnect(g.Id, m.Shown)));
+        bool ok = await Do(() => service.AskAsync<Cardinal.Core.Typed.Records.GroupConnectReply>(Asked.GroupConnect(g.Id, m.Shown)));
         if (ok)
         {
             // Remembered only when the ask went through, so a failed ask is not recorded as made.
@@ -61,7 +61,7 @@ public sealed partial class AppModel
         }
         // A blank or whitespace note goes as null; any other note is trimmed.
         var request = Asked.Introduce(person.Id, to, string.IsNullOrWhiteSpace(note) ? null : note.Trim());
-        await Do(() => pf.AskAsync<Cardinal.Core.Typed.Done>(request));
+        await Do(() => service.AskAsync<Cardinal.Core.Typed.Done>(request));
         await RefreshAsync();
     }
 
@@ -95,7 +95,7 @@ public sealed partial class AppModel
             allOk &= await Do(async () =>
             {
                 Cardinal.Core.Typed.WireRecord r =
-                    await pf.AskAnyAsync(request);
+                    await service.AskAnyAsync(request);
                 // Steps that name no group pass null to GroupName.
                 TellIfWaiting(r, GroupName(group));
             });
@@ -123,7 +123,7 @@ public sealed partial class AppModel
         var request = Asked.Invite(hostsOnly, address, meant);
         await Do(async () =>
         {
-            Cardinal.Core.Typed.Records.InviteReply r = await pf.AskAsync<Cardinal.Core.Typed.Records.InviteReply>(request);
+            Cardinal.Core.Typed.Records.InviteReply r = await service.AskAsync<Cardinal.Core.Typed.Records.InviteReply>(request);
             // If the ask throws, none of these three are set, so an earlier invitation and its QR
             // stay as they were.
             Invitation = r.Code;
@@ -150,7 +150,7 @@ public sealed partial class AppModel
         Cardinal.Core.Typed.Records.AcceptReply reply;
         try
         {
-            reply = await pf.AskAsync<Cardinal.Core.Typed.Records.AcceptReply>(Asked.Accept(code.Trim(), via));
+            reply = await service.AskAsync<Cardinal.Core.Typed.Records.AcceptReply>(Asked.Accept(code.Trim(), via));
         }
         catch (ServiceError e) when (e.NeedsFor || e.Message.Contains("say whom"))
         {
@@ -199,7 +199,7 @@ public sealed partial class AppModel
         await Do(async () =>
         {
             Cardinal.Core.Typed.Records.PairTypeReply r =
-                await pf.AskAsync<Cardinal.Core.Typed.Records.PairTypeReply>(Asked.PairType(code.Trim(), at.Trim(), admin));
+                await service.AskAsync<Cardinal.Core.Typed.Records.PairTypeReply>(Asked.PairType(code.Trim(), at.Trim(), admin));
             Note = r.Name + " is added.";
         });
         await RefreshAsync();
@@ -211,7 +211,7 @@ public sealed partial class AppModel
     {
         await Do(async () =>
         {
-            var r = await pf.AskAsync<Cardinal.Core.Typed.Records.SetupBeginReply>(new Cardinal.Core.Typed.Asks.SetupBegin());
+            var r = await service.AskAsync<Cardinal.Core.Typed.Records.SetupBeginReply>(new Cardinal.Core.Typed.Asks.SetupBegin());
 
             // The conversion is checked: a value beyond int range throws inside Do instead of
             // wrapping into a wrong word position.
@@ -240,7 +240,7 @@ public sealed partial class AppModel
     /// <summary>Finish setup with this device's name and the two words asked for. C1.4</summary>
     public async Task FinishSetupAsync(string name, string first, string second)
     {
-        await Do(() => pf.AskAsync<Cardinal.Core.Typed.Records.SetupFinishReply>(Asked.SetupFinish(name, first, second)));
+        await Do(() => service.AskAsync<Cardinal.Core.Typed.Records.SetupFinishReply>(Asked.SetupFinish(name, first, second)));
         await RefreshAsync();
     }
 
@@ -254,7 +254,7 @@ public sealed partial class AppModel
             // and the step moves on in both cases.
             if (DeviceName.Length == 0)
             {
-                Cardinal.Core.Typed.Records.StatusReply s = await pf.AskAsync<Cardinal.Core.Typed.Records.StatusReply>(new Cardinal.Core.Typed.Asks.Status(null, null));
+                Cardinal.Core.Typed.Records.StatusReply s = await service.AskAsync<Cardinal.Core.Typed.Records.StatusReply>(new Cardinal.Core.Typed.Asks.Status(null, null));
                 DeviceName = s.Name;
             }
             Step = SetupStep.Device;
@@ -327,7 +327,7 @@ public sealed partial class AppModel
     {
         try
         {
-            return await pf.AskAsync<Cardinal.Core.Typed.Records.GuardiansReply>(new Cardinal.Core.Typed.Asks.Guardians());
+            return await service.AskAsync<Cardinal.Core.Typed.Records.GuardiansReply>(new Cardinal.Core.Typed.Asks.Guardians());
         }
         catch (Exception e) when (e is ServiceError or IOException)
         {
@@ -341,7 +341,7 @@ public sealed partial class AppModel
     {
         try
         {
-            var r = await pf.AskAsync<Cardinal.Core.Typed.Records.ContactsReply>(new Cardinal.Core.Typed.Asks.Contacts(null, null, null));
+            var r = await service.AskAsync<Cardinal.Core.Typed.Records.ContactsReply>(new Cardinal.Core.Typed.Asks.Contacts(null, null, null));
             // Only contacts that are trusted and not refused, and whose name is not empty, are
             // returned.
             return r.Contacts.Where(c => c.Trusted && !c.Refused).Select(c => c.Name)
@@ -362,7 +362,7 @@ public sealed partial class AppModel
         {
             // Only ServiceError and IOException become an error message; anything else still
             // throws.
-            return (await pf.AskAnyAsync(request), null);
+            return (await service.AskAnyAsync(request), null);
         }
         catch (ServiceError e)
         {
@@ -378,7 +378,7 @@ public sealed partial class AppModel
     {
         try
         {
-            return (await pf.AskAsync(request), null);
+            return (await service.AskAsync(request), null);
         }
         catch (ServiceError e)
         {
@@ -510,7 +510,7 @@ public sealed partial class AppModel
     {
         try
         {
-            return await pf.AskAsync<Cardinal.Core.Typed.Records.RecoverReply>(new Cardinal.Core.Typed.Asks.Recover());
+            return await service.AskAsync<Cardinal.Core.Typed.Records.RecoverReply>(new Cardinal.Core.Typed.Asks.Recover());
         }
         catch (ServiceError)
         {
@@ -765,7 +765,7 @@ public sealed partial class AppModel
     {
         await Do(async () =>
         {
-            Cardinal.Core.Typed.Records.PairShowReply s = await pf.AskAsync<Cardinal.Core.Typed.Records.PairShowReply>(Asked.PairShow(DeviceName.Trim()));
+            Cardinal.Core.Typed.Records.PairShowReply s = await service.AskAsync<Cardinal.Core.Typed.Records.PairShowReply>(Asked.PairShow(DeviceName.Trim()));
             // Only the first address is offered; with none, the line stays empty.
             string? address = s.Addrs.FirstOrDefault();
             PairingAt = address is null ? "" :
@@ -788,7 +788,7 @@ public sealed partial class AppModel
             Note = Words.CallsOff(pOff.Name);
             return;
         }
-        await Do(() => pf.AskAsync<Cardinal.Core.Typed.Done>(CallStart(Current)));
+        await Do(() => service.AskAsync<Cardinal.Core.Typed.Done>(CallStart(Current)));
         await RefreshAsync();
     }
 
@@ -799,7 +799,7 @@ public sealed partial class AppModel
         // A ringing carries no code; the device offers the open call. N12.7
         var request = new Cardinal.Core.Typed.Asks.CallAnswer(null, FormatNames(inGroup),
             reach, CallJoins ? true : null);
-        await Do(() => pf.AskAsync<Cardinal.Core.Typed.Done>(request));
+        await Do(() => service.AskAsync<Cardinal.Core.Typed.Done>(request));
         await RefreshAsync();
     }
 }

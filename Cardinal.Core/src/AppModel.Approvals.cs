@@ -19,7 +19,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         IReadOnlyList<string> formats = take ? ["voice 1", "video vp8 1"] : ["voice 1"];
         CallAnswer request = new(null, formats, null, null);
 
-        bool done = await Do(() => pf!.AskAsync<Done>(request));
+        bool done = await Do(() => service.AskAsync<Done>(request));
         if (done) await RefreshAsync();
         return done;
     }
@@ -51,7 +51,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
 
     public async Task EndCallAsync()
     {
-        await Do(() => pf!.AskAsync<Done>(new CallEnd()));
+        await Do(() => service.AskAsync<Done>(new CallEnd()));
         await RefreshAsync();
     }
 
@@ -115,7 +115,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         // The question is dropped only when the service took the answer; on failure it stays
         // listed for another try, and the refresh runs either way.
-        if (await Do(() => pf!.AskAsync<Done>(q.Answer(yes, space, people, role)))) AppQuestions.Remove(q);
+        if (await Do(() => service.AskAsync<Done>(q.Answer(yes, space, people, role)))) AppQuestions.Remove(q);
         await RefreshAsync();
     }
 
@@ -125,7 +125,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task RevokeAsync(Approval a)
     {
         // The refresh runs even if the revoke failed, so the list matches the service.
-        await Do(() => pf!.AskAsync<Done>(new ApprovalRevoke(a.Id.Ref)));
+        await Do(() => service.AskAsync<Done>(new ApprovalRevoke(a.Id.Ref)));
         await RefreshAsync();
     }
 

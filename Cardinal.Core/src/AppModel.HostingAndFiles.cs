@@ -5,7 +5,7 @@ using static Cardinal.Core.Typed.Asks;
 
 namespace Cardinal.Core;
 
-/// What the person is told about, read through pf.
+/// What the person is told about, read through the service.
 public sealed partial class AppModel : INotifyPropertyChanged
 {
     public string Presence { get => presence; private set => this.Set(ref presence, value); }
@@ -69,7 +69,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         var request = Asked.HostOffer(who, devices, kept.Value, relayed.Value);
         var done = await Do(async () =>
         {
-            var r = await pf.AskAsync(request);
+            var r = await service.AskAsync(request);
             Note = r.Sees.Length > 0
                 ? Hosting.Offered(name, r.Devices, changing) + " " + Hosting.OfferedSees(name, r.Sees)
                 : Hosting.Offered(name, r.Devices, changing);
@@ -147,7 +147,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
 
     public async Task AcceptHostAsync(Hosting h)
     {
-        if (await Do(() => pf.AskAsync(Asked.HostAccept(h.Who)))) Note = Hosting.AcceptedLine(h.Name);
+        if (await Do(() => service.AskAsync(Asked.HostAccept(h.Who)))) Note = Hosting.AcceptedLine(h.Name);
         await RefreshAsync();
     }
 
@@ -158,7 +158,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // whether or not the request then succeeds.
         hostCards = hostCards.Select(c => c.Stands && c.Is(h.Who) ? c with { EndedHere = true } : c).ToList();
         KeepHostCards();
-        if (await Do(() => pf.AskAsync(Asked.HostEnd(h.Who)))) Note = h.IsOffer ? Hosting.Declined(h.Name) : Hosting.Ended(h.Name);
+        if (await Do(() => service.AskAsync(Asked.HostEnd(h.Who)))) Note = h.IsOffer ? Hosting.Declined(h.Name) : Hosting.Ended(h.Name);
         await RefreshAsync();
     }
 
@@ -319,7 +319,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
                 try
                 {
                     Directory.CreateDirectory(Kept("thumbs"));
-                    await pf.AskAsync(Asked.Save(thumb.Stored, from));
+                    await service.AskAsync(Asked.Save(thumb.Stored, from));
                     made |= await make(from, Thumbs.IsPdf(thumb.Name), thumb.Thumb, Thumbs.Size);
                 }
                 // A thumbnail that can't be made is left undrawn; the file is listed all the same.
@@ -354,7 +354,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
 
     private async Task FetchPictureAsync(SaveAttachment request, string here)
     {
-        try { await pf.AskAsync(request); }
+        try { await service.AskAsync(request); }
         catch (Exception e) when (e is ServiceError or IOException) { }
         // Errors are swallowed, so the file being there afterwards is the test of success. Either
         // way it is no longer being fetched.
@@ -378,7 +378,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // The place is noted before saving. The file is handed over only if the page is still
         // there afterwards.
         var at = Where;
-        if (await Do(() => pf.AskAsync(Asked.Save(Words.Joined(Path, entry.Name), here))) && Where == at) Opening?.Invoke(here);
+        if (await Do(() => service.AskAsync(Asked.Save(Words.Joined(Path, entry.Name), here))) && Where == at) Opening?.Invoke(here);
     }
 
 
@@ -390,25 +390,25 @@ public sealed partial class AppModel : INotifyPropertyChanged
     /// Has the service save a copy of the file to the place given.
     public async Task SaveAsAsync(FileEntry entry, string to)
     {
-        if (await Do(() => pf.AskAsync(Asked.Save(Words.Joined(Path, entry.Name), to)))) Note = "Saved " + System.IO.Path.GetFileName(to);
+        if (await Do(() => service.AskAsync(Asked.Save(Words.Joined(Path, entry.Name), to)))) Note = "Saved " + System.IO.Path.GetFileName(to);
     }
     /// Has the service copy the file into your own files.
     public async Task SaveToMineAsync(FileEntry entry)
     {
-        if (await Do(() => pf.AskAsync(Asked.CopyToMine(Words.Joined(Path, entry.Name))))) Note = "Saved to your files";
+        if (await Do(() => service.AskAsync(Asked.CopyToMine(Words.Joined(Path, entry.Name))))) Note = "Saved to your files";
     }
 
     /// <summary>
     /// Refused contacts are left out. The rest are ordered by category, then by name ignoring case.
     /// </summary>
     public async Task<List<(string Name, Id Id, string Category)>> SharableAsync()
-        => (await pf.AskAsync(new Contacts())).Contacts.Where(c => !c.Refused)
+        => (await service.AskAsync(new Contacts())).Contacts.Where(c => !c.Refused)
             .Select(c => (Name: c.Name, Id: new Id(c.Identity), c.Category))
             .OrderBy(c => c.Category).ThenBy(c => c.Name, StringComparer.CurrentCultureIgnoreCase).ToList();
 
     public async Task ShareAsync(FileEntry entry, Id who, string name, string text)
     {
-        if (await Do(() => pf.AskAsync(Asked.Share(who, Words.Joined(Path, entry.Name), text.Trim())))) Note = "Shared with " + name;
+        if (await Do(() => service.AskAsync(Asked.Share(who, Words.Joined(Path, entry.Name), text.Trim())))) Note = "Shared with " + name;
         await RefreshAsync();
     }
 
@@ -416,13 +416,13 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         // A blank or unchanged name sends nothing but still refreshes.
         if (!string.IsNullOrWhiteSpace(to) && to.Trim() != entry.Name)
-            await Do(() => pf.AskAsync(Asked.Move(Words.Joined(Path, entry.Name), Words.Joined(Path, to.Trim()))));
+            await Do(() => service.AskAsync(Asked.Move(Words.Joined(Path, entry.Name), Words.Joined(Path, to.Trim()))));
         await RefreshAsync();
     }
 
     public async Task DeleteAsync(FileEntry entry)
     {
-        await Do(() => pf.AskAsync(Asked.Remove(Words.Joined(Path, entry.Name))));
+        await Do(() => service.AskAsync(Asked.Remove(Words.Joined(Path, entry.Name))));
         await RefreshAsync();
     }
 
@@ -432,7 +432,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // running.
         try
         {
-            var read = await pf.AskAsync(Asked.History(path));
+            var read = await service.AskAsync(Asked.History(path));
             return (FileHistory.Shown(read.Versions.Select(FileVersion.From)), null);
         }
         catch (ServiceError e) { return (new(), e.Message); }

@@ -429,7 +429,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
             : new List<(Id, string, bool)>();
         Replace(NewDevices, NewDevices.Where(d => d.Key != device.Key).ToList());
         foreach (var (id, name, to) in changes)
-            await Do(async () => TellIfWaiting(await pf.AskAsync<GroupReachReply>(Asked.GroupReach(id, to)), name));
+            await Do(async () => TellIfWaiting(await service.AskAsync<GroupReachReply>(Asked.GroupReach(id, to)), name));
         await RefreshAsync();
     }
 

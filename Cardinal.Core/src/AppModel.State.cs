@@ -137,7 +137,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public string RefusedSays { get => refusedSays; private set => Set(ref refusedSays, value); }
     public string StartAgainAsks { get => startAgainAsks; private set => Set(ref startAgainAsks, value); }
     /// <summary>May Start again be offered at all.</summary>
-    public bool CanStartAgain => pg != null && refused is { Earlier: true };
+    public bool CanStartAgain => program != null && refused is { Earlier: true };
 
     public string? LeftTheGroup { get => leftTheGroup; private set => Set(ref leftTheGroup, value); }
 
@@ -289,7 +289,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         try
         {
-            return (await pf!.AskAsync(new Clip())).Text;
+            return (await service.AskAsync(new Clip())).Text;
         }
         catch (ServiceError error)
         {
@@ -307,7 +307,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         try
         {
-            long count = (await pf!.AskAsync(Asked.ClipCopy(text))).Devices;
+            long count = (await service.AskAsync(Asked.ClipCopy(text))).Devices;
             // The count is of the other devices that received the text; 0 means none was online.
             Note = count switch
             {
@@ -335,7 +335,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     /// <summary>Marks one conversation read.</summary>
     public async Task MarkReadAsync(Talk talk)
     {
-        await Do(() => pf!.AskAsync(MarkRead(talk)));
+        await Do(() => service.AskAsync(MarkRead(talk)));
         await RefreshAsync();
     }
 
@@ -388,7 +388,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (PluggedIn?.Invoke() is not bool plugged) return;
         try
         {
-            await pf!.AskAsync(Asked.Conditions(plugged));
+            await service.AskAsync(Asked.Conditions(plugged));
         }
         catch (ServiceError)
         {
@@ -401,7 +401,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task RunAsync(CancellationToken ct)
     {
         bool wasAlive = false;
-        await foreach (var news in pf!.NewsAsync(ct))
+        await foreach (var news in service.NewsAsync(ct))
         {
             // Any news other than Gone counts as the service being alive.
             bool alive = news is not News.Gone;
@@ -418,7 +418,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         HearLate();
         try
         {
-            await pf!.AskAsync(new Hello());
+            await service.AskAsync(new Hello());
             return true;
         }
         catch (ChannelTaken)
@@ -439,12 +439,12 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (Page == Page.Refused) return;
         // The program is started only when no Taken message is shown, it exists and is not
         // running, and AskAgainAfter has passed since the last try.
-        if (pf!.Taken == null && pg is { Exists: true, Running: false } && DateTime.UtcNow - askedProgram > AskAgainAfter)
+        if (service.Taken == null && program is { Exists: true, Running: false } && DateTime.UtcNow - askedProgram > AskAgainAfter)
         {
             // Stamped before the await, so a call arriving during StoreAsync sees the new time and
             // does not start the program twice.
             askedProgram = DateTime.UtcNow;
-            var store = await pg.StoreAsync();
+            var store = await program.StoreAsync();
             // A refused store shows the Refused page and does not start the program. Later calls
             // return at the top while that page is open.
             if (store.Refused)
@@ -456,14 +456,14 @@ public sealed partial class AppModel : INotifyPropertyChanged
                 Page = Page.Refused;
                 return;
             }
-            pg.Start();
+            program.Start();
         }
         Gone();
     }
 
     public DateTime AwaySince { get; private set; }
 
-    public bool CanStart => pg is { Exists: true } && pf!.Taken == null && pf.Late == 0;
+    public bool CanStart => program is { Exists: true } && service.Taken == null && service.Late == 0;
 
     public async Task StartNowAsync()
     {
@@ -481,7 +481,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (Page != Page.Away || AwaySince == default || AwaySince == DateTime.MaxValue) AwaySince = DateTime.UtcNow;
         if (Page != Page.Refused)
         {
-            Away = pf!.Taken ?? "Starting Cardinal…";
+            Away = service.Taken ?? "Starting Cardinal…";
             Page = Page.Away;
         }
     }
@@ -497,9 +497,9 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         // Runs only after AskToStartAgain has set the question. Clearing it before the await makes
         // a second press do nothing.
-        if (pg == null || !CanStartAgain || StartAgainAsks.Length == 0) return;
+        if (program == null || !CanStartAgain || StartAgainAsks.Length == 0) return;
         StartAgainAsks = "";
-        string? error = await pg.ClearAsync();
+        string? error = await program.ClearAsync();
         if (error != null)
         {
             Note = Words.SaysAlreadyRunning(error) ? "Cardinal is already running." : error;
@@ -512,7 +512,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         Step = SetupStep.Start;
         Away = "Starting Cardinal…";
         Page = Page.Away;
-        pg.Start();
+        program.Start();
     }
 
     public bool CallAside { get => callAside; private set => Set(ref callAside, value); }
@@ -576,11 +576,11 @@ public sealed partial class AppModel : INotifyPropertyChanged
         return false;
     }
 
-    private bool LookIsLate => isLooking && lookFor.Elapsed >= pf!.Waits;
+    private bool LookIsLate => isLooking && lookFor.Elapsed >= service.Waits;
 
     /// <summary>
     /// One look runs at a time. A call made while one runs asks for a single further pass, shared
-    /// by every caller until that pass starts. If the running look has passed pf.Waits, the call
+    /// by every caller until that pass starts. If the running look has passed service.Waits, the call
     /// returns at once and does not wait behind it.
     /// </summary>
     public Task RefreshAsync()
@@ -601,13 +601,13 @@ public sealed partial class AppModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Waits at most pf.Waits for the look. On timeout the caller goes on while the look keeps
+    /// Waits at most service.Waits for the look. On timeout the caller goes on while the look keeps
     /// running.
     /// </summary>
     private async Task UnlessLateAsync(Task looked)
     {
         using var done = new CancellationTokenSource();
-        if (await Task.WhenAny(looked, Task.Delay(pf!.Waits, done.Token)) == looked)
+        if (await Task.WhenAny(looked, Task.Delay(service.Waits, done.Token)) == looked)
         {
             // Stops the delay timer once the look has won the race.
             await done.CancelAsync();
@@ -629,7 +629,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         }
     }
 
-    private Task<R> LookAskAsync<R>(Args<R> args) where R : WireRecord => pf!.AskAsync(args, look.Token);
+    private Task<R> LookAskAsync<R>(Args<R> args) where R : WireRecord => service.AskAsync(args, look.Token);
 
     /// <summary>
     /// The finally block runs whether the look succeeded, failed or was cancelled. Without it
@@ -684,20 +684,20 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // Subscribes once; without the flag each call would add another DrawLate handler.
         if (hearsLate) return;
         hearsLate = true;
-        pf!.LateChanged += DrawLate;
+        service.LateChanged += DrawLate;
     }
 
     private void DrawLate()
     {
-        StillWaiting = pf!.Late > 0 ? "Cardinal has not answered yet. It may still be doing this." : "";
-        if (Page == Page.Away && pf.Taken == null && StillWaiting.Length > 0)
+        StillWaiting = service.Late > 0 ? "Cardinal has not answered yet. It may still be doing this." : "";
+        if (Page == Page.Away && service.Taken == null && StillWaiting.Length > 0)
         {
             Away = StillWaiting;
             // MaxValue puts AwaySince after any current time, so UtcNow minus AwaySince is
             // negative while the program is slow rather than gone.
             AwaySince = DateTime.MaxValue;
         }
-        // CanStart depends on pf.Late, which has just changed.
+        // CanStart depends on service.Late, which has just changed.
         PropertyChanged?.Invoke(this, new(nameof(CanStart)));
     }
 

@@ -14,7 +14,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         string at = Where;
         // The file is opened only if the view is still where it was when the save was asked; after
         // moving elsewhere during the wait, it is saved but not opened.
-        if (await Do(() => pf!.AskAsync(Asked.Save(path, here, version))) && Where == at)
+        if (await Do(() => service.AskAsync(Asked.Save(path, here, version))) && Where == at)
             Opening?.Invoke(here);
     }
 
@@ -23,7 +23,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     /// </summary>
     public async Task<bool> RestoreVersionAsync(string path, long version)
     {
-        bool ok = await Do(() => pf!.AskAsync(Asked.Restore(path, version)));
+        bool ok = await Do(() => service.AskAsync(Asked.Restore(path, version)));
         if (ok) Note = "Restored";
         await RefreshAsync();
         return ok;
@@ -36,7 +36,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // not be reached.
         try
         {
-            var reply = await pf!.AskAsync(Asked.Deleted(folder));
+            var reply = await service.AskAsync(Asked.Deleted(folder));
             return (reply.Files.Select(DeletedFile.From).ToList(), null);
         }
         catch (ServiceError e) { return ([], e.Message); }
@@ -53,7 +53,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // picked from.
         string path = Words.Joined(folder, d.Name); Id? id = FileHistory.NeedsId(listed, d.Name) ? d.Id : null;
         var request = Asked.Undelete(path, id); Typed.Records.UndeleteReply? reply = null;
-        bool ok = await Do(async () => reply = await pf!.AskAsync(request));
+        bool ok = await Do(async () => reply = await service.AskAsync(request));
         // The service may put the file back under another path; the requested path is shown when
         // no reply came.
         if (ok) Note = FileHistory.UndeletedNote(d.Name, reply?.Path ?? path);
@@ -65,7 +65,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         // A blank name sends nothing but still refreshes; the name is trimmed.
         if (!string.IsNullOrWhiteSpace(name))
-            await Do(() => pf!.AskAsync(Asked.Mkdir(Words.Joined(Path, name.Trim()))));
+            await Do(() => service.AskAsync(Asked.Mkdir(Words.Joined(Path, name.Trim()))));
         await RefreshAsync();
     }
 
@@ -76,11 +76,11 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         // An empty folder lists the top level, where categories are marked. Each category costs
         // one more request, and the first file shared with this person wins.
-        var categories = await pf!.AskAsync(new Typed.Asks.Files("", null, null));
+        var categories = await service.AskAsync(new Typed.Asks.Files("", null, null));
         foreach (var category in categories.Files.Where(f => f.Category is true))
         {
             var folder = category.Name;
-            var files = await pf!.AskAsync(new Typed.Asks.Files(folder, null, null));
+            var files = await service.AskAsync(new Typed.Asks.Files(folder, null, null));
             var hit = files.Files.FirstOrDefault(f => f.Who is { } w && who.Is(w));
             if (hit is not null) return Words.Joined(folder, hit.Name);
         }
@@ -106,7 +106,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         bool ok = true;
         // Without text no message is sent, even when there are files.
         if (text.Length > 0)
-            ok = await Do(() => pf!.AskAsync(new Typed.Asks.Say(
+            ok = await Do(() => service.AskAsync(new Typed.Asks.Say(
                 who.Ref,
                 text,
                 null,
@@ -119,7 +119,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
             if (to is null) { Note = "There is no folder shared with them yet."; return; }
             // After the first failed copy the rest are skipped, because "ok &&" stops before
             // asking again.
-            foreach (string f in copied) ok = ok && await Do(() => pf!.AskAsync(Asked.Put(f, to)));
+            foreach (string f in copied) ok = ok && await Do(() => service.AskAsync(Asked.Put(f, to)));
         }
         if (ok) Note = $"Shared with {name}";
         await RefreshAsync();
@@ -166,7 +166,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         int added = 0;
         string one = "";
         foreach (string f in from)
-            if (await Do(() => pf!.AskAsync(Asked.Put(f, Path)))) { added++; one = f; }
+            if (await Do(() => service.AskAsync(Asked.Put(f, Path)))) { added++; one = f; }
         // For example, three files given with two accepted gives "Added 2 files".
         Note = added == 1 ? "Added " + System.IO.Path.GetFileName(one) : $"Added {added} files";
         await RefreshAsync();
@@ -203,8 +203,8 @@ public sealed partial class AppModel : INotifyPropertyChanged
         SendNoFiles();
         // An edit sends only the new text; the reply target and attached files are not used.
         bool sent = changing is not null
-            ? await Do(() => pf!.AskAsync(Asked.EditMessage(talk, changing.Id, text.Trim())))
-            : await Do(() => pf!.AskAsync(Say(talk, text.Trim(), to?.Id, files)));
+            ? await Do(() => service.AskAsync(Asked.EditMessage(talk, changing.Id, text.Trim())))
+            : await Do(() => service.AskAsync(Say(talk, text.Trim(), to?.Id, files)));
 
         if (sent) await RefreshAsync();
         // A talk switched mid-wait must not get the previous one's files and reply
@@ -243,7 +243,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         if (Current is null) return;
         var request = Asked.SaveAttachment(Current, file.MessageId, file.Index, to);
-        if (await Do(() => pf!.AskAsync(request))) Note = "Saved " + System.IO.Path.GetFileName(to);
+        if (await Do(() => service.AskAsync(request))) Note = "Saved " + System.IO.Path.GetFileName(to);
     }
 
     public void StartReply(Message m)
@@ -274,7 +274,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (Current is null) return;
         // Captured so the request names the talk that was open when the call began.
         var t = Current;
-        await Do(() => pf!.AskAsync(Asked.React(t, message, text)));
+        await Do(() => service.AskAsync(Asked.React(t, message, text)));
         await RefreshAsync();
     }
 
@@ -282,7 +282,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         if (Current is null) return;
         var t = Current;
-        await Do(() => pf!.AskAsync(Asked.DeleteMessage(t, message)));
+        await Do(() => service.AskAsync(Asked.DeleteMessage(t, message)));
         await RefreshAsync();
     }
 
@@ -290,7 +290,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         if (Current is not Person p) return;
         var (who, name) = (p.Id, Naming);
-        await Do(() => pf!.AskAsync(Asked.ContactName(who, name)));
+        await Do(() => service.AskAsync(Asked.ContactName(who, name)));
         await RefreshAsync();
     }
 
@@ -298,13 +298,13 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task ClearNameAsync()
     {
         if (Current is not Person p) return;
-        await Do(() => pf!.AskAsync(Asked.ContactName(p.Id, "")));
+        await Do(() => service.AskAsync(Asked.ContactName(p.Id, "")));
         await RefreshAsync();
     }
 
     public async Task SetPictureAsync(Id who, string path)
     {
-        if (await Do(() => pf!.AskAsync(Asked.ContactPicture(who, path))))
+        if (await Do(() => service.AskAsync(Asked.ContactPicture(who, path))))
             Note = path.Length == 0 ? "" : "Picture set";
         await RefreshAsync();
     }
@@ -322,7 +322,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
             Directory.CreateDirectory(dir);
             var request = Asked.SaveAttachment(p, a.MessageId, a.Index, here);
             // When the save fails the picture is left as it was and nothing is refreshed.
-            if (!await Do(() => pf!.AskAsync(request))) return;
+            if (!await Do(() => service.AskAsync(request))) return;
         }
         await SetPictureAsync(p.Id, here);
     }
@@ -332,14 +332,14 @@ public sealed partial class AppModel : INotifyPropertyChanged
         string n = MyName.Trim();
         // A blank name is not sent and nothing is refreshed.
         if (n.Length == 0) return;
-        if (await Do(() => pf!.AskAsync(Asked.MyName(n)))) Note = "Your name is changed on all your devices.";
+        if (await Do(() => service.AskAsync(Asked.MyName(n)))) Note = "Your name is changed on all your devices.";
         await RefreshAsync();
     }
 
     public async Task RenameDeviceAsync(Device d, string name)
     {
         var request = Asked.DeviceRename(d.Key, name.Trim());
-        await Do(() => pf!.AskAsync(request));
+        await Do(() => service.AskAsync(request));
         await RefreshAsync();
     }
 
@@ -361,7 +361,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         if (Current is not Person p) return;
         var who = p.Id;
-        await Do(() => pf!.AskAsync(Asked.ContactSetting(who, setting)));
+        await Do(() => service.AskAsync(Asked.ContactSetting(who, setting)));
         await RefreshAsync();
     }
 
@@ -373,7 +373,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // The question is hidden before the answer is sent, so it stays hidden even if the request
         // fails.
         Network = Network with { Ask = false };
-        await Do(() => pf!.AskAsync(Asked.Network(mine)));
+        await Do(() => service.AskAsync(Asked.Network(mine)));
         await RefreshAsync();
         Redraw(nameof(Network));
     }
@@ -383,14 +383,14 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task SetRoutersAsync(bool on, bool thisDevice)
     {
         var request = Asked.Router(on, thisDevice);
-        await Do(async () => Routers = Core.Routers.From(await pf!.AskAsync(request)));
+        await Do(async () => Routers = Core.Routers.From(await service.AskAsync(request)));
         await RefreshAsync();
         Redraw(nameof(Routers));
     }
 
     public async Task SetReadMarkersAsync(bool on)
     {
-        await Do(async () => ReadMarkersOn = (await pf!.AskAsync(Asked.ReadMarkers(on))).On);
+        await Do(async () => ReadMarkersOn = (await service.AskAsync(Asked.ReadMarkers(on))).On);
         await RefreshAsync();
         Redraw(nameof(ReadMarkersOn));
     }
@@ -401,7 +401,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         var (who, name) = (p.Id, p.Name);
         await Do(async () =>
         {
-            string? line = Words.NamedLine((await pf!.AskAsync(Asked.ContactSetting(who, yes ? "name-hosts" : "no-hosts"))).Named, name, null);
+            string? line = Words.NamedLine((await service.AskAsync(Asked.ContactSetting(who, yes ? "name-hosts" : "no-hosts"))).Named, name, null);
             if (line is not null) Note = line;
         });
         await RefreshAsync();
@@ -415,7 +415,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         var (who, name) = (p.Id, p.Name);
         await Do(async () =>
         {
-            string? line = Words.NamedLine((await pf!.AskAsync(Asked.ContactHostOut(who, device))).Named, name, device);
+            string? line = Words.NamedLine((await service.AskAsync(Asked.ContactHostOut(who, device))).Named, name, device);
             if (line is not null) Note = line;
         });
         await RefreshAsync();
@@ -442,7 +442,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (await Do(async () =>
         {
             string n = name; Id id = who;
-            var it = await pf!.AskAsync(Asked.ContactSetting(who, "refuse"));
+            var it = await service.AskAsync(Asked.ContactSetting(who, "refuse"));
             stillSees = Asking.StillSees(n, id, it);
         }))
         {
@@ -462,7 +462,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         Id? made = null;
         await Do(async () =>
         {
-            var reply = await pf!.AskAsync(Asked.GroupCreate(name.Trim(), people));
+            var reply = await service.AskAsync(Asked.GroupCreate(name.Trim(), people));
             made = new Id(reply.Group);
         });
         await ShowGroupAsync(made);
@@ -490,14 +490,14 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task AddPeopleAsync(IReadOnlyList<Id> people)
     {
         if (Current is not Group g || people.Count == 0) return;
-        await Do(() => pf!.AskAsync(Asked.GroupAdd(g.Id, people)));
+        await Do(() => service.AskAsync(Asked.GroupAdd(g.Id, people)));
         await RefreshAsync();
     }
 
     public async Task RemoveAsync(Member m)
     {
         if (Current is not Group g) return;
-        if (await Do(() => pf!.AskAsync(Asked.GroupRemove(g.Id, m.Called)))) Note = Succession.TakenOutLine(m.Name, g.Name);
+        if (await Do(() => service.AskAsync(Asked.GroupRemove(g.Id, m.Called)))) Note = Succession.TakenOutLine(m.Name, g.Name);
         await RefreshAsync();
     }
 
@@ -505,7 +505,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         // Choosing the role the member already has sends nothing.
         if (Current is not Group g || role == m.Role) return;
-        if (await Do(() => pf!.AskAsync(Asked.GroupRole(g.Id, m.Called, role)))) Note = Succession.RoleChangedLine(m.Name, role, g.Name);
+        if (await Do(() => service.AskAsync(Asked.GroupRole(g.Id, m.Called, role)))) Note = Succession.RoleChangedLine(m.Name, role, g.Name);
         await RefreshAsync();
     }
 
@@ -518,11 +518,11 @@ public sealed partial class AppModel : INotifyPropertyChanged
         switch (note.Act)
         {
             case NoteAct.PostAgain:
-                await Do(() => pf!.AskAsync(Asked.PostAgain(g.Id))); break;
+                await Do(() => service.AskAsync(Asked.PostAgain(g.Id))); break;
             case NoteAct.Seen:
-                await Do(() => pf!.AskAsync(Asked.MovedSeen(g.Id))); break;
+                await Do(() => service.AskAsync(Asked.MovedSeen(g.Id))); break;
             case NoteAct.Confirm:
-                await Do(() => pf!.AskAsync(Asked.ConfirmMove(g.Id, note.Moves, note.MovesTo))); break;
+                await Do(() => service.AskAsync(Asked.ConfirmMove(g.Id, note.Moves, note.MovesTo))); break;
         }
         await RefreshAsync();
     }
@@ -530,7 +530,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task ShareHereAsync(bool share)
     {
         if (Current is not Group g) return;
-        await Do(async () => { var reply = await pf!.AskAsync(Asked.GroupReach(g.Id, share)); TellIfWaiting(reply, g.Name); });
+        await Do(async () => { var reply = await service.AskAsync(Asked.GroupReach(g.Id, share)); TellIfWaiting(reply, g.Name); });
         await RefreshAsync();
         PropertyChanged?.Invoke(this, new(nameof(Current)));
     }
@@ -540,7 +540,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         if (Current is not Group g) return;
         LeaveAsk ask;
         // A ServiceError falls back to a plain leave question; other errors are not caught here.
-        try { var reply = await pf!.AskAsync(Asked.GroupLeaving(g.Id)); ask = LeaveAsk.From(reply, g.Id, g.Name); }
+        try { var reply = await service.AskAsync(Asked.GroupLeaving(g.Id)); ask = LeaveAsk.From(reply, g.Id, g.Name); }
         catch (ServiceError) { ask = LeaveAsk.Plain(g.Id, g.Name); }
         await NoteLeavingAsync(g);
         // Choices from an earlier leave are cleared before the new question shows.
@@ -579,7 +579,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         List<Id>? by = LeavingAsk is not null && chosenAdmins.Count > 0 ? chosenAdmins : null;
         Typed.Records.GroupLeaveReply? reply = null;
         var asked = Asked.GroupLeave(g.Id, by, anyway);
-        if (await Do(async () => reply = await pf!.AskAsync(asked)))
+        if (await Do(async () => reply = await service.AskAsync(asked)))
         {
             StopLeaving(); chosenAdmins = []; Show(Page.Nobody, null);
             // Empty administrator entries are dropped; no reply gives an empty list.

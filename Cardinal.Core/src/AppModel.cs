@@ -16,13 +16,13 @@ namespace Cardinal.Core;
 /// filled from the running service.</summary>
 public sealed partial class AppModel : INotifyPropertyChanged
 {
-    ServiceLink pf;
-    ServiceProgram? pg;
+    ServiceLink service;
+    ServiceProgram? program;
 
     public AppModel(ServiceLink service, ServiceProgram program = null)
     {
-        this.pf = service;
-        this.pg = program;
+        this.service = service;
+        this.program = program;
     }
 
     public event PropertyChangedEventHandler? PropertyChanged;
@@ -276,9 +276,9 @@ public sealed partial class AppModel : INotifyPropertyChanged
             group = made is not null ? new Id(made.Group) : Id.None;
         }
         // When the old call has to end first and ending fails, the new call is never started.
-        if (endFirst && !await Do(() => pf.AskAsync<Done>(new CallEnd()))) return;
+        if (endFirst && !await Do(() => service.AskAsync<Done>(new CallEnd()))) return;
         CallAside = false;
-        await Do(() => pf.AskAsync<Done>(new CallStart(null, group.Ref)));
+        await Do(() => service.AskAsync<Done>(new CallStart(null, group.Ref)));
         await RefreshAsync();
     }
 
@@ -314,9 +314,9 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // Nothing happens without a group call or with nobody to add.
         if (CallGroupId is not { } g || people.Count == 0) return;
         // People are rung only once they have been added to the group.
-        if (!await Do(() => pf.AskAsync<Done>(Asked.GroupAdd(g, people)))) return;
+        if (!await Do(() => service.AskAsync<Done>(Asked.GroupAdd(g, people)))) return;
         // The ring is limited to the people just added.
-        await Do(() => pf.AskAsync<Done>(new CallStart(null, g.Ref,
+        await Do(() => service.AskAsync<Done>(new CallStart(null, g.Ref,
             ring: [.. people.Select(p => p.Ref)])));
         await RefreshAsync();
     }
@@ -326,7 +326,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         if (CallGroupId is not { } g) return;
         // Rings just this person on the group's existing call.
-        await Do(() => pf.AskAsync<Done>(new CallStart(null, g.Ref, ring: [who.Id.Ref])));
+        await Do(() => service.AskAsync<Done>(new CallStart(null, g.Ref, ring: [who.Id.Ref])));
         await RefreshAsync();
     }
 
@@ -336,7 +336,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // Only rows whose group is still open can be called again.
         if (row.Group is not { Open: true } g) return;
         CallAside = false;
-        await Do(() => pf.AskAsync<Done>(new CallStart(null, g.Id.Ref)));
+        await Do(() => service.AskAsync<Done>(new CallStart(null, g.Id.Ref)));
         await RefreshAsync();
     }
 
@@ -355,7 +355,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // current one. For example, "  Team  " is kept as "Team".
         var name = typed.Trim().Length > 0 ? typed.Trim() : g.Stored ?? g.Name;
         // The note appears only when the keep succeeds. The refresh runs either way.
-        if (await Do(() => pf.AskAsync<Done>(Asked.KeepForGood(g.Id, name))))
+        if (await Do(() => service.AskAsync<Done>(Asked.KeepForGood(g.Id, name))))
             Note = CallGroups.KeptLine(name);
         await RefreshAsync();
     }
@@ -364,7 +364,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public async Task MakeAdminAsync(Member m)
     {
         if (Current is not Group g) return;
-        if (await Do(() => pf.AskAsync<GroupRoleReply>(Asked.GroupRole(g.Id, m.Called, "admin"))))
+        if (await Do(() => service.AskAsync<GroupRoleReply>(Asked.GroupRole(g.Id, m.Called, "admin"))))
             Note = Succession.RoleChangedLine(m.Name, "admin", g.Name);
         await RefreshAsync();
     }
@@ -381,7 +381,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         var files = false;
         try
         {
-            var usage = HistoryCost.All([await pf.AskAsync<SpaceUsageReply>(
+            var usage = HistoryCost.All([await service.AskAsync<SpaceUsageReply>(
                 new Typed.Asks.SpaceUsage())]);
             // Files are counted as held when any usage entry for this group still has live
             // content. If the usage ask fails, the group counts as holding none.

@@ -26,7 +26,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>
-    /// Ask the group to connect this member, and remember having asked. N25.4
+    /// Ask the group to connect this member, and remember having asked.
     /// </summary>
     public async Task AskToMeetAsync(Member m)
     {
@@ -44,15 +44,14 @@ public sealed partial class AppModel
         await RefreshAsync();
     }
 
-    /// <summary>The people who could be introduced to the one open, each with their category.
-    /// N25.1</summary>
+    /// <summary>The people who could be introduced to the one open, each with their category.</summary>
     public async Task<List<(string Name, Id Id, string Category)>> IntroducibleAsync()
         => (await SharableAsync())
             .Where(p => p.Id != Current?.Id)
             .ToList();
 
     /// <summary>Send an introduction to <paramref name="to"/> for the person open in the
-    /// panel. N25.1</summary>
+    /// panel.</summary>
     public async Task IntroduceAsync(Id to, string note)
     {
         if (Current is not Person person)
@@ -69,7 +68,7 @@ public sealed partial class AppModel
     public Task RespondAsync(Asking asked, bool yes)
         => AnswerAsync(asked, yes ? asked.Answers[0] : asked.Answers[^1]);
 
-    /// <summary>Answer one of the things I am asking. N21.5</summary>
+    /// <summary>Answer one of the things I am asking.</summary>
     public async Task AnswerAsync(Asking asked, Answer answer)
     {
         // A refusal clears stillSees before any request goes out, and it stays cleared even if a
@@ -82,7 +81,7 @@ public sealed partial class AppModel
         bool allOk = true;
         foreach (Cardinal.Core.Typed.WireRecord request in answer.Requests)
         {
-            // The group this step concerns, so what comes back can be told by its name. N26.2
+            // The group this step concerns, so what comes back can be told by its name.
             Id? group = request switch
             {
                 Cardinal.Core.Typed.Asks.GroupJoin gj => gj.Group is Cardinal.Core.Typed.Ref.Id g ? new Id(g.Bytes) : null,
@@ -104,7 +103,7 @@ public sealed partial class AppModel
         // the ids read from the requests.
         if (allOk && answer.Cmd == "group-join")
         {
-            // Joined: open the group at once. N26.1
+            // Joined: open the group at once.
             await ShowGroupAsync(asked.Id);
             // Returns here without the refresh below.
             return;
@@ -112,7 +111,7 @@ public sealed partial class AppModel
         await RefreshAsync();
     }
 
-    /// <summary>Make an invitation, and its QR. C11.4</summary>
+    /// <summary>Make an invitation, and its QR.</summary>
     public async Task MakeInvitationAsync(bool hostsOnly, string address, string meantFor = "")
     {
         // A named recipient is passed only in simplified mode, and then only when it is not blank;
@@ -133,7 +132,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>
-    /// Show or hide the invitation's QR. N24
+    /// Show or hide the invitation's QR.
     /// </summary>
     public void ToggleQr() => ShowingQr = !ShowingQr;
 
@@ -141,7 +140,7 @@ public sealed partial class AppModel
     /// than left to find out.</summary>
     public string? InvitationTrouble { get; private set; }
 
-    /// <summary>Use a pasted invitation, saying which way it came. N21.3</summary>
+    /// <summary>Use a pasted invitation, saying which way it came.</summary>
     public async Task UseInvitationAsync(string code, string via = "pasted")
     {
         // Cleared first, so trouble from an earlier attempt does not outlive a later success; no
@@ -181,7 +180,7 @@ public sealed partial class AppModel
         // Only whether RecoveryOf is present matters here; its value is not read.
         if (reply.RecoveryOf is { } whose)
         {
-            // The new device of someone this identity guards. N27.3
+            // The new device of someone this identity guards.
             Note =
                 "That is the new device of someone you guard. Their recovery is under " +
                 "People you guard, on Your devices.";
@@ -193,7 +192,7 @@ public sealed partial class AppModel
         Show(Page.Nobody);
     }
 
-    /// <summary>Add a device from the code it shows. C13.5</summary>
+    /// <summary>Add a device from the code it shows.</summary>
     public async Task AddDeviceAsync(string code, string at = "", bool admin = false)
     {
         await Do(async () =>
@@ -205,8 +204,7 @@ public sealed partial class AppModel
         await RefreshAsync();
     }
 
-    /// <summary>Begin setting up an identity, and show the recovery words to write down.
-    /// N14.5</summary>
+    /// <summary>Begin setting up an identity, and show the recovery words to write down.</summary>
     public async Task BeginSetupAsync()
     {
         await Do(async () =>
@@ -228,7 +226,7 @@ public sealed partial class AppModel
         });
     }
 
-    /// <summary>Wrote them down: forget them here and move on to checking them. N14.5</summary>
+    /// <summary>Wrote them down: forget them here and move on to checking them.</summary>
     public void WordsWritten()
     {
         // The words are dropped before the check step is shown, so they are not kept once written
@@ -237,7 +235,7 @@ public sealed partial class AppModel
         Step = SetupStep.Check;
     }
 
-    /// <summary>Finish setup with this device's name and the two words asked for. C1.4</summary>
+    /// <summary>Finish setup with this device's name and the two words asked for.</summary>
     public async Task FinishSetupAsync(string name, string first, string second)
     {
         await Do(() => service.AskAsync<Cardinal.Core.Typed.Records.SetupFinishReply>(Asked.SetupFinish(name, first, second)));
@@ -245,7 +243,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>From the device's own particulars, step onward; a device that already has a
-    /// word of its own is left as it is. N26.4</summary>
+    /// name of its own is left as it is.</summary>
     public async Task NameThisDeviceAsync()
     {
         await Do(async () =>
@@ -261,17 +259,17 @@ public sealed partial class AppModel
         });
     }
 
-    /// <summary>The recovery section's lines. N28.3</summary>
+    /// <summary>The recovery section's lines.</summary>
     public string GuardiansLine { get => guardiansLine; private set => Set(ref guardiansLine, value); }
     public string ChooseButton { get => chooseButton; private set => Set(ref chooseButton, value); }
     public string ReadyLine { get => readyLine; private set => Set(ref readyLine, value); }
     public string FrozenLine { get => frozenLine; private set => Set(ref frozenLine, value); }
     /// <summary>Whether there is anything for this identity to be doing about being a guardian.</summary>
     public bool GuardsAnyone { get => guardsAnyone; private set => Set(ref guardsAnyone, value); }
-    /// <summary>Whether this identity is recoverable at all. N28.3</summary>
+    /// <summary>Whether this identity is recoverable at all.</summary>
     public bool HasGuardians { get => hasGuardians; private set => Set(ref hasGuardians, value); }
 
-    /// <summary>Fills the recovery section from the device. N28.3</summary>
+    /// <summary>Fills the recovery section from the device.</summary>
     private async Task LoadGuardiansAsync()
     {
         Cardinal.Core.Typed.Records.GuardiansReply mine;
@@ -318,11 +316,11 @@ public sealed partial class AppModel
     }
 
     /// <summary>
-    /// When the next wait among those guarded here ends. N31.4
+    /// When the next wait among those guarded here ends.
     /// </summary>
     public long? NextGuardianWait { get; private set; }
 
-    /// <summary>This identity's guardians, or nothing when the device cannot say. N31.1</summary>
+    /// <summary>This identity's guardians, or nothing when the device cannot say.</summary>
     public async Task<Cardinal.Core.Typed.Records.GuardiansReply?> MyGuardiansAsync()
     {
         try
@@ -336,7 +334,7 @@ public sealed partial class AppModel
         }
     }
 
-    /// <summary>The trusted contacts not refused, by name — who can be asked to guard you. N28.2</summary>
+    /// <summary>The trusted contacts not refused, by name — who can be asked to guard you.</summary>
     public async Task<List<string>> TrustedAsync()
     {
         try
@@ -355,7 +353,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>One request, returning the service's answer rather than raising, so a
-    /// section can put it in its own words. N28.2</summary>
+    /// section can put it in its own words.</summary>
     private async Task<(Cardinal.Core.Typed.WireRecord? Done, string? Error)> TryAnyAsync(Cardinal.Core.Typed.WireRecord request)
     {
         try
@@ -390,7 +388,7 @@ public sealed partial class AppModel
         }
     }
 
-    /// <summary>Ask someone to be a guardian. N28.2</summary>
+    /// <summary>Ask someone to be a guardian.</summary>
     public async Task<string?> AskGuardianAsync(string who)
     {
         var (_, error) = await TryAsync(Asked.GuardiansAsk(who));
@@ -401,7 +399,7 @@ public sealed partial class AppModel
         return error;
     }
 
-    /// <summary>Accept being a guardian, and say so. N28.2</summary>
+    /// <summary>Accept being a guardian, and say so.</summary>
     public async Task AcceptGuardingAsync(GuardRequest asked)
     {
         var (reply, error) = await TryAsync(Asked.GuardingAccept(asked.Name));
@@ -412,8 +410,7 @@ public sealed partial class AppModel
         await RefreshAsync();
     }
 
-    /// <summary>Name the guardians; a bad total is turned back in words you can read.
-    /// N28.1</summary>
+    /// <summary>Name the guardians; a bad total is turned back in words you can read.</summary>
     public async Task<string?> ChooseGuardiansAsync(IReadOnlyList<string> who, int threshold, int days, string words)
     {
         var (reply, error) = await TryAsync(Asked.GuardiansSet(who, threshold, days, words));
@@ -428,7 +425,7 @@ public sealed partial class AppModel
         return null;
     }
 
-    /// <summary>Object to a change being asked, so the guardians wait longer. N28.7</summary>
+    /// <summary>Object to a change being asked, so the guardians wait longer.</summary>
     public async Task ObjectAsync(string fingerprint)
     {
         var (_, error) = await TryAsync(Asked.GuardiansObject(fingerprint));
@@ -437,7 +434,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>Make the invitation that carries a guarded person's recovery to their new
-    /// device. N28.5</summary>
+    /// device.</summary>
     public async Task<string?> RecoveryInvitationAsync(Guarded g)
     {
         var (reply, error) = await TryAsync(Asked.GuardingInvite(g.Name));
@@ -477,10 +474,10 @@ public sealed partial class AppModel
     }
 
     /// <summary>Raised with an invitation code that has to be told whose recovery it
-    /// carries. N29.4</summary>
+    /// carries.</summary>
     public event Action<string>? AskingWhom;
 
-    /// <summary>The people this identity guards, by name. N30.2</summary>
+    /// <summary>The people this identity guards, by name.</summary>
     public async Task<List<string>> GuardedNamesAsync()
     {
         var (reply, _) = await TryAsync(new Cardinal.Core.Typed.Asks.Guarding());
@@ -492,7 +489,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>Open a recovery invitation read on another device, and say which person it
-    /// speaks for. N30.2</summary>
+    /// speaks for.</summary>
     public async Task<string?> AcceptForAsync(string code, string who)
     {
         var (_, error) = await TryAsync(Asked.AcceptFor(code.Trim(), who));
@@ -504,8 +501,7 @@ public sealed partial class AppModel
         return error;
     }
 
-    /// <summary>What the device knows about a recovery, or nothing when there is none.
-    /// N29.2</summary>
+    /// <summary>What the device knows about a recovery, or nothing when there is none.</summary>
     private async Task<Cardinal.Core.Typed.Records.RecoverReply?> RecoverAsync()
     {
         try
@@ -520,7 +516,7 @@ public sealed partial class AppModel
         }
     }
 
-    /// <summary>What to say under the button that begins a recovery. N29.2</summary>
+    /// <summary>What to say under the button that begins a recovery.</summary>
     public string RecoverSaid { get => recoverSaid; private set => Set(ref recoverSaid, value); }
 
     public string FinishSaid { get => finishSaid; private set => Set(ref finishSaid, value); }
@@ -537,7 +533,7 @@ public sealed partial class AppModel
 
     public bool RecoveryBusy { get => recoveryBusy; private set => Set(ref recoveryBusy, value); }
 
-    /// <summary>Begin a recovery here, then show what it is waiting on. N29.2</summary>
+    /// <summary>Begin a recovery here, then show what it is waiting on.</summary>
     public async Task LostAsync()
     {
         // The message is cleared and the step moved before asking, so the screen changes even
@@ -549,7 +545,7 @@ public sealed partial class AppModel
         // When neither holds, the person stays on the Recover step.
         if (recover is { Finished: true })
         {
-            // Already finished: show the words it gave. N29.2
+            // Already finished: show the words it gave.
             ShowNewWords(recover.Words, recover.PairAgain, recover.LostDevices);
         }
         else if (recover is { UnderWay: true })
@@ -563,7 +559,7 @@ public sealed partial class AppModel
     public void RecoverBack() => Step = SetupStep.Start;
 
     /// <summary>Fill the reading screen from what the device says, so waiting on a guardian
-    /// is plain rather than a blank page. N29.2</summary>
+    /// is plain rather than a blank page.</summary>
     private void DrawProgress(Cardinal.Core.Typed.Records.RecoverReply? v)
     {
         // A null reply draws an empty fingerprint.
@@ -576,7 +572,7 @@ public sealed partial class AppModel
         RecoveryHeld = Recovery.Held(v);
     }
 
-    /// <summary>Move to the screen that shows the replacement words. N29.2</summary>
+    /// <summary>Move to the screen that shows the replacement words.</summary>
     private void ShowNewWords(
         string? words,
         IReadOnlyList<Cardinal.Core.Typed.Records.PairAgain>? pair,
@@ -588,7 +584,7 @@ public sealed partial class AppModel
         Step = SetupStep.Back;
     }
 
-    /// <summary>Start a recovery from a code a guardian prepared. N29.1</summary>
+    /// <summary>Start a recovery from a code a guardian prepared.</summary>
     public async Task<bool> StartRecoveryAsync(string code)
     {
         // A blank code returns false without asking anything and without touching RecoverSaid.
@@ -618,7 +614,7 @@ public sealed partial class AppModel
         return true;
     }
 
-    /// <summary>Add another guardian's code to a recovery already under way. N30.2</summary>
+    /// <summary>Add another guardian's code to a recovery already under way.</summary>
     public async Task<bool> AddGuardianAsync(string code)
     {
         code = code.Trim();
@@ -634,7 +630,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>Make the invitation that carries the recovery, beginning it first when
-    /// asked. N31.3</summary>
+    /// asked.</summary>
     public async Task<string?> InviteGuardianHereAsync(bool first)
     {
         if (first)
@@ -671,7 +667,7 @@ public sealed partial class AppModel
         return reply?.Code;
     }
 
-    /// <summary>Keep asking, so arriving words appear without a button. N29.2</summary>
+    /// <summary>Keep asking, so arriving words appear without a button.</summary>
     public async Task PollRecoveryAsync()
     {
         // Polls only on the setup page's reading step, never while finishing, and never while an
@@ -714,7 +710,7 @@ public sealed partial class AppModel
         }
     }
 
-    /// <summary>Finish the recovery. N29.2</summary>
+    /// <summary>Finish the recovery.</summary>
     public async Task FinishRecoveryAsync(int lostWhen, bool withoutAccount)
     {
         // The time of loss is sent only when the recovery asks for it; otherwise null goes.
@@ -738,8 +734,7 @@ public sealed partial class AppModel
 
     /// <summary>Past the replacement words. Pairing again, when it has anyone to list, is a
     /// short screen of its own; with nothing to re-pair there is nothing for a person to say,
-    /// so they are returned without being asked to do something that does not apply.
-    /// N29.4</summary>
+    /// so they are returned without being asked to do something that does not apply.</summary>
     public async Task NewWordsWrittenAsync()
     {
         NewWords.Clear();
@@ -760,7 +755,7 @@ public sealed partial class AppModel
     }
 
     /// <summary>Open what another device needs to join from here: the code and an
-    /// address. N26.4</summary>
+    /// address.</summary>
     public async Task JoinDevicesAsync()
     {
         await Do(async () =>
@@ -775,7 +770,7 @@ public sealed partial class AppModel
         });
     }
 
-    /// <summary>Place a call to the open conversation. C13.3 / N10</summary>
+    /// <summary>Place a call to the open conversation.</summary>
     public async Task CallAsync()
     {
         if (Current is null)
@@ -792,11 +787,11 @@ public sealed partial class AppModel
         await RefreshAsync();
     }
 
-    /// <summary>Answer the open call. C13.2</summary>
+    /// <summary>Answer the open call.</summary>
     public async Task AnswerAsync(bool? reach = null)
     {
         bool inGroup = LastCall?.Call?.Group is not null;
-        // A ringing carries no code; the device offers the open call. N12.7
+        // A ringing carries no code; the device offers the open call.
         var request = new Cardinal.Core.Typed.Asks.CallAnswer(null, FormatNames(inGroup),
             reach, CallJoins ? true : null);
         await Do(() => service.AskAsync<Cardinal.Core.Typed.Done>(request));

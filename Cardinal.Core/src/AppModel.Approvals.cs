@@ -58,7 +58,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     /// <summary>
     /// Whether the service here speaks API 4 or later.
     /// </summary>
-    public bool SimplifiedHere => Api >= 4;
+    public bool SimplifiedHere => Api >= Simplified.Api;
 
     /// <summary>
     /// The questions from programs waiting here for an answer. Empty on an earlier service.

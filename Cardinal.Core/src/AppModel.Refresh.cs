@@ -11,11 +11,10 @@ public sealed partial class AppModel : INotifyPropertyChanged
         try
         {
             var hello = await LookAskAsync<HelloReply>(new Typed.Asks.Hello());
-            var ageAt = hello.Api;
             // An Api value outside int's range becomes 0, so the cast never wraps, and 0 is then
             // turned away by the range check below.
-            var api = ageAt is >= 0 and <= int.MaxValue ? (int) hello.Api : 0;
-            if (api is < 2 or > 4)
+            var api = hello.Api is >= 0 and <= int.MaxValue ? (int) hello.Api : 0;
+            if (api is < ServiceLink.Api or > Simplified.Api)
             {
                 // A window this old does not know this service: say so, without calling a
                 // wire code that window does not understand.

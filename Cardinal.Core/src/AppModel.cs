@@ -49,7 +49,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     int api;
 
     /// <summary>Group calls are drawn from Api 3 on.</summary>
-    public bool CallGroupsHere => Api >= 3;
+    public bool CallGroupsHere => Api >= CallGroups.Api;
 
     /// <summary>Every call the service says is open or ringing, one
     /// <see cref="CallRow"/> apiece.</summary>

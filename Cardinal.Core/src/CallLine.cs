@@ -234,7 +234,7 @@ public sealed class CallLine : IAsyncDisposable
 
             // A key that names a sender, or asks for a size outside the scales on
             // offer, is dropped.
-            if (frame is Typed.Records.CallMedia.Key k && (k.From is not null || k.Size is not (1 or 2))) continue;
+            if (frame is Typed.Records.CallMedia.Key k && (k.From is not null || k.Size is not (Faces.Small or Faces.Large))) continue;
             // Only sizes 1 and 2 reach here, so the cast never meets a null.
             if (frame is Typed.Records.CallMedia.Key key) { to.Key?.Invoke((int)key.Size); continue; }
 

@@ -307,7 +307,7 @@ public sealed class CallVideo : IAsyncDisposable
                 {
                     var now = clock.Elapsed;
                     // A 90 kHz clock, so 2 s after the loop started gives 180000.
-                    var stamp = (uint)(now.TotalSeconds * 90000.0);
+                    var stamp = (uint)(now.TotalSeconds * Vp8Packetizer.ClockRate);
                     if (group != null)
                     {
                         await SendPicturesAsync(latest, encoders, packetizers, stamp);
@@ -363,7 +363,7 @@ public sealed class CallVideo : IAsyncDisposable
         for (var i = 0; i < 2; i++)
         {
             var size = i + 1;
-            if (!(size == 1 ? askedSmall : askedLarge))
+            if (!(size == Faces.Small ? askedSmall : askedLarge))
             {
                 // A size nobody has asked for keeps no encoder running.
                 encoders[i]?.Dispose(); encoders[i] = null;
@@ -375,7 +375,7 @@ public sealed class CallVideo : IAsyncDisposable
             if (enc == null || enc.Width != w || enc.Height != h)
             {
                 encoders[i]?.Dispose(); encoders[i] = null;
-                try { encoders[i] = new Vp8Encoder(w, h, Fps, size == 2 ? LargeKbps : SmallKbps, KeyEvery); }
+                try { encoders[i] = new Vp8Encoder(w, h, Fps, size == Faces.Large ? LargeKbps : SmallKbps, KeyEvery); }
                 catch (InvalidOperationException) { Volatile.Write(ref trouble, "Cardinal cannot use this computer's camera, so they cannot see you."); continue; }
                 // A pending ask is dropped, since a new encoder's first frame is a key frame
                 // anyway.
@@ -496,7 +496,7 @@ public sealed class CallVideo : IAsyncDisposable
             return;
         }
         // Empty ids and sizes other than 1 or 2 are dropped.
-        if (from.Length > 0 && size is 1 or 2)
+        if (from.Length > 0 && size is Faces.Small or Faces.Large)
             HeardPicture(from, size, packet);
     }
 
@@ -572,7 +572,7 @@ public sealed class CallVideo : IAsyncDisposable
     // Who the call is between, and how much of each to show, for the whole window.
     public FacesLayout Lay(double width, double height, int most, bool metered)
     {
-        var layout = faces.Layout(width, height, most, metered ? 1 : 2, clock.Elapsed);
+        var layout = faces.Layout(width, height, most, metered ? Faces.Small : Faces.Large, clock.Elapsed);
         // Turned away, so there is no picture; the levels are put to nothing rather than kept
         // stale, so what comes when the window shows again is right.
         levels = showing ? layout.Levels() : layout.Levels().Select(l => (l.Item1, 0)).ToList();
@@ -583,6 +583,6 @@ public sealed class CallVideo : IAsyncDisposable
     public void HeardKey(int size)
     {
         // Any other size is ignored.
-        if (size is 1 or 2) Volatile.Write(ref keyWanted[size - 1], 1);
+        if (size is Faces.Small or Faces.Large) Volatile.Write(ref keyWanted[size - 1], 1);
     }
 }

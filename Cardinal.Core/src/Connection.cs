@@ -101,7 +101,7 @@ public abstract class Connection : IAsyncDisposable
                 // Checked after each read. Four full reads make 262144 bytes and pass, but one
                 // byte more ends the read with an error and leaves the rest of that message
                 // unread.
-                if (all.Length > 262144)
+                if (all.Length > Wire.MaxMessage)
                 {
                     throw Rejected();
                 }
@@ -122,7 +122,7 @@ public abstract class Connection : IAsyncDisposable
 
         // One byte past the most a message may be, so a read that fills it is proof of one
         // byte too many.
-        private readonly byte[] buffer = new byte[262144 + 1];
+        private readonly byte[] buffer = new byte[Wire.MaxMessage + 1];
 
         public Seqpacket(Socket socket)
         {
@@ -142,7 +142,7 @@ public abstract class Connection : IAsyncDisposable
                 return null;
             }
 
-            if (read > 262144)
+            if (read > Wire.MaxMessage)
             {
                 throw Rejected();
             }
@@ -182,7 +182,7 @@ public abstract class Connection : IAsyncDisposable
         }
 
         // This is the limit the receiving side keeps, checked before anything is sent.
-        if (request.Length > 262144)
+        if (request.Length > Wire.MaxMessage)
         {
             throw new ServiceError("That is too much to send at once.");
         }
@@ -210,7 +210,7 @@ public abstract class Connection : IAsyncDisposable
             throw new ServiceError(failed.Message + ".");
         }
 
-        if (request.Length > 262144)
+        if (request.Length > Wire.MaxMessage)
         {
             throw new ServiceError("That is too much to send at once.");
         }

@@ -93,7 +93,7 @@ public sealed class Voice
     public Voice(bool spurts)
     {
         // 48 kHz mono, so the 960-sample buffer below holds 20 ms.
-        decoder = OpusCodecFactory.CreateDecoder(48000, 1);
+        decoder = OpusCodecFactory.CreateDecoder(CallLine.Rate, 1);
         jitter = new Jitter(spurts);
     }
 
@@ -106,13 +106,13 @@ public sealed class Voice
         var out1 = new List<short[]>();
         foreach (var code in jitter.Push(seq, packet))
         {
-            var pcm = new short[960];
+            var pcm = new short[CallLine.FrameSamples];
             int n;
             try
             {
                 // An empty input asks the decoder to conceal the lost frame; false leaves forward
                 // error correction unused.
-                n = decoder.Decode(code ?? [], pcm, 960, false);
+                n = decoder.Decode(code ?? [], pcm, CallLine.FrameSamples, false);
             }
             catch (Exception ex) when (ex is not OutOfMemoryException)
             {

@@ -157,7 +157,7 @@ public sealed class Vp8Decoder : IDisposable
             var h = (frame[8] | frame[9] << 8) & 0x3FFF;
             // Both the longer side and the area are capped, so 720x1280 fits but 1000x1000 is
             // refused (1,000,000 > 921,600 pixels).
-            return Math.Max(w, h) <= MostLong && (long)w * h <= 1280 * 720;
+            return Math.Max(w, h) <= MostLong && (long)w * h <= MostLong * MostShort;
         }
 
         bool refusing;

@@ -85,7 +85,7 @@ public static class Wire
         }
         // For example, a head of 0x20 gives status 4.
         var status = (long)(head >> 3);
-        if (status != 0)
+        if (status != Statuses.Ok)
         {
             var e = Descs.ERROR;
             // An error reply's fields are read against the error record, from key 1.
@@ -95,8 +95,8 @@ public static class Wire
             throw new ServiceError(Words(status, why))
             {
                 Status = status,
-                NeedsWords = status == 5,
-                NeedsFor = status == 6,
+                NeedsWords = status == Statuses.NeedsWords,
+                NeedsFor = status == Statuses.NeedsFor,
                 At = Named(v, e, "at").OptN,
                 ItemId = Named(v, e, "id").O as byte[],
             };
@@ -250,7 +250,7 @@ public static class Wire
     internal static object Past<R>(Args<R> args, ServiceError e) where R : WireRecord
     {
         var r = args.Request;
-        if (e.Status != 4)
+        if (e.Status != Statuses.TooLarge)
         {
             return null;
         }
@@ -752,7 +752,7 @@ public static class Wire
                     return;
                 case 4:
                     // Capping depth at 32 bounds recursion on nested input.
-                    if (depth >= 32)
+                    if (depth >= Value.MaxDepth)
                     {
                         throw new Malformed("too_deep");
                     }
@@ -767,7 +767,7 @@ public static class Wire
                     return;
                 case 5:
                     {
-                        if (depth >= 32)
+                        if (depth >= Value.MaxDepth)
                         {
                             throw new Malformed("too_deep");
                         }
@@ -945,7 +945,7 @@ public static class Wire
                         {
                             throw Wrong(desc, f, "a list");
                         }
-                        if (depth >= 32)
+                        if (depth >= Value.MaxDepth)
                         {
                             throw new Malformed("too_deep");
                         }
@@ -988,7 +988,7 @@ public static class Wire
                         {
                             throw Wrong(desc, f, "a record");
                         }
-                        if (depth >= 32)
+                        if (depth >= Value.MaxDepth)
                         {
                             throw new Malformed("too_deep");
                         }

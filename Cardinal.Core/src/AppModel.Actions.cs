@@ -213,11 +213,11 @@ public sealed partial class AppModel
 
             // The conversion is checked: a value beyond int range throws inside Do instead of
             // wrapping into a wrong word position.
-            asked = [.. r.Ask.Select(a => checked((int)a))];
+            wordsAsked = [.. r.Ask.Select(a => checked((int)a))];
             // Numbered from one, so the words read "1. first", "2. second".
             var words = r.Words.Select((w, i) => $"{i + 1}. {w}").ToList();
             Replace(RecoveryWords, words);
-            // FirstAsked and SecondAsked are worked out from the asked field, which raises nothing
+            // FirstAsked and SecondAsked are worked out from the wordsAsked field, which raises nothing
             // itself, so the change is announced by hand once it is set.
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FirstAsked)));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SecondAsked)));
@@ -778,9 +778,9 @@ public sealed partial class AppModel
             return;
         }
         // Only people who are not trusted are stopped here; groups are not checked.
-        if (Current is Person pOff && !pOff.Trusted)
+        if (Current is Person person && !person.Trusted)
         {
-            Note = Words.CallsOff(pOff.Name);
+            Note = Words.CallsOff(person.Name);
             return;
         }
         await Do(() => service.AskAsync<Cardinal.Core.Typed.Done>(CallStart(Current)));

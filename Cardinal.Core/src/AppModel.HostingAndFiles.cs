@@ -170,8 +170,8 @@ public sealed partial class AppModel : INotifyPropertyChanged
         var list = read.Members.Select(Member.From).ToList();
         var left = list.Where(m => m.Left && !m.TakenOut).Select(m => m.Name).ToList();
         LeftTheGroup = left.Count > 0 ? Words.LeftTheGroup(left) : "";
-        var out_ = list.Where(m => m.TakenOut).Select(m => m.Name).ToList();
-        TakenOutLine = out_.Count > 0 ? Succession.TakenOutOf(out_) : "";
+        var takenOut = list.Where(m => m.TakenOut).Select(m => m.Name).ToList();
+        TakenOutLine = takenOut.Count > 0 ? Succession.TakenOutOf(takenOut) : "";
         // A closed group gives no role. An open one takes the group's own role, else the role on
         // my member entry that has not left.
         var mine = g.Open ? g.Role.Length > 0 ? g.Role : list.FirstOrDefault(m => m.You && !m.Left)?.Role ?? "" : "";
@@ -186,7 +186,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
                 CanTakeOut = Succession.MayTakeOut(mine, m.Role, m.You),
                 CanMakeAdmin = CallGroupsHere && CallGroups.MayMakeAdmin(mine, m.Role, m.You),
                 RolesOffered = m.You ? new List<string>() : WithoutAdmin(Succession.RolesOffered(mine, m.Role), m.Role, CallGroupsHere && CallGroups.MayMakeAdmin(mine, m.Role, m.You)),
-                Meetable = g.Introductions && m.Introduce && !m.Contact && !m.You && m.Shown is { } sn && !askedToMeet.Contains((g.Id, sn)),
+                Meetable = g.Introductions && m.Introduce && !m.Contact && !m.You && m.Shown is { } shown && !askedToMeet.Contains((g.Id, shown)),
             }).ToList();
         Replace(Members, drawn);
         NoRouteLine = string.Join("\n", Leaving.NoRoute(drawn, g.Name));

@@ -363,7 +363,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         }).ToList();
     }
 
-    private string SeenAt =>
+    private string SeenDevicesFile =>
         System.IO.Path.Combine(SeenDevicesIn ?? "", "always-on-" + new string(whose.Where(char.IsAsciiLetterOrDigit).ToArray()));
 
     private HashSet<string>? SeenDevices()
@@ -371,8 +371,8 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // The file is read once for each identity, and after that the set in memory is used.
         if (seenDevices.TryGetValue(whose, out var seen))
             return seen;
-        if (SeenDevicesIn is not null && System.IO.File.Exists(SeenAt))
-            return seenDevices[whose] = new HashSet<string>(System.IO.File.ReadAllLines(SeenAt));
+        if (SeenDevicesIn is not null && System.IO.File.Exists(SeenDevicesFile))
+            return seenDevices[whose] = new HashSet<string>(System.IO.File.ReadAllLines(SeenDevicesFile));
         return null;
     }
 
@@ -387,7 +387,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         {
             Directory.CreateDirectory(SeenDevicesIn);
             // The whole set is rewritten each time.
-            System.IO.File.WriteAllLines(SeenAt, seen);
+            System.IO.File.WriteAllLines(SeenDevicesFile, seen);
         }
         // What cannot be written stays remembered for as long as the window is open.
         catch (Exception e) when (e is IOException or UnauthorizedAccessException) { }

@@ -74,7 +74,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     /// Presence follows the header when the conversation changes, or when it is anything but a
     /// disconnected person. Redrawing the same offline person keeps the presence shown before.
     /// </summary>
-    public Talk? Current { get => current; private set { bool says = value?.Key != current?.Key || value?.Id != current?.Id; Set(ref current, value); if (says || value is not Person { Connected: false }) Presence = value?.Header ?? ""; PropertyChanged?.Invoke(this, new(nameof(CallButton))); PropertyChanged?.Invoke(this, new(nameof(SideButton))); PropertyChanged?.Invoke(this, new(nameof(ShowsHosts))); DrawGroupState(); DrawHosting(); } }
+    public Talk? Current { get => current; private set { bool changed = value?.Key != current?.Key || value?.Id != current?.Id; Set(ref current, value); if (changed || value is not Person { Connected: false }) Presence = value?.Header ?? ""; PropertyChanged?.Invoke(this, new(nameof(CallButton))); PropertyChanged?.Invoke(this, new(nameof(SideButton))); PropertyChanged?.Invoke(this, new(nameof(ShowsHosts))); DrawGroupState(); DrawHosting(); } }
 
     public ObservableCollection<GroupNote> GroupNotes { get; } = [];
 
@@ -97,7 +97,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // "". Otherwise myRole applies only when it was recorded for this group's id.
         var role = Current is Group group && group.Role is { Length: > 0 }
             ? group.Open ? group.Role : ""
-            : Current is Group { Id: var id } && myRole.Item1 == id ? myRole.Item2 : "";
+            : Current is Group { Id: var id } && myRole.Id == id ? myRole.Name : "";
         if (Current is Group same) Replace(GroupNotes, Succession.Notes(same, role)); else GroupNotes.Clear();
         // Only a reader in an open group is blocked with the reader line. A closed group is
         // blocked through CurrentOpen instead.
@@ -217,7 +217,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
 
     public string QrButton => Words.QrButton(showingQr);
 
-    public string? RefuseAsks { get => confirmRefuse; private set => Set(ref confirmRefuse, value); }
+    public string? RefuseAsks { get => refuseAsks; private set => Set(ref refuseAsks, value); }
 
     public string? AttachedLine { get => attachedLine; private set => Set(ref attachedLine, value); }
 
@@ -243,15 +243,15 @@ public sealed partial class AppModel : INotifyPropertyChanged
     public SetupStep Step { get => step; private set => Set(ref step, value); }
 
     /// <summary>
-    /// The stored positions count from zero. asked {2,7} shows "Word number 3" and "Word number 8";
+    /// The stored positions count from zero. wordsAsked {2,7} shows "Word number 3" and "Word number 8";
     /// any other length shows "".
     /// </summary>
-    public string FirstAsked => asked.Length == 2 ? $"Word number {asked[0] + 1}" : "";
-    public string SecondAsked => asked.Length == 2 ? $"Word number {asked[1] + 1}" : "";
+    public string FirstAsked => wordsAsked.Length == 2 ? $"Word number {wordsAsked[0] + 1}" : "";
+    public string SecondAsked => wordsAsked.Length == 2 ? $"Word number {wordsAsked[1] + 1}" : "";
 
     public string CallName { get => callName; private set => Set(ref callName, value); }
 
-    public string CallStanding { get => callLine; private set => Set(ref callLine, value); }
+    public string CallStanding { get => callStanding; private set => Set(ref callStanding, value); }
     public string CallState { get => callState; private set { Set(ref callState, value); Redraw(nameof(ShowsAnswer)); } }
     public string CallCount { get => callCount; private set => Set(ref callCount, value); }
 
@@ -330,7 +330,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
 
     /// <summary>The person's talk or the group that is told about.</summary>
     public Talk? TalkOf(string telling) => Talks.FirstOrDefault(t => Telling.IdOf(t) == telling)
-        ?? (Talk?)Groups.FirstOrDefault(t => Telling.IdOf(t) == telling);
+        ?? Groups.FirstOrDefault(t => Telling.IdOf(t) == telling);
 
     /// <summary>Marks one conversation read.</summary>
     public async Task MarkReadAsync(Talk talk)

@@ -441,9 +441,8 @@ public sealed partial class AppModel : INotifyPropertyChanged
         var (who, name) = (Current.Id, Current.Name);
         if (await Do(async () =>
         {
-            string n = name; Id id = who;
             var it = await service.AskAsync(Asked.ContactSetting(who, "refuse"));
-            stillSees = Asking.StillSees(n, id, it);
+            stillSees = Asking.StillSees(name, who, it);
         }))
         {
             // Once refused, the chat with them is closed.
@@ -484,7 +483,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     {
         var sharable = await SharableAsync();
         var inIt = Members.Select(m => m.Id).ToHashSet();
-        return sharable.Where(p => !inIt.Contains(p.Item2)).ToList();
+        return sharable.Where(p => !inIt.Contains(p.Id)).ToList();
     }
 
     public async Task AddPeopleAsync(IReadOnlyList<Id> people)
@@ -578,8 +577,8 @@ public sealed partial class AppModel : INotifyPropertyChanged
         // chosen; otherwise the service gets null.
         List<Id>? by = LeavingAsk is not null && chosenAdmins.Count > 0 ? chosenAdmins : null;
         Typed.Records.GroupLeaveReply? reply = null;
-        var asked = Asked.GroupLeave(g.Id, by, anyway);
-        if (await Do(async () => reply = await service.AskAsync(asked)))
+        var request = Asked.GroupLeave(g.Id, by, anyway);
+        if (await Do(async () => reply = await service.AskAsync(request)))
         {
             StopLeaving(); chosenAdmins = []; Show(Page.Nobody, null);
             // Empty administrator entries are dropped; no reply gives an empty list.

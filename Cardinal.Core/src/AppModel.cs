@@ -238,9 +238,9 @@ public sealed partial class AppModel : INotifyPropertyChanged
         IEnumerable<Id>? leaveOut = null)
     {
         // A null leaveOut leaves no one out. The set makes each lookup cheap.
-        var not = leaveOut?.ToHashSet() ?? [];
+        var leftOut = leaveOut?.ToHashSet() ?? [];
         // Only trusted people are offered, sorted by current culture and ignoring case.
-        return [.. People.Where(p => p.Trusted && !not.Contains(p.Id))
+        return [.. People.Where(p => p.Trusted && !leftOut.Contains(p.Id))
                         .OrderBy(p => p.Name, StringComparer.CurrentCultureIgnoreCase)
                         .Select(p => (p.Name, p.Id, "People"))];
     }
@@ -258,10 +258,10 @@ public sealed partial class AppModel : INotifyPropertyChanged
         else
         {
             // The new group is named after everyone in it.
-            var (me, notMe) = await TryAsync<MeReply>(new Me());
+            var (me, meFailed) = await TryAsync<MeReply>(new Me());
             // If the person's own name cannot be read, no group is made and the error becomes the
             // note.
-            if (notMe is not null) { Note = notMe; return; }
+            if (meFailed is not null) { Note = meFailed; return; }
             // A missing or empty name, or an unknown id, reads "Someone". For example, the person
             // "Ana" calling Bo and an unknown id gives the list ["Ana", Bo's suggested name,
             // "Someone"].
@@ -416,7 +416,7 @@ public sealed partial class AppModel : INotifyPropertyChanged
     string invitation = "";
     Qr? invitationQr;
     bool showingQr;
-    string confirmRefuse = "";
+    string refuseAsks = "";
     string naming = "";
     readonly List<string> attaching = new();
     string attachedLine = "";
@@ -428,9 +428,9 @@ public sealed partial class AppModel : INotifyPropertyChanged
     string myNameWas = "";
     SetupStep step;
     string pairingCode = "";
-    int[] asked = [];
+    int[] wordsAsked = [];
     string callName = "";
-    string callLine = "";
+    string callStanding = "";
     string callState = "";
     string callCount = "";
     bool callInGroup;

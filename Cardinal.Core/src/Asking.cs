@@ -43,23 +43,23 @@ public sealed record Asking(string Kind, Id Id, string Text, string Note,
     internal static Asking Offer(Id id, string name, Reach reach, string from, long? members)
     {
         // The one decline answer, put last in both lists.
-        var here = Answer.Of("No thanks", Asked.GroupDecline(id));
+        var decline = Answer.Of("No thanks", Asked.GroupDecline(id));
         // The join answer must come first, since Yes reads the words of the first answer. When the
         // reach asks, joining splits into sharing and not sharing, so there are three answers
         // instead of two.
-        var take = reach.Ask
+        var answers = reach.Ask
             ? new[]
             {
                 Answer.First("Join and share it", Asked.GroupJoin(id, true)),
                 Answer.Of("Join without sharing it", Asked.GroupJoin(id, false)),
-                here,
+                decline,
             }
-            : new[] { Answer.First("Join", Asked.GroupJoin(id)), here };
+            : new[] { Answer.First("Join", Asked.GroupJoin(id)), decline };
         // The question is only set when the reach asks; otherwise it stays empty.
         return new Asking("offer", id,
             Words.Offered(from, name),
             null,
-            take,
+            answers,
             reach.Ask ? Words.NotConnected(reach.Who, reach.What) : "",
             name,
             Words.GroupInfo(from, name, members));

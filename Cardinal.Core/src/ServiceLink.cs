@@ -126,17 +126,17 @@ public sealed class ServiceLink
     [System.Runtime.Versioning.SupportedOSPlatform("windows")]
     private static void Ours(NamedPipeClientStream pipe)
     {
-        // An owner that does not read as a SID leaves from null, which is refused.
-        var from = pipe.GetAccessControl().GetOwner(typeof(SecurityIdentifier))
+        // An owner that does not read as a SID leaves owner null, which is refused.
+        var owner = pipe.GetAccessControl().GetOwner(typeof(SecurityIdentifier))
             as SecurityIdentifier;
         using var self = WindowsIdentity.GetCurrent();
         // The administrators group passes only when the current token lists it.
-        var secure = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
+        var administrators = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
         bool ours =
-            from is not null
+            owner is not null
             && (
-                from == self.User
-                || (from == secure && self.Groups is not null && self.Groups.Contains(secure))
+                owner == self.User
+                || (owner == administrators && self.Groups is not null && self.Groups.Contains(administrators))
             );
         if (!ours)
         {
@@ -181,22 +181,22 @@ public sealed class ServiceLink
                     continue;
                 }
 
-                bool parted;
-                // The first page has nothing to join, so it counts as parted and asking goes on.
+                bool grew;
+                // The first page has nothing to join, so it counts as grown and asking goes on.
                 if (page is null)
                 {
                     page = got;
-                    parted = true;
+                    grew = true;
                 }
                 else
                 {
-                    page = Wire.Joined(args, page, got, out parted);
+                    page = Wire.Joined(args, page, got, out grew);
                 }
 
                 var next = Wire.NextOf(args, got);
                 // Stops when the service gives no further cut or the join reports the pages did
-                // not part.
-                if (next is null || !parted)
+                // not grow.
+                if (next is null || !grew)
                 {
                     whole = true;
                     break;

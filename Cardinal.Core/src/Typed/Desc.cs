@@ -42,16 +42,16 @@ internal abstract class Desc
             .Split('|')
             .Select(f =>
             {
-                // Given "3:size:?int", as_ is 1 and c is 6. The tag is 3, the name is "size", the
+                // Given "3:size:?int", tagEnd is 1 and nameEnd is 6. The tag is 3, the name is "size", the
                 // field is optional, and the type text starts at index 8.
-                var as_ = f.IndexOf(':');
-                var c = f.IndexOf(':', as_ + 1);
-                var optional = f[c + 1] == '?';
+                var tagEnd = f.IndexOf(':');
+                var nameEnd = f.IndexOf(':', tagEnd + 1);
+                var optional = f[nameEnd + 1] == '?';
                 return new FieldDesc(
-                    int.Parse(f.AsSpan(0, as_),
+                    int.Parse(f.AsSpan(0, tagEnd),
                         System.Globalization.CultureInfo.InvariantCulture),
-                    f[(as_ + 1)..c],
-                    FieldType.Of(f, optional ? c + 2 : c + 1), optional);
+                    f[(tagEnd + 1)..nameEnd],
+                    FieldType.Of(f, optional ? nameEnd + 2 : nameEnd + 1), optional);
             }).ToArray();
 
     // Place's dense table: index+1 by tag, 0 = absent.

@@ -22,7 +22,7 @@ internal static class Descs
     internal static readonly Desc<Records.Conflict> R_CONFLICT = new("Conflict", (810L << 16) | 64, RecordMaker.One, 9);
     internal static readonly Desc<Records.Contact> R_CONTACT = new("Contact", (874L << 16) | 274, RecordMaker.One, 10);
     internal static readonly Desc<Records.ContactReach> R_CONTACT_REACH = new("ContactReach", (1148L << 16) | 46, RecordMaker.One, 11);
-    internal static readonly Desc<Records.ContactsDevice> R_CONTACT_S_DEVICE = new("ContactsDevice", (1194L << 16) | 329, RecordMaker.One, 12);
+    internal static readonly Desc<Records.ContactsDevice> R_CONTACTS_DEVICE = new("ContactsDevice", (1194L << 16) | 329, RecordMaker.One, 12);
     internal static readonly Desc<Records.Conversation> R_CONVERSATION = new("Conversation", (1523L << 16) | 179, RecordMaker.One, 13);
     internal static readonly Desc<Records.Copies> R_COPIES = new("Copies", (1702L << 16) | 94, RecordMaker.One, 14);
     internal static readonly Desc<Records.DataHeld> R_DATA_HELD = new("DataHeld", (1796L << 16) | 111, RecordMaker.One, 15);
@@ -358,7 +358,7 @@ internal static class Descs
     {
         R_APP_OFFER, R_APP_QUESTION, R_APP_SPACE, R_APPROVAL, R_ATTACHMENT, R_BLUETOOTH,
         R_CALL, R_CALL_ENDED, R_CONDITIONS, R_CONFLICT, R_CONTACT, R_CONTACT_REACH,
-        R_CONTACT_S_DEVICE, R_CONVERSATION, R_COPIES, R_DATA_HELD, R_DELETED_FILE, R_DEVICE,
+        R_CONTACTS_DEVICE, R_CONVERSATION, R_COPIES, R_DATA_HELD, R_DELETED_FILE, R_DEVICE,
         R_ENDPOINT, R_FETCH, R_FILE, R_FRAMES, R_GROUP, R_GROUP_CHANGE,
         R_GROUP_REACH, R_GROUP_SHOWN, R_GUARDED, R_GUARDIAN_CHANGE, R_HOLDER, R_HOST,
         R_HOSTABLE, R_HOSTING, R_INSPECTION, R_INTRODUCTION, R_INVITATION, R_KEPT_CHANGE,

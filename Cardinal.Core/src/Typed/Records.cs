@@ -537,7 +537,7 @@ public static class Records
         public readonly bool Neighbour;
 
         public ContactsDevice(string addr, long? bytesReceived, long? bytesSent, string carrier, long? heardMsAgo, bool keptInTouch, byte[] key, bool online, long? openForS, string openedBy, long? packetsDropped, long? packetsLost, string route, long? rttMs, string theySeeYouAt, string through, Unreadable unreadable, long? keptAliveS, KnownPath path, bool neighbour)
-            : base(Descs.R_CONTACT_S_DEVICE)
+            : base(Descs.R_CONTACTS_DEVICE)
         {
             Addr = addr;
             BytesReceived = bytesReceived;

@@ -47,11 +47,11 @@ public static class Wire
     /// message is refused.</summary>
     public static byte[] EncodeMessage(WireRecord message)
     {
-        if (message.WireDesc is not MessageDesc kind)
+        if (message.WireDesc is not MessageDesc desc)
         {
             throw new ArgumentException(message.WireName + " is not a message of a stream");
         }
-        return Write(kind, message.Values(), kind.N);
+        return Write(desc, message.Values(), desc.N);
     }
 
     /// <summary>These reply bytes, with a status of 0.</summary>
@@ -67,7 +67,7 @@ public static class Wire
         ? throw new ArgumentException(request.WireName + " is not a request's arguments")
         : Reply(q.ReplyDesc, message);
 
-    internal static R Said<R>(Desc<R> option, ReadOnlySpan<byte> said) where R : WireRecord => (R)(object)Reply(option, said);
+    internal static R Said<R>(Desc<R> desc, ReadOnlySpan<byte> message) where R : WireRecord => (R)(object)Reply(desc, message);
 
     internal static WireRecord Reply(Desc desc, ReadOnlySpan<byte> message)
     {
@@ -467,11 +467,11 @@ public static class Wire
                 };
             case Code.List:
                 {
-                    var n2 = 0;
+                    var count = 0;
                     var item = 0;
                     foreach (var x in (System.Collections.IEnumerable)o)
                     {
-                        n2++;
+                        count++;
                         item += ty.Item.Code switch
                         {
                             Code.Uint or Code.Int => Measure(desc, f, ty.Item, (long)x, x),
@@ -479,7 +479,7 @@ public static class Wire
                             _ => Measure(desc, f, ty.Item, 0, x ?? throw Unencodable(desc, f, "holds nothing")),
                         };
                     }
-                    return HeadSize((ulong)n2) + item;
+                    return HeadSize((ulong)count) + item;
                 }
             default:
                 {

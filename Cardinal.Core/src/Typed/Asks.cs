@@ -51,8 +51,8 @@ public static class Asks {
         /// </summary>
         internal override void WireValues(Slot[] v)
         {
-            // Int64? and Boolean? fields are passed uncast, so Slot.Of receives the nullable value
-            // type itself. Null and 0, or null and false, stay distinct values.
+            // Int64? and Boolean? fields go to the Slot.Of of their nullable value type, so null and 0,
+            // or null and false, stay distinct values.
             v[0] = Slot.Of(After);
             v[1] = Slot.Of(Limit);
         }
@@ -127,10 +127,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // The cast to object? fixes the argument's static type, so overload resolution picks
-            // the Slot.Of that takes object rather than one specific to String. This file casts
-            // every reference-typed field this way: strings, Ref, lists and byte arrays.
-            v[0] = Slot.Of((object?)Why);
+            v[0] = Slot.Of(Why);
         }
     }
 
@@ -163,11 +160,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Name);
-            // Answers is a list, and the object? cast applies to it just as to the strings around
-            // it.
-            v[1] = Slot.Of((object?)Answers);
-            v[2] = Slot.Of((object?)Device);
+            v[0] = Slot.Of(Name);
+            v[1] = Slot.Of(Answers);
+            v[2] = Slot.Of(Device);
         }
     }
 
@@ -182,7 +177,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Name);
+            v[0] = Slot.Of(Name);
         }
     }
 
@@ -218,8 +213,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Device);
-            v[1] = Slot.Of((object?)Name);
+            v[0] = Slot.Of(Device);
+            v[1] = Slot.Of(Name);
         }
     }
 
@@ -238,11 +233,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Who and Words are cast; Lost between them goes uncast. Slot 1 is the only
-            // value-typed slot in this request.
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
             v[1] = Slot.Of(Lost);
-            v[2] = Slot.Of((object?)Words);
+            v[2] = Slot.Of(Words);
         }
     }
 
@@ -257,7 +250,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Device);
+            v[0] = Slot.Of(Device);
         }
     }
 
@@ -291,13 +284,11 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Admin at slot 2 is the only Boolean among the five slots; the strings on both sides
-            // are cast to object?.
-            v[0] = Slot.Of((object?)Code);
-            v[1] = Slot.Of((object?)At);
+            v[0] = Slot.Of(Code);
+            v[1] = Slot.Of(At);
             v[2] = Slot.Of(Admin);
-            v[3] = Slot.Of((object?)Words);
-            v[4] = Slot.Of((object?)Device);
+            v[3] = Slot.Of(Words);
+            v[4] = Slot.Of(Device);
         }
     }
 
@@ -316,8 +307,6 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // All, After and Limit are three nullable value slots in that order, none of them
-            // cast.
             v[0] = Slot.Of(All);
             v[1] = Slot.Of(After);
             v[2] = Slot.Of(Limit);
@@ -349,12 +338,12 @@ public static class Asks {
         /// </summary>
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Setting);
-            v[2] = Slot.Of((object?)Name);
-            v[3] = Slot.Of((object?)Picture);
-            v[4] = Slot.Of((object?)Category);
-            v[5] = Slot.Of((object?)Host);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Setting);
+            v[2] = Slot.Of(Name);
+            v[3] = Slot.Of(Picture);
+            v[4] = Slot.Of(Category);
+            v[5] = Slot.Of(Host);
         }
     }
 
@@ -377,10 +366,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Five mixed slots: Who cast, Look uncast, At cast, then After and Limit uncast.
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
             v[1] = Slot.Of(Look);
-            v[2] = Slot.Of((object?)At);
+            v[2] = Slot.Of(At);
             v[3] = Slot.Of(After);
             v[4] = Slot.Of(Limit);
         }
@@ -423,9 +411,9 @@ public static class Asks {
         {
             // Who and Group are both optional Refs at slots 0 and 1; this class does not require
             // either to be set.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Group);
-            v[2] = Slot.Of((object?)Before);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Group);
+            v[2] = Slot.Of(Before);
             v[3] = Slot.Of(Limit);
         }
     }
@@ -449,13 +437,11 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Text);
-            v[2] = Slot.Of((object?)ReplyTo);
-            // Attach is a list of strings at slot 3. The cast binds it to the same Slot.Of
-            // overload as the Refs around it.
-            v[3] = Slot.Of((object?)Attach);
-            v[4] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Text);
+            v[2] = Slot.Of(ReplyTo);
+            v[3] = Slot.Of(Attach);
+            v[4] = Slot.Of(Group);
         }
     }
 
@@ -478,11 +464,11 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Id);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Id);
             v[2] = Slot.Of(Index);
-            v[3] = Slot.Of((object?)To);
-            v[4] = Slot.Of((object?)Group);
+            v[3] = Slot.Of(To);
+            v[4] = Slot.Of(Group);
         }
     }
 
@@ -504,10 +490,10 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Same four-slot layout as React: Who, Id, Text, Group.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Id);
-            v[2] = Slot.Of((object?)Text);
-            v[3] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Id);
+            v[2] = Slot.Of(Text);
+            v[3] = Slot.Of(Group);
         }
     }
 
@@ -527,9 +513,9 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Three Ref slots in a row: Who, Id, Group.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Id);
-            v[2] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Id);
+            v[2] = Slot.Of(Group);
         }
     }
 
@@ -551,10 +537,10 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Same layout as EditMessage; only the Descs constant differs.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Id);
-            v[2] = Slot.Of((object?)Text);
-            v[3] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Id);
+            v[2] = Slot.Of(Text);
+            v[3] = Slot.Of(Group);
         }
     }
 
@@ -571,8 +557,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Group);
         }
     }
 
@@ -611,11 +597,11 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Five slots, with the two Booleans at 2 and 3 between the strings.
-            v[0] = Slot.Of((object?)Address);
-            v[1] = Slot.Of((object?)Name);
+            v[0] = Slot.Of(Address);
+            v[1] = Slot.Of(Name);
             v[2] = Slot.Of(HostsOnly);
             v[3] = Slot.Of(NoIntroductions);
-            v[4] = Slot.Of((object?)MeantFor);
+            v[4] = Slot.Of(MeantFor);
         }
     }
 
@@ -645,12 +631,12 @@ public static class Asks {
         /// </summary>
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Code);
-            v[1] = Slot.Of((object?)Name);
-            v[2] = Slot.Of((object?)Via);
+            v[0] = Slot.Of(Code);
+            v[1] = Slot.Of(Name);
+            v[2] = Slot.Of(Via);
             v[3] = Slot.Of(HostsOnly);
             v[4] = Slot.Of(NoIntroductions);
-            v[5] = Slot.Of((object?)For);
+            v[5] = Slot.Of(For);
         }
     }
 
@@ -684,7 +670,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Id);
+            v[0] = Slot.Of(Id);
         }
     }
 
@@ -724,9 +710,9 @@ public static class Asks {
         {
             // Who and To are both Ref, so swapping them at a positional call compiles and reverses
             // the slots.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)To);
-            v[2] = Slot.Of((object?)Note);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(To);
+            v[2] = Slot.Of(Note);
         }
     }
 
@@ -742,7 +728,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Id);
+            v[0] = Slot.Of(Id);
         }
     }
 
@@ -757,7 +743,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Id);
+            v[0] = Slot.Of(Id);
         }
     }
 
@@ -794,10 +780,10 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Name);
+            v[0] = Slot.Of(Name);
             // People is a list of Ref. A null list and an empty list are different values passed
             // to Slot.Of.
-            v[1] = Slot.Of((object?)People);
+            v[1] = Slot.Of(People);
             v[2] = Slot.Of(ForCall);
         }
     }
@@ -815,8 +801,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
-            // Reach is an uncast Boolean? after the cast Group.
+            v[0] = Slot.Of(Group);
             v[1] = Slot.Of(Reach);
         }
     }
@@ -833,7 +818,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Group);
         }
     }
 
@@ -852,9 +837,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Group);
             // Admins, a list of Ref, sits at slot 1 between the Ref Group and the Boolean Anyway.
-            v[1] = Slot.Of((object?)Admins);
+            v[1] = Slot.Of(Admins);
             v[2] = Slot.Of(Anyway);
         }
     }
@@ -874,10 +859,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
-            // Share sits uncast at slot 1 between two cast values.
+            v[0] = Slot.Of(Group);
             v[1] = Slot.Of(Share);
-            v[2] = Slot.Of((object?)Host);
+            v[2] = Slot.Of(Host);
         }
     }
 
@@ -896,9 +880,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
-            v[1] = Slot.Of((object?)People);
-            v[2] = Slot.Of((object?)Shown);
+            v[0] = Slot.Of(Group);
+            v[1] = Slot.Of(People);
+            v[2] = Slot.Of(Shown);
         }
     }
 
@@ -916,8 +900,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Group and Who are both Ref; only position tells them apart.
-            v[0] = Slot.Of((object?)Group);
-            v[1] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Group);
+            v[1] = Slot.Of(Who);
         }
     }
 
@@ -937,7 +921,7 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Group takes slot 0, ahead of the paging pair After and Limit at 1 and 2.
-            v[0] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Group);
             v[1] = Slot.Of(After);
             v[2] = Slot.Of(Limit);
         }
@@ -960,8 +944,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
-            v[1] = Slot.Of((object?)Name);
+            v[0] = Slot.Of(Group);
+            v[1] = Slot.Of(Name);
             // Introductions and ForCall are both Boolean? at 2 and 3, so swapping them compiles.
             v[2] = Slot.Of(Introductions);
             v[3] = Slot.Of(ForCall);
@@ -985,9 +969,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
-            v[1] = Slot.Of((object?)Who);
-            v[2] = Slot.Of((object?)Shown);
+            v[0] = Slot.Of(Group);
+            v[1] = Slot.Of(Who);
+            v[2] = Slot.Of(Shown);
             // Introduce is the only Boolean in this request, at slot 3.
             v[3] = Slot.Of(Introduce);
         }
@@ -1008,9 +992,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
-            v[1] = Slot.Of((object?)Who);
-            v[2] = Slot.Of((object?)Note);
+            v[0] = Slot.Of(Group);
+            v[1] = Slot.Of(Who);
+            v[2] = Slot.Of(Note);
         }
     }
 
@@ -1029,9 +1013,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
-            v[1] = Slot.Of((object?)Who);
-            v[2] = Slot.Of((object?)Role);
+            v[0] = Slot.Of(Group);
+            v[1] = Slot.Of(Who);
+            v[2] = Slot.Of(Role);
         }
     }
 
@@ -1046,7 +1030,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Group);
         }
     }
 
@@ -1061,7 +1045,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Group);
         }
     }
 
@@ -1086,9 +1070,9 @@ public static class Asks {
         {
             // Moves and To are both lists of byte arrays at slots 1 and 2, so swapping them
             // compiles.
-            v[0] = Slot.Of((object?)Group);
-            v[1] = Slot.Of((object?)Moves);
-            v[2] = Slot.Of((object?)To);
+            v[0] = Slot.Of(Group);
+            v[1] = Slot.Of(Moves);
+            v[2] = Slot.Of(To);
         }
     }
 
@@ -1103,7 +1087,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Group);
         }
     }
 
@@ -1118,7 +1102,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Group);
         }
     }
 
@@ -1152,13 +1136,13 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Group);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Group);
             // Formats and FormatNames are separate lists at slots 2 and 3. This class does not
             // compare their lengths.
-            v[2] = Slot.Of((object?)Formats);
-            v[3] = Slot.Of((object?)FormatNames);
-            v[4] = Slot.Of((object?)Ring);
+            v[2] = Slot.Of(Formats);
+            v[3] = Slot.Of(FormatNames);
+            v[4] = Slot.Of(Ring);
         }
     }
 
@@ -1181,8 +1165,8 @@ public static class Asks {
         {
             // The same two lists as in CallStart, but here they open the layout at slots 0 and 1,
             // followed by two Booleans.
-            v[0] = Slot.Of((object?)Formats);
-            v[1] = Slot.Of((object?)FormatNames);
+            v[0] = Slot.Of(Formats);
+            v[1] = Slot.Of(FormatNames);
             v[2] = Slot.Of(Reach);
             v[3] = Slot.Of(Join);
         }
@@ -1221,7 +1205,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Text);
+            v[0] = Slot.Of(Text);
         }
     }
 
@@ -1251,8 +1235,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Path is cast at slot 0; After and Limit follow uncast at 1 and 2.
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
             v[1] = Slot.Of(After);
             v[2] = Slot.Of(Limit);
         }
@@ -1269,7 +1252,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
         }
     }
 
@@ -1289,8 +1272,8 @@ public static class Asks {
         {
             // From and To are both strings, so a swapped pair compiles and writes the paths into
             // each other's slots.
-            v[0] = Slot.Of((object?)From);
-            v[1] = Slot.Of((object?)To);
+            v[0] = Slot.Of(From);
+            v[1] = Slot.Of(To);
         }
     }
 
@@ -1306,7 +1289,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
         }
     }
 
@@ -1324,8 +1307,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Same two-string layout as Move: From at 0, To at 1.
-            v[0] = Slot.Of((object?)From);
-            v[1] = Slot.Of((object?)To);
+            v[0] = Slot.Of(From);
+            v[1] = Slot.Of(To);
         }
     }
 
@@ -1343,8 +1326,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Same From-then-To layout as Copy and Move.
-            v[0] = Slot.Of((object?)From);
-            v[1] = Slot.Of((object?)To);
+            v[0] = Slot.Of(From);
+            v[1] = Slot.Of(To);
         }
     }
 
@@ -1363,8 +1346,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Path);
-            v[1] = Slot.Of((object?)To);
+            v[0] = Slot.Of(Path);
+            v[1] = Slot.Of(To);
             // Version is the only value-typed slot here. Leaving it null gives a null Int64?,
             // distinct from version 0.
             v[2] = Slot.Of(Version);
@@ -1385,8 +1368,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Here the order is From then Path, not From then To.
-            v[0] = Slot.Of((object?)From);
-            v[1] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(From);
+            v[1] = Slot.Of(Path);
         }
     }
 
@@ -1407,11 +1390,11 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
             // Paths, a list of strings, sits at slot 1 between the Ref Who and the string Text.
-            v[1] = Slot.Of((object?)Paths);
-            v[2] = Slot.Of((object?)Text);
-            v[3] = Slot.Of((object?)Group);
+            v[1] = Slot.Of(Paths);
+            v[2] = Slot.Of(Text);
+            v[3] = Slot.Of(Group);
         }
     }
 
@@ -1426,7 +1409,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
         }
     }
 
@@ -1486,7 +1469,7 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Same layout as Files: Path, After, Limit.
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
             v[1] = Slot.Of(After);
             v[2] = Slot.Of(Limit);
         }
@@ -1505,8 +1488,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Path);
-            // Same rule as in Save: Version goes uncast, and null is distinct from 0.
+            v[0] = Slot.Of(Path);
+            // Same rule as in Save: null is distinct from 0.
             v[1] = Slot.Of(Version);
         }
     }
@@ -1522,7 +1505,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
         }
     }
 
@@ -1537,7 +1520,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
         }
     }
 
@@ -1552,7 +1535,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Mode);
+            v[0] = Slot.Of(Mode);
         }
     }
 
@@ -1569,9 +1552,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Keep is a string at 0 and Space a Ref at 1, both cast.
-            v[0] = Slot.Of((object?)Keep);
-            v[1] = Slot.Of((object?)Space);
+            v[0] = Slot.Of(Keep);
+            v[1] = Slot.Of(Space);
         }
     }
 
@@ -1627,7 +1609,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Space);
+            v[0] = Slot.Of(Space);
         }
     }
 
@@ -1659,12 +1641,10 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Who, a list of Ref, fills slot 0. Threshold and Delay follow as uncast Int64?
-            // values, and Words closes at slot 3.
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
             v[1] = Slot.Of(Threshold);
             v[2] = Slot.Of(Delay);
-            v[3] = Slot.Of((object?)Words);
+            v[3] = Slot.Of(Words);
         }
     }
 
@@ -1679,7 +1659,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Fingerprint);
+            v[0] = Slot.Of(Fingerprint);
         }
     }
 
@@ -1694,7 +1674,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
         }
     }
 
@@ -1722,8 +1702,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)At);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(At);
         }
     }
 
@@ -1738,7 +1718,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
         }
     }
 
@@ -1757,10 +1737,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Who, Fingerprint, then the uncast Understood. GuardingEndorse and GuardingConfirm
-            // use the same three-slot layout.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Fingerprint);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Fingerprint);
             v[2] = Slot.Of(Understood);
         }
     }
@@ -1779,8 +1757,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Who and Fingerprint as in the other Guarding requests, with no Understood slot.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Fingerprint);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Fingerprint);
         }
     }
 
@@ -1795,7 +1773,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
         }
     }
 
@@ -1815,8 +1793,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Same layout as GuardingConfirmChange.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Fingerprint);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Fingerprint);
             v[2] = Slot.Of(Understood);
         }
     }
@@ -1837,8 +1815,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Same layout as GuardingConfirmChange and GuardingEndorse.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Fingerprint);
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Fingerprint);
             v[2] = Slot.Of(Understood);
         }
     }
@@ -1868,8 +1846,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Code is a string at 0 and Identity a Ref at 1; either may be left null.
-            v[0] = Slot.Of((object?)Code);
-            v[1] = Slot.Of((object?)Identity);
+            v[0] = Slot.Of(Code);
+            v[1] = Slot.Of(Identity);
         }
     }
 
@@ -1884,7 +1862,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)At);
+            v[0] = Slot.Of(At);
         }
     }
 
@@ -1928,7 +1906,6 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Two value-typed slots, both uncast: a Boolean at 0 and an Int64 at 1.
             v[0] = Slot.Of(WithoutAccount);
             v[1] = Slot.Of(LostAt);
         }
@@ -1947,8 +1924,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Name);
-            v[1] = Slot.Of((object?)UpTo);
+            v[0] = Slot.Of(Name);
+            v[1] = Slot.Of(UpTo);
         }
     }
 
@@ -1963,7 +1940,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Words);
+            v[0] = Slot.Of(Words);
         }
     }
 
@@ -1995,9 +1972,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Words);
-            v[1] = Slot.Of((object?)At);
-            v[2] = Slot.Of((object?)Key);
+            v[0] = Slot.Of(Words);
+            v[1] = Slot.Of(At);
+            v[2] = Slot.Of(Key);
         }
     }
 
@@ -2013,7 +1990,7 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // To is a single byte array, held by reference like Key in RestoreFromHost.
-            v[0] = Slot.Of((object?)To);
+            v[0] = Slot.Of(To);
         }
     }
 
@@ -2029,7 +2006,7 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // To is a list of byte arrays, all written into a single slot.
-            v[0] = Slot.Of((object?)To);
+            v[0] = Slot.Of(To);
         }
     }
 
@@ -2047,8 +2024,7 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             v[0] = Slot.Of(All);
-            // All is an uncast Boolean at slot 0, followed by Who as a cast Ref.
-            v[1] = Slot.Of((object?)Who);
+            v[1] = Slot.Of(Who);
         }
     }
 
@@ -2083,7 +2059,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Mode);
+            v[0] = Slot.Of(Mode);
         }
     }
 
@@ -2100,9 +2076,8 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Mine goes uncast at slot 0 and Name cast at slot 1.
             v[0] = Slot.Of(Mine);
-            v[1] = Slot.Of((object?)Name);
+            v[1] = Slot.Of(Name);
         }
     }
 
@@ -2118,7 +2093,7 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Addresses is a list, so null and an empty list are distinct here.
-            v[0] = Slot.Of((object?)Addresses);
+            v[0] = Slot.Of(Addresses);
         }
     }
 
@@ -2144,7 +2119,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Addr);
+            v[0] = Slot.Of(Addr);
         }
     }
 
@@ -2159,7 +2134,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Addr);
+            v[0] = Slot.Of(Addr);
         }
     }
 
@@ -2198,11 +2173,9 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Who and Devices are cast at 0 and 1; the two Int64? counts follow uncast.
-            v[0] = Slot.Of((object?)Who);
-            v[1] = Slot.Of((object?)Devices);
-            // Envelopes and RelayMb are Int64? and go uncast, so 0 is written as 0, not as an
-            // unset argument.
+            v[0] = Slot.Of(Who);
+            v[1] = Slot.Of(Devices);
+            // Envelopes and RelayMb are Int64?, so 0 is written as 0, not as an unset argument.
             v[2] = Slot.Of(Envelopes);
             v[3] = Slot.Of(RelayMb);
         }
@@ -2219,7 +2192,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
         }
     }
 
@@ -2234,7 +2207,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Who);
+            v[0] = Slot.Of(Who);
         }
     }
 
@@ -2286,12 +2259,12 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Id here is Int64?, unlike the Ref ids of other requests, so it is passed uncast.
+            // Id here is Int64?, unlike the Ref ids of other requests.
             v[0] = Slot.Of(Id);
             v[1] = Slot.Of(Yes);
-            v[2] = Slot.Of((object?)People);
-            v[3] = Slot.Of((object?)Role);
-            v[4] = Slot.Of((object?)Space);
+            v[2] = Slot.Of(People);
+            v[3] = Slot.Of(Role);
+            v[4] = Slot.Of(Space);
         }
     }
 
@@ -2324,7 +2297,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Id);
+            v[0] = Slot.Of(Id);
         }
     }
 
@@ -2357,7 +2330,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            v[0] = Slot.Of((object?)Space);
+            v[0] = Slot.Of(Space);
         }
     }
 
@@ -2389,8 +2362,7 @@ public static class Asks {
 
         internal override void WireValues(Slot[] v)
         {
-            // Four slots: Path cast, then After, Limit and Hidden uncast.
-            v[0] = Slot.Of((object?)Path);
+            v[0] = Slot.Of(Path);
             v[1] = Slot.Of(After);
             v[2] = Slot.Of(Limit);
             v[3] = Slot.Of(Hidden);
@@ -2411,8 +2383,8 @@ public static class Asks {
         internal override void WireValues(Slot[] v)
         {
             // Path and Id are both optional, and this class requires neither to be set.
-            v[0] = Slot.Of((object?)Path);
-            v[1] = Slot.Of((object?)Id);
+            v[0] = Slot.Of(Path);
+            v[1] = Slot.Of(Id);
         }
     }
 }

@@ -30,7 +30,7 @@ public static class Blake3
             for (var i = 0; i < 16; i++) words[i] = BitConverter.ToUInt32(block, 4 * i);
             // The first block carries ChunkStart and the last carries ChunkEnd and Root; a lone
             // block carries all three, 11.
-            var flags = (uint)((b == 0 ? ChunkStart : 0) | (b == blocks - 1 ? (ChunkEnd | Root) : 0));
+            var flags = (b == 0 ? ChunkStart : 0) | (b == blocks - 1 ? (ChunkEnd | Root) : 0);
             // The length passed is the real byte count of the piece, not the padded 64.
             Compress(cv, words, (uint)piece.Length, flags, last);
             // The first eight output words are the chaining value for the next block.
@@ -71,9 +71,9 @@ public static class Blake3
         for (var i = 0; i < 8; i++) { s[i] ^= s[i + 8]; s[i + 8] ^= cv[i]; }
     }
 
-    static void G(uint[] s, int a, int b, int cIdx, int d, uint x, uint y)
+    static void G(uint[] s, int a, int b, int c, int d, uint x, uint y)
     {
-        s[a] += s[b] + x; s[d] = uint.RotateRight(s[d] ^ s[a], 16); s[cIdx] += s[d]; s[b] = uint.RotateRight(s[b] ^ s[cIdx], 12);
-        s[a] += s[b] + y; s[d] = uint.RotateRight(s[d] ^ s[a], 8); s[cIdx] += s[d]; s[b] = uint.RotateRight(s[b] ^ s[cIdx], 7);
+        s[a] += s[b] + x; s[d] = uint.RotateRight(s[d] ^ s[a], 16); s[c] += s[d]; s[b] = uint.RotateRight(s[b] ^ s[c], 12);
+        s[a] += s[b] + y; s[d] = uint.RotateRight(s[d] ^ s[a], 8); s[c] += s[d]; s[b] = uint.RotateRight(s[b] ^ s[c], 7);
     }
 }

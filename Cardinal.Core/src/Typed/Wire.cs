@@ -59,7 +59,7 @@ public static class Wire
 
     /// <summary>The sole return of its call. Raises <see cref="ServiceError"/> when the
     /// service says no, and <see cref="NotAsDeclared"/>.</summary>
-    public static R Reply<R>(Args<R> args, ReadOnlySpan<byte> message) where R : WireRecord => (R)(object)Reply(args.Request.Reply, message);
+    public static R Reply<R>(Args<R> args, ReadOnlySpan<byte> message) where R : WireRecord => (R)Reply(args.Request.Reply, message);
 
     /// <summary>The reply to these request arguments, without their type. Raises
     /// <see cref="ServiceError"/> when the service says no, and <see cref="NotAsDeclared"/>.</summary>
@@ -67,7 +67,7 @@ public static class Wire
         ? throw new ArgumentException(request.WireName + " is not a request's arguments")
         : Reply(q.ReplyDesc, message);
 
-    internal static R Said<R>(Desc<R> desc, ReadOnlySpan<byte> message) where R : WireRecord => (R)(object)Reply(desc, message);
+    internal static R Said<R>(Desc<R> desc, ReadOnlySpan<byte> message) where R : WireRecord => (R)Reply(desc, message);
 
     internal static WireRecord Reply(Desc desc, ReadOnlySpan<byte> message)
     {
@@ -282,7 +282,7 @@ public static class Wire
         // A numeric cursor is stored as a number slot and anything else as an object, matching the
         // forms NextOf gives back.
         v[r.Page == Page.Before ? r.Before : r.After] = cursor is long n ? Slot.Of(n) : Slot.Of(cursor);
-        return (Args<R>)(object)r.Make(v);
+        return (Args<R>)r.Make(v);
     }
 
     /// <summary>The cursor of the next page when the service says there is more, else null.</summary>
@@ -301,7 +301,7 @@ public static class Wire
         // From can then store the cursor as the parameter's type expects.
         return r.ReplyDesc.Fields[r.Next].Type.Code switch
         {
-            Code.Bytes => t.Code == Code.Ref ? new Ref.Id((byte[])v[r.Next].O) : (object)v[r.Next].O,
+            Code.Bytes => t.Code == Code.Ref ? new Ref.Id((byte[])v[r.Next].O) : v[r.Next].O,
             Code.Uint or Code.Int => v[r.Next].N,
             _ => v[r.Next].O,
         };
@@ -335,7 +335,7 @@ public static class Wire
             last?.CopyTo(n, first?.Length ?? 0);
             old[i] = Slot.Of(n);
         }
-        return (R)(object)r.ReplyDesc.Make(old);
+        return (R)r.ReplyDesc.Make(old);
     }
 
     /// <summary>The joined reply as a whole: no more to come, and no cursor.</summary>
@@ -353,7 +353,7 @@ public static class Wire
         {
             v[r.Next] = default;
         }
-        return (R)(object)r.ReplyDesc.Make(v);
+        return (R)r.ReplyDesc.Make(v);
     }
 
     /// <summary>The bytes a varint of this value takes.</summary>
@@ -885,7 +885,7 @@ public static class Wire
                     {
                         throw Wrong(desc, f, "text");
                     }
-                    return Slot.Of((object)Text(n));
+                    return Slot.Of(Text(n));
                 case Code.Bytes:
                     if (type != 2)
                     {
@@ -895,7 +895,7 @@ public static class Wire
                     {
                         throw Wrong(desc, f, $"{ty.Size} bytes, not {n}");
                     }
-                    return Slot.Of((object)Take(n).ToArray());
+                    return Slot.Of(Take(n).ToArray());
                 case Code.Uint:
                     if (type != 0)
                     {
@@ -920,23 +920,23 @@ public static class Wire
                 case Code.Ref:
                     return type switch
                     {
-                        2 => Slot.Of((object)new Ref.Id(Take(n).ToArray())),
-                        3 => Slot.Of((object)new Ref.Typed(Text(n))),
+                        2 => Slot.Of(new Ref.Id(Take(n).ToArray())),
+                        3 => Slot.Of(new Ref.Typed(Text(n))),
                         _ => throw Wrong(desc, f, "text or bytes"),
                     };
                 case Code.Kind:
                     return type switch
                     {
-                        0 => Slot.Of((object)new Kind.Number((long)n)),
-                        2 => Slot.Of((object)new Kind.Named(Take(n).ToArray())),
+                        0 => Slot.Of(new Kind.Number((long)n)),
+                        2 => Slot.Of(new Kind.Named(Take(n).ToArray())),
                         _ => throw Wrong(desc, f, "a uint or bytes"),
                     };
                 case Code.Scalar:
                     return type switch
                     {
-                        0 => Slot.Of((object)new Scalar.Int((long)n)),
-                        1 => Slot.Of((object)new Scalar.Int(-1 - (long)n)),
-                        3 => Slot.Of((object)new Scalar.Text(Text(n))),
+                        0 => Slot.Of(new Scalar.Int((long)n)),
+                        1 => Slot.Of(new Scalar.Int(-1 - (long)n)),
+                        3 => Slot.Of(new Scalar.Text(Text(n))),
                         _ => throw Wrong(desc, f, "an int or text"),
                     };
                 case Code.List:
@@ -980,7 +980,7 @@ public static class Wire
                                     break;
                             }
                         }
-                        return Slot.Of((object)list);
+                        return Slot.Of(list);
                     }
                 default:
                     {
@@ -997,7 +997,7 @@ public static class Wire
                             throw new Malformed("length_exceeds_input");
                         }
                         var d = ty.Desc;
-                        return Slot.Of((object)d.Make(Fields(d, n, depth, null, 0)));
+                        return Slot.Of(d.Make(Fields(d, n, depth, null, 0)));
                     }
             }
         }

@@ -216,13 +216,13 @@ public sealed class CallLine : IAsyncDisposable
                 continue;
             }
 
-            if (frame is Typed.Records.CallMedia.Frame frame_)
+            if (frame is Typed.Records.CallMedia.Frame videoFrame)
             {
                 if (video is null) continue;
                 // Frames in any other format are skipped without a callback.
-                if (!frame_.Format.AsSpan().SequenceEqual(Formats.VideoName)) continue;
+                if (!videoFrame.Format.AsSpan().SequenceEqual(Formats.VideoName)) continue;
                 // A size that is missing or outside 0..2 is passed on as 0.
-                video(VoiceOf(frame_.From), frame_.Size is { } s and >= 0 and <= 2 ? (int)frame_.Size : 0, frame_.Frame_);
+                video(VoiceOf(videoFrame.From), videoFrame.Size is { } s and >= 0 and <= 2 ? (int)videoFrame.Size : 0, videoFrame.Frame_);
                 continue;
             }
 
@@ -246,10 +246,10 @@ public sealed class CallLine : IAsyncDisposable
             if (payload.Length < 4) continue;
 
             var voice = VoiceOf(audio.From);
-            if (!voices.TryGetValue(voice, out var heard_))
+            if (!voices.TryGetValue(voice, out var speaker))
             {
-                heard_ = new Voice(voice.Length > 0);
-                voices[voice] = heard_;
+                speaker = new Voice(voice.Length > 0);
+                voices[voice] = speaker;
             }
 
             // The sequence number, big-endian, exactly as SendFrameAsync wrote it.
@@ -257,7 +257,7 @@ public sealed class CallLine : IAsyncDisposable
 
             // Voice decides how many PCM blocks this frame releases, possibly none. Each one goes
             // to heard in the order it is given.
-            foreach (var pcm in heard_.Take(n, payload[4..]))
+            foreach (var pcm in speaker.Take(n, payload[4..]))
                 heard(voice, pcm);
         }
     }

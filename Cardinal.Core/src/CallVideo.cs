@@ -314,9 +314,8 @@ public sealed class CallVideo : IAsyncDisposable
                     }
                     else
                     {
-                    // This camera is the fitted picture, not the field.
-                    var camera = Pictures.Fit(latest, Width, Height);
-                    Volatile.Write(ref mine, Mine(camera, viewports));
+                    var fitted = Pictures.Fit(latest, Width, Height);
+                    Volatile.Write(ref mine, Mine(fitted, viewports));
                     reticle = viewports.Reticle(Width, Height);
                     // Made only when there is somebody to send it to.
                     if (!theyTake)
@@ -329,7 +328,7 @@ public sealed class CallVideo : IAsyncDisposable
                     catch (InvalidOperationException) { Volatile.Write(ref trouble, "Cardinal cannot use this computer's camera, so they cannot see you."); continue; }
                     // Never asked for a key here, so two-person key frames come only from
                     // KeyEvery.
-                    if (encoder.Encode(Pictures.ToI420(camera), false) is { } encoded)
+                    if (encoder.Encode(Pictures.ToI420(fitted), false) is { } encoded)
                     {
                         Interlocked.Increment(ref pictures);
                         foreach (var packet in packetizer.Packets(encoded.Data, stamp))

@@ -186,11 +186,11 @@ public sealed class Faces
         int Rows(int c) => (n + c - 1) / c;
         (double Width, double Height) Sizes(int c) =>
             ((w - (c - 1) * Gap) / c, (h - (Rows(c) - 1) * Gap) / Rows(c));
-        double Side(int c) { var (width, height) = Sizes(c); return Math.Min(width, height * 16 / 9) is var side ? side * side : 0; }
+        double Area(int c) { var (width, height) = Sizes(c); var side = Math.Min(width, height * 16 / 9); return side * side; }
         var cols = 1;
         // Strict `>` keeps the fewer columns on a tie. At 1280x720 with 4 tiles, 2 columns give a
         // 633-wide picture against 421 for 3, so 2 wins.
-        for (var c = 2; c <= n; c++) if (Side(c) > Side(cols)) cols = c;
+        for (var c = 2; c <= n; c++) if (Area(c) > Area(cols)) cols = c;
         var (width, height) = Sizes(cols);
         var rows = Rows(cols);
         var boxes = new List<Box>(n);

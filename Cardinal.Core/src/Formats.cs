@@ -57,7 +57,7 @@ public sealed class Vp8Packetizer
     {
         // 1000 - 12 - 4 leaves 984 payload bytes, so a 2000-byte frame goes as 984, 984 and 32.
         var room = MostBytes - Header - Descriptor;
-        var out_ = new List<byte[]>();
+        var packets = new List<byte[]>();
         // The loop runs at least once, so an empty frame still yields one 16-byte packet, flagged
         // both first and last.
         for (var at = 0; ;)
@@ -81,7 +81,7 @@ public sealed class Vp8Packetizer
             p[14] = (byte)(0x80 | picture >> 8);
             p[15] = (byte)picture;
             Array.Copy(frame, at, p, Header + Descriptor, take);
-            out_.Add(p);
+            packets.Add(p);
             // Wraps from 65535 to 0, as RTP sequence numbers do.
             seq++;
             at += take;
@@ -90,7 +90,7 @@ public sealed class Vp8Packetizer
         }
         // Advances once per frame, not per packet, and wraps within 15 bits.
         picture = (ushort)((picture + 1) & 0x7FFF);
-        return out_;
+        return packets;
     }
 }
 
@@ -122,7 +122,7 @@ public sealed class Vp8Reassembler
     {
         var got = new List<Vp8Frame>();
         // Packets too short, of another version or of another payload type yield nothing.
-        if (!Parse(packet, out var ts, out var source, out var part))
+        if (!Parse(packet, out var rawSeq, out var source, out var part))
             return got;
         // A new SSRC is a new stream. Everything held is dropped, and a key frame is awaited.
         if (ssrc != source)
@@ -133,9 +133,9 @@ public sealed class Vp8Reassembler
         long seq;
         if (highest is { } top)
         {
-            // ts holds the 16-bit sequence number here. d is its signed distance from the newest:
-            // newest 65535 and ts 2 give d = 3, so seq becomes 65538.
-            var d = (short)(ushort)(ts - (ushort)top);
+            // d is the 16-bit sequence number's signed distance from the newest: newest 65535 and
+            // rawSeq 2 give d = 3, so seq becomes 65538.
+            var d = (short)(ushort)(rawSeq - (ushort)top);
             seq = top + d;
             // A jump over 3000 either way is taken as a restart, with numbering begun from the raw
             // number.
@@ -143,10 +143,10 @@ public sealed class Vp8Reassembler
             {
                 Reset();
                 ssrc = source;
-                seq = ts;
+                seq = rawSeq;
             }
         }
-        else seq = ts;
+        else seq = rawSeq;
         // Packets at or before what was already handed over are late or repeated, and are dropped.
         // A repeat of one still held replaces it.
         if (givenTo is { } old && seq <= old)

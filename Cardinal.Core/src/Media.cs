@@ -26,7 +26,7 @@ public sealed class Jitter
 
     public List<byte[]?> Push(uint seq, byte[] frame)
     {
-        var out1 = new List<byte[]?>();
+        var given = new List<byte[]?>();
         // Distance is larger minus smaller so the unsigned subtraction cannot wrap. A forward jump
         // past Far always starts over.
         if (next is { } at && Math.Max(seq, at) - Math.Min(seq, at) > Far)
@@ -39,7 +39,7 @@ public sealed class Jitter
                 // A run of old packets in a row is taken as the caller starting again.
                 behind = behind.Count > 0 && seq == behind.Seq + 1 ? (seq, behind.Count + 1) : (seq, 1);
                 if (behind.Count <= WaitForLost)
-                    return out1;
+                    return given;
             }
             held.Clear();
             next = null;
@@ -48,13 +48,13 @@ public sealed class Jitter
         var index = next ?? seq;
         // Late or repeated packets below the next one due are dropped.
         if (seq < index)
-            return out1;
+            return given;
         held[seq] = frame;
         while (true)
         {
             if (held.Remove(index, out var code))
             {
-                out1.Add(code);
+                given.Add(code);
                 index++;
             }
             else if (held.Count > WaitForLost)
@@ -68,7 +68,7 @@ public sealed class Jitter
                     index = first;
                 else
                 {
-                    out1.Add(null);
+                    given.Add(null);
                     index++;
                 }
             }
@@ -76,7 +76,7 @@ public sealed class Jitter
                 break;
         }
         next = index;
-        return out1;
+        return given;
     }
 }
 
@@ -103,7 +103,7 @@ public sealed class Voice
     /// <summary>A missing frame is one that was lost: concealed by the decoder and counted.</summary>
     public List<short[]> Take(uint seq, byte[] packet)
     {
-        var out1 = new List<short[]>();
+        var blocks = new List<short[]>();
         foreach (var code in jitter.Push(seq, packet))
         {
             var pcm = new short[CallLine.FrameSamples];
@@ -123,9 +123,9 @@ public sealed class Voice
             // Concealed frames are counted in Lost and in Frames both.
             if (code is null) Lost++;
             Frames++;
-            out1.Add(pcm[..n]);
+            blocks.Add(pcm[..n]);
         }
-        return out1;
+        return blocks;
     }
 }
 

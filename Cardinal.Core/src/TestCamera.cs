@@ -42,26 +42,26 @@ public sealed class TestCamera : ICamera, IDisposable
         // At least 1, so a width under 8 does not divide by zero. At 640 a stripe is 80 px, so the
         // bars move one stripe a second.
         var stripe = Math.Max(1, this.width / bars.Length);
-        var radius = Math.Min(this.width, this.height) / 4;
-        // Half of radius, so the circle drawn is radius across: 90 px at 640 × 360.
-        var cy = radius / 2.0;
+        var diameter = Math.Min(this.width, this.height) / 4;
+        // Half of the diameter, so the circle drawn is 90 px across at 640 × 360.
+        var radius = diameter / 2.0;
 
         // The circle orbits, so that a frame a few frames late is a picture of
         // somewhere else and not just a blurry one.
         var turn = seconds * 1.5;
         // An ellipse a third of each side out from the centre, at 1.5 rad/s, about 4.2 s a turn.
-        // centerX and centerY are the top-left of the circle's box, not its middle.
-        var centerX = (int)(this.width / 2 + (Math.Cos(turn) * this.width / 3)) - radius / 2;
-        var centerY = (int)(this.height / 2 + (Math.Sin(turn) * this.height / 3)) - radius / 2;
+        // left and top are the top-left of the circle's box, not its middle.
+        var left = (int)(this.width / 2 + (Math.Cos(turn) * this.width / 3)) - diameter / 2;
+        var top = (int)(this.height / 2 + (Math.Sin(turn) * this.height / 3)) - diameter / 2;
 
         for (var y = 0; y < this.height; y++)
         for (var x = 0; x < this.width; x++)
         {
             var color = bars[(((x + offset) / stripe) % bars.Length)];
 
-            var dx = x - centerX - cy + 0.5;
-            var dy = y - centerY - cy + 0.5;
-            var inside = (dx * dx) + (dy * dy) <= cy * cy;
+            var dx = x - left - radius + 0.5;
+            var dy = y - top - radius + 0.5;
+            var inside = (dx * dx) + (dy * dy) <= radius * radius;
 
             var i = (y * this.width + x) * 4;
             // Orange passes IsCircle, which no bar does, since every bar's green is 0, 40 or 255.

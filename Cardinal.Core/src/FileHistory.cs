@@ -97,9 +97,8 @@ public static class FileHistory
       var t     = v.Time is { } at ? Words.When(at, now) : "";
       // The current revision always says Now, after its time when that is known. An older revision
       // with no time falls back to its number, e.g. "Version 3".
-      var title = v.Current ? (t.Length == 0 ? "Now" : t + " · Now")
-                             : (t.Length == 0 ? $"Version {v.Version}" : t);
-      return title;
+      return v.Current ? (t.Length == 0 ? "Now" : t + " · Now")
+                       : (t.Length == 0 ? $"Version {v.Version}" : t);
    }
 
    /// <summary>Where one revision came from, and how big it was, under what it is.</summary>
@@ -152,13 +151,13 @@ public static class FileHistory
    }
 
    /// <summary>Where a thing came back names the way it was kept, when something else had the name by then.</summary>
-   public static string UndeletedNote(string name, string nowAt)
+   public static string UndeletedNote(string name, string restoredPath)
    {
       // Only the last segment of the new path is compared, and a null path counts as empty. For
       // example, "docs/report (1).txt" for "report.txt" gives "Restored as report (1).txt". A
       // trailing slash leaves an empty segment, which gives "Restored report.txt".
-      var now = (nowAt ?? "").Split('/').Last();
-      return now.Length == 0 || now == name ? "Restored " + name : "Restored as " + now;
+      var restoredName = (restoredPath ?? "").Split('/').Last();
+      return restoredName.Length == 0 || restoredName == name ? "Restored " + name : "Restored as " + restoredName;
    }
 
    /// <summary>What was deleted from the last folder of <paramref name="path"/>.</summary>
@@ -166,8 +165,8 @@ public static class FileHistory
    {
       // Empty segments are skipped, so "docs/reports/" gives "reports". An empty path or "/" gives
       // the fallback.
-      var in_ = path.Split('/').LastOrDefault(p => p.Length > 0);
-      return in_ == null ? "What was deleted from your files" : "What was deleted from " + in_;
+      var folder = path.Split('/').LastOrDefault(p => p.Length > 0);
+      return folder == null ? "What was deleted from your files" : "What was deleted from " + folder;
    }
 
    /// <summary>A path on this device for an old revision of a file, and the same one for every time after.</summary>
@@ -178,7 +177,7 @@ public static class FileHistory
       return System.IO.Path.Combine(kept, $"version-{Fnv(path):x16}-{version}", LocalFile.Name(name) is var n && n.Length > 0 ? n : "file");
    }
 
-   private static ulong Fnv(string SurePath)
+   private static ulong Fnv(string path)
    {
       // These are the 64-bit FNV-1a parameters: xor each byte, then multiply. Swapping the two
       // steps or changing a constant moves every stored revision. The multiply relies on unchecked
@@ -187,7 +186,7 @@ public static class FileHistory
       var         hash  = Basis;
       // UTF-8 bytes keep the hash the same across runs, unlike string.GetHashCode, which changes
       // per process.
-      foreach (var b in System.Text.Encoding.UTF8.GetBytes(SurePath))
+      foreach (var b in System.Text.Encoding.UTF8.GetBytes(path))
          hash = (hash ^ b) * Prime;
       return hash;
    }

@@ -75,7 +75,7 @@ public sealed record FileEntry(
 
     // Whether this entry is a plain file or folder: none of the three shared
     // kinds.
-    public bool Handled => Category != true && Who == null && Group == null;
+    public bool Plain => Category != true && Who == null && Group == null;
 
     /// <summary>
     /// What a listing shows of one file, a folder advertising the people and
@@ -138,7 +138,7 @@ public static class LocalFile
         // Backslashes are turned into slashes first, so a path in either style keeps only its last
         // part: "dir\\con.txt" becomes "con.txt". Characters below a space and the seven listed
         // are each replaced by one underscore, and only then are trailing spaces and dots trimmed.
-        var base_ = new string(name
+        var fileName = new string(name
             .Replace('\\', '/')
             .Split('/')[^1]
             .Select(c => c < ' ' || "<>:\"|?*".Contains(c) ? '_' : c)
@@ -146,12 +146,12 @@ public static class LocalFile
             .TrimEnd(' ', '.');
         // A name ending in a slash, or made only of dots and spaces, such as "a/" or "...", is
         // empty by now and takes "file".
-        if (base_.Length == 0) return "file";
+        if (fileName.Length == 0) return "file";
         // Only the text before the first dot is checked, lower-cased, so "COM1.tar.gz" becomes
         // "_COM1.tar.gz". A name starting with a dot checks an empty part and is kept as it is.
-        return Taken.Contains(base_.Split('.')[0].ToLowerInvariant())
-            ? $"_{base_}"
-            : base_;
+        return Taken.Contains(fileName.Split('.')[0].ToLowerInvariant())
+            ? $"_{fileName}"
+            : fileName;
     }
 
     /// <summary>
@@ -180,7 +180,7 @@ public static class Thumbs
     /// <summary>
     /// Under on-demand retention only pictures no bigger than this are drawn.
     /// </summary>
-    public const long KeptAsTheyCome = 16777216L;
+    public const long OnDemandAtMost = 16777216L;
 
     static string Extension(string name)
     {
@@ -202,7 +202,7 @@ public static class Thumbs
         f.Who == null && f.Group == null &&
         (IsPicture(f.Name) || IsPdf(f.Name)) &&
         f.Size.GetValueOrDefault() is var size && size <= AtMost &&
-        (retention != "on-demand" || (IsPicture(f.Name) && size <= KeptAsTheyCome));
+        (retention != "on-demand" || (IsPicture(f.Name) && size <= OnDemandAtMost));
 
     /// <summary>
     /// The name a thumbnail of this file is stored under, unique enough to

@@ -175,7 +175,7 @@ public static class Guardians
         if (r.InEffect)
             return new GuardedRecovery(name, print, "",
                 $"{name} is back, on their new device.", null, null, r.Caution, false);
-        var weakened = r.Endorsed;
+        var endorsed = r.Endorsed;
         var at = r.ConfirmFromMs;
         string text;
         Heed? act = null;
@@ -194,10 +194,10 @@ public static class Guardians
                 act = Heed.Confirm;
             }
         else if (r.EndorsedByMe == true)
-            text = $"{name} is recovering on a new device. You agreed; {weakened} of the {threshold} needed have.";
+            text = $"{name} is recovering on a new device. You agreed; {endorsed} of the {threshold} needed have.";
         else
             {
-                text = $"{name} is recovering on a new device: {weakened} of the {threshold} needed agreed. Agree only once {name} has read you, themselves, the five words their new device shows.";
+                text = $"{name} is recovering on a new device: {endorsed} of the {threshold} needed agreed. Agree only once {name} has read you, themselves, the five words their new device shows.";
                 act = Heed.Endorse;
             }
         var dissent = r.Objected ? "One of " + name + "'s own devices said it is not them, so the wait is twice as long." : null;

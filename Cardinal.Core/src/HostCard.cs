@@ -209,12 +209,12 @@ public sealed record HostCard(
     {
         // Names match by prefix, so hex of different lengths still groups together. OrderBy is
         // stable, so cards with equal instants keep their input order.
-        var held = cards.Where(c => c.Is(who)).OrderBy(c => c.PlacedAt).Select(c => c with { Live = false }).ToList();
+        var theirs = cards.Where(c => c.Is(who)).OrderBy(c => c.PlacedAt).Select(c => c with { Live = false }).ToList();
         // Only the newest card can be live, and only while it is still an offer. An accepted
         // newest card stays a line.
-        if (held.Count > 0 && held[^1].State == CardState.Offered)
-            held[^1] = held[^1] with { Live = true };
-        return held;
+        if (theirs.Count > 0 && theirs[^1].State == CardState.Offered)
+            theirs[^1] = theirs[^1] with { Live = true };
+        return theirs;
     }
 
     /// <summary>Weave a person's cards into the messages already said, without
@@ -242,8 +242,8 @@ public sealed record HostCard(
             {
                 null => 0,
                 var a when
-                    Id.TryHex(a, out var holder)
-                    && ordered.FindIndex(x => !x.IsCard && x.Id == holder) is var p and >= 0
+                    Id.TryHex(a, out var afterId)
+                    && ordered.FindIndex(x => !x.IsCard && x.Id == afterId) is var p and >= 0
                     => p + 1,
                 _ => ordered.FindIndex(x => !x.IsCard && x.Time is { } t && t > c.PlacedAt) is var k and >= 0
                     ? k

@@ -15,7 +15,7 @@ public sealed record Hosting(
     string Sees,
     IReadOnlyList<Hostable>? Serving = null)
 {
-    /// What the guardian keeps and hands on when nothing is chosen.
+    /// What the host keeps and hands on when nothing is chosen.
     public const long DefaultEnvelopes = 256L;
     /// <summary>
     /// This is in decimal megabytes, like Quota, which rounds RelayBytes up: 50,000,001 bytes gives

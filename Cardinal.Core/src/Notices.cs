@@ -31,16 +31,14 @@ public sealed class Notices
     {
         // The last reading told is compared raw. It must stay untrimmed, or the same long clip
         // would look new every time.
-        var told = Notify.ClipIsNews(clip, this.clipTold);
-        if (told == null)
+        var news = Notify.ClipIsNews(clip, this.clipTold);
+        if (news == null)
         {
             return;
         }
-        var narrowed = (told.GetValueOrDefault().From, told.GetValueOrDefault().Text);
+        var narrowed = (news.GetValueOrDefault().From, news.GetValueOrDefault().Text);
         var shaped = Notify.ClipTold(narrowed.Item1, narrowed.Item2);
-        var from = shaped.From;
-        var messages = shaped.Text;
-        this.toasts.Copied(from, messages);
+        this.toasts.Copied(shaped.From, shaped.Text);
         // The full pair is kept, not the shortened one shown.
         this.clipTold = narrowed;
     }
@@ -142,10 +140,10 @@ public sealed class Notices
                         continue;
                     }
                 }
-                var told = Told.Key(me, talk.Id);
-                var about = this.told.Of.GetValueOrDefault(told) ?? new HashSet<string>();
+                var toldKey = Told.Key(me, talk.Id);
+                var toldBefore = this.told.Of.GetValueOrDefault(toldKey) ?? new HashSet<string>();
                 var decided = Notify.Decide(
-                    talk, recent, about, primedAt, here, priming, this.showing.GetValueOrDefault(talk.Id));
+                    talk, recent, toldBefore, primedAt, here, priming, this.showing.GetValueOrDefault(talk.Id));
                 var notice = decided.Notice;
                 switch (notice.Kind)
                 {
@@ -173,16 +171,16 @@ public sealed class Notices
                 }
                 // The file is written only when a set really changed. An empty set removes the key
                 // so no empty entries pile up.
-                if (!decided.Told.SetEquals(about))
+                if (!decided.Told.SetEquals(toldBefore))
                 {
                     changed = true;
                     if (decided.Told.Count == 0)
                     {
-                        this.told.Of.Remove(told);
+                        this.told.Of.Remove(toldKey);
                     }
                     else
                     {
-                        this.told.Of[told] = [.. decided.Told];
+                        this.told.Of[toldKey] = [.. decided.Told];
                     }
                 }
                 // This is updated only after a look succeeded. A ServiceError skips it, so the

@@ -81,7 +81,7 @@ public static class Notify
         }
         // An alert for a message not told before and not older than the first
         // look, then a quiet change of content when what is shown changes.
-        var critical = unread.Any(m => !told.Contains(m.Id) && !(m.Time.GetValueOrDefault(long.MaxValue) < primedAt));
+        var anyNew = unread.Any(m => !told.Contains(m.Id) && !(m.Time.GetValueOrDefault(long.MaxValue) < primedAt));
         var shown = ShownOf(talk, unread);
         Notice notice;
         if (priming || shown == null)
@@ -90,7 +90,7 @@ public static class Notify
             // not repeat the day's messages.
             notice = Notice.Leave;
         }
-        else if (critical)
+        else if (anyNew)
         {
             notice = new Notice(NoticeKind.Show, shown, Alert: true);
         }

@@ -70,10 +70,10 @@ public static class Recovery
     {
         // A null reply leaves every count at zero and every flag false, so each step shows its
         // waiting wording.
-        var was = v?.Guardians ?? 0;
+        var inTouch = v?.Guardians ?? 0;
         var need = v?.Threshold ?? 0;
         var ask = v?.Asked == true;
-        var in_effect = v?.InEffect == true;
+        var inEffect = v?.InEffect == true;
         var kept = (v?.Held ?? 0) > 0;
         // With no threshold known, a count is shown bare. With one, 2 against 3 reads "2 of the 3
         // needed".
@@ -83,13 +83,13 @@ public static class Recovery
         // InEffect alone.
         return
         [
-            new(was > 0, was == 0
+            new(inTouch > 0, inTouch == 0
                 ? "No guardian is in touch yet. Their device may be away; it can take a moment."
-                : $"{was} guardian{(was == 1 ? " is" : "s are")} in touch."),
+                : $"{inTouch} guardian{(inTouch == 1 ? " is" : "s are")} in touch."),
             new(ask, ask ? "Asked: a guardian's device proposed your recovery." : "Waiting for a guardian's device to propose your recovery."),
             new(need > 0 && (v?.Endorsed ?? 0) >= need, $"Agreed: {Of(v?.Endorsed ?? 0)}."),
-            new(in_effect, $"Confirmed, after the wait: {Of(v?.Confirmed ?? 0)}."),
-            new(in_effect, in_effect ? "In effect: you are you again, once you finish." : "In effect once enough of them confirm."),
+            new(inEffect, $"Confirmed, after the wait: {Of(v?.Confirmed ?? 0)}."),
+            new(inEffect, inEffect ? "In effect: you are you again, once you finish." : "In effect once enough of them confirm."),
             new(kept, kept ? "Your guardians gave back what they hold of yours, your account among it." : "Your account comes back once a guardian who holds it and this device are in touch."),
         ];
     }

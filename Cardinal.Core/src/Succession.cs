@@ -135,8 +135,8 @@ public static class Succession
     {
         if (g.Moved is { } m)
         {
-            var who = m.By is null or "You";
-            var whose = who ? "you" : m.By;
+            var byYou = m.By is null or "You";
+            var whose = byYou ? "you" : m.By;
             var when = m.At is { } at ? $"On {Words.Moment(at):d MMMM}, " : "";
             // Capitalises whichever word comes first: "On" when there is a date, otherwise the
             // name or "you".
@@ -163,8 +163,8 @@ public static class Succession
         var mine = m.Device is { } d ? "your " + d : "another of your devices";
         // By that is null or "You" means it was done from one of your own devices. Anyone else is
         // named along with the device.
-        var who = m.By is null or "You" ? mine : m.By + ", on " + mine + ",";
-        var who2 = char.ToUpperInvariant(who[0]) + who.Substring(1);
+        var by = m.By is null or "You" ? mine : m.By + ", on " + mine + ",";
+        var who = char.ToUpperInvariant(by[0]) + by.Substring(1);
         var said = new List<string>();
         if (m.TakenOut.Count > 0)
         {
@@ -179,7 +179,7 @@ public static class Succession
         }
         // When there are neither removals nor role changes, the change is only said to have moved
         // the group on.
-        return who2 + " " + (said.Count > 0 ? Guardians.AndList(said) : "moved " + group + " on") + ".";
+        return who + " " + (said.Count > 0 ? Guardians.AndList(said) : "moved " + group + " on") + ".";
     }
 
     /// <summary>Whether this asks before carrying on changes made on another device.</summary>
@@ -232,12 +232,12 @@ public static class Succession
         }
         var n = g.DidNotStand.Count;
         if (n == 0) return [];
-        var a = n == 1 ? "A change you made" : $"{n} changes you made";
-        var i = n == 1 ? "it" : "them";
+        var changes = n == 1 ? "A change you made" : $"{n} changes you made";
+        var them = n == 1 ? "it" : "them";
         return
         [
-            $"{a} to who is in {g.Name} did not take: another change was made at the same time, and that one "
-            + $"stands. Look at who is in it now, and make {i} again if you still want to."
+            $"{changes} to who is in {g.Name} did not take: another change was made at the same time, and that one "
+            + $"stands. Look at who is in it now, and make {them} again if you still want to."
         ];
     }
 

@@ -1,13 +1,13 @@
 namespace Cardinal.Core;
 
 /// <summary>
-/// What a call's media hands on to this device: sound, pictures, viewports, requests and key presses.
+/// What a call's media hands on to this device: sound, pictures, viewports, the sizes asked for and key frames asked for.
 /// </summary>
 public sealed class MediaHeard
 {
-    /// <summary>A request about this device's own sound and pictures.</summary>
+    /// <summary>Which sizes of this device's pictures are asked for, small and large.</summary>
     public Action<bool, bool> Asked { get; init; }
-    /// <summary>A key press reported on the call.</summary>
+    /// <summary>A key frame asked for, at a picture size.</summary>
     public Action<int> Key { get; init; }
 
     /// <summary>A person's decoded sound.</summary>

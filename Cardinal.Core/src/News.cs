@@ -7,7 +7,7 @@ using static Cardinal.Core.Typed.Records;
 using W = Cardinal.Core.Typed.Wire;
 
 /// <summary>
-/// The news of a group, as it arrives.
+/// The news the service tells while it is watched, as it arrives.
 /// The wire may still add kinds the caller must pass over.
 /// </summary>
 public abstract record News {

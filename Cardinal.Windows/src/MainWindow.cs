@@ -1,390 +1,708 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using C = Cardinal.Core;
+using System.Windows.Threading;
+using Cardinal.Core;
+using Microsoft.Toolkit.Uwp.Notifications;
+using Microsoft.Win32;
+using Page = Cardinal.Core.Page;
 
 namespace Cardinal.Windows;
 
-// The call bar over a video call. It floats over the video when the call has video and
-// fades out on its own. The tiles for the others' faces are built here too.
+// The window: turning calls and messages into words and a toast, and turning what
+// people click into things the service is told to do.
 public partial class MainWindow : Window
 {
-    private bool barCompact;
-    private bool? barPortrait;
-    private Point? lastPointer;
-    private bool videoShown;
-    private bool hiddenByHand;
-    private readonly C.AppModel model;
-    private readonly C.WindowOpen windowOpen;
-    private Sound sound;
-    private readonly C.Notices notices;
-    private bool telling;
-    private bool tellAgain;
-    private WriteableBitmap theirs;
-    private WriteableBitmap mine;
-    private DateTime theirsLast;
-    private string cameraTrouble;
-    private bool wholePicture;
-    private (int Width, int Height)? theirShape;
-    private (int, int)? mineSize;
-    private bool begun;
-    private bool quitting;
-    private C.Id? keepFor;
-    private AppQuestionWindow asking;
-    public const double OnePaneBelow = 860;
-    public const double DetailsBesideFrom = 1100;
-    public const double RailLabelsFrom = 1000;
-    private bool contentShown;
-    private bool onePane;
-    private string draftOf;
-    private bool cameraWhenLive;
-    private string networkAskedNow;
-    private bool drawingNotify;
-    private TextBlock announcer;
-    private C.Id? lastHeard;
-    private bool railing;
+	// lays this call's faces out to fill the room as it stands, and gives back where
+	// the corner tile is. Their video is whatever is live, and is left alone.
+	Box? DrawFaces(CallVideo video)
+	{
+		double width = TheirVideoRoom.ActualWidth, height = TheirVideoRoom.ActualHeight;
+		// An unmeasured or collapsed room lays nothing out and leaves the tiles as they are; null
+		// means no corner tile.
+		if (width < 2 || height < 2)
+		{
+			return null;
+		}
+		// The compact bar's height plus 8 is taken off the room so faces sit above it; a bar 48
+		// high in a room 600 high leaves 544. The floor of 2 keeps the height within the size the
+		// early return allows.
+		double reserved = barCompact && CallBar.ActualHeight > 0 ? CallBar.ActualHeight + 8 : 0;
+		FacesLayout layout = video.Lay(width, Math.Max(2, height - reserved),
+			FacesMost, model.Metered);
+		if (video.Showing)
+		{
+			Tile? shown = layout.Largest();
+			if (shown is not null)
+			{
+				video.SayViewportAsync(shown.Box.W, shown.Box.H);
+			}
+		}
+		Dictionary<Id, Picture> pictures = video.TakePictures();
+		// the ones no longer laid out
+		foreach (Id gone in faceTiles.Keys.Where(v => !layout.Tiles.Any(t => t.Voice == v)).ToList())
+		{
+			FacesRoom.Children.Remove(faceTiles[gone].Root);
+			faceTiles.Remove(gone);
+		}
+		foreach (Tile tile in layout.Tiles)
+		{
+			if (!faceTiles.TryGetValue(tile.Voice, out FaceTile? t))
+			{
+				t = MakeTile(tile.Voice);
+				faceTiles[tile.Voice] = t;
+			}
+			// Whole pixels make the comparison with t.At see only real moves, and match the int
+			// sizes the crop is cut for. A side is never below 1, so the crop never targets zero:
+			// 319.6 by 0.4 becomes 320 by 1.
+			Box box = new(Math.Round(tile.Box.X), Math.Round(tile.Box.Y),
+				Math.Max(1, Math.Round(tile.Box.W)), Math.Max(1, Math.Round(tile.Box.H)));
+			bool resized = t.At != box;
+			if (resized)
+			{
+				Canvas.SetLeft(t.Root, box.X);
+				Canvas.SetTop(t.Root, box.Y);
+				t.Root.Width = box.W;
+				t.Root.Height = box.H;
+				t.Picture.Width = box.W;
+				t.Picture.Height = box.H;
+				t.At = box;
+			}
+			// Remove takes this voice's frame out, so changed means a new frame arrived. Frames
+			// for voices not laid out stay in the dictionary and are dropped with it.
+			bool changed = pictures.Remove(tile.Voice, out Picture? picture);
+			// a tile does not remember a picture once it has been turned off:
+			// turning it back on is saying there is one
+			if (!video.Showing)
+			{
+				changed = false;
+				t.Last = null;
+			}
+			if (Cameras.Off(model.CallVoices.GetValueOrDefault(tile.Voice)?.Camera))
+			{
+				changed = false;
+				// The guard clears the picture once when the camera goes off, not on every draw.
+				if (t.Last is not null || t.Picture.Source is not null)
+				{
+					t.Last = null;
+					t.Picture.Source = null;
+					t.Waiting.Visibility = Visibility.Visible;
+				}
+			}
+			if (changed)
+			{
+				t.Last = picture;
+			}
+			// A resize with no new frame still redraws from t.Last, so the crop follows the new
+			// size.
+			if (changed || resized)
+			{
+				Picture? last = t.Last;
+				if (last is not null)
+				{
+					var into = Crop.For(last.Width, last.Height, (int)box.W, (int)box.H).In(last.Width, last.Height);
+					Picture fitted = Pictures.Cut(last, into);
+					Draw(ref t.Bitmap, fitted);
+					t.Picture.Source = t.Bitmap;
+					t.Waiting.Visibility = Visibility.Hidden;
+				}
+			}
+			ShowWhose(t, tile, video.Showing);
+		}
+		TheirCameraOff.Text = video.Showing ? "Nobody's camera is on" : "Video is not shown";
+		TheirCameraOff.Visibility = layout.Tiles.Count == 0 ? Visibility.Visible : Visibility.Hidden;
+		Tile? corner = layout.Corner();
+		// The corner's place comes only from a tile that was placed, in rounded pixels.
+		return corner is not null && faceTiles.TryGetValue(corner.Voice, out FaceTile? placed) ? placed.At : null;
+	}
 
-    private void SetUpCallBar()
-    {
-        // Never fades while the pointer is over the bar or keyboard focus is inside it, so it
-        // cannot vanish while in use.
-        barIdle.Tick += (_, _) => { if (barCompact && !CallBar.IsMouseOver && !CallBar.IsKeyboardFocusWithin) FadeBar(); };
-        // Mouse movement wakes the bar, but not the pointer just being over it in a new resting
-        // place, or the bar would never go once some video arrives under it.
-        PreviewMouseMove += (_, e) =>
-        {
-            var now = e.GetPosition(this);
-            if (lastPointer == now) return;
-            lastPointer = now;
-            WakeBar();
-        };
-        PreviewMouseDown += (_, _) => WakeBar();
-        PreviewKeyDown += (_, _) => WakeBar();
-        PreviewTouchDown += (_, _) => WakeBar();
-        model.PropertyChanged += (_, e) =>
-        {
-            if (e.PropertyName is nameof(model.CallHasVideo) or nameof(model.CallState))
-            {
-                // Empty on a video call. The help text is then cleared, and the tooltip gives the
-                // shortcut instead.
-                var why = model.CallHasVideo ? "" : "This is a voice call. Call again with video to share your camera.";
-                CameraButton.ToolTip = why.Length > 0 ? why : "Show them your camera (Ctrl+Shift+O)";
-                AutomationProperties.SetHelpText(CameraButton, why);
-                PlaceCallBar();
-            }
-            if (e.PropertyName is nameof(model.AddPeopleShown) or nameof(model.CallInGroup)) ShowAdd();
-        };
-        SizeChanged += (_, _) => PlaceCallBar();
-        ShowAdd();
-    }
+	// whose tile it is: their name and initial, the picture of them to wait with, and
+	// what a screen reader says about them
+	void ShowWhose(FaceTile t, Tile tile, bool showing)
+	{
+		CallVoice? who = model.CallVoices.GetValueOrDefault(t.Voice);
+		string name = CallVoice.NameOf(model.CallVoices, t.Voice);
+		if (t.NameShown != name)
+		{
+			t.NameShown = name;
+			t.Name.Text = name;
+			// The initial is the name's first character in upper case, or "?" with no name or an
+			// empty one.
+			t.Initial!.Text = who?.Name is { Length: > 0 } n ? n[..1].ToUpperInvariant() : "?";
+		}
+		string picture = who?.Picture ?? "";
+		if (t.PictureShown != picture)
+		{
+			// PictureShown is set before loading, so a file that fails to load is not tried again
+			// on every draw, only once its path changes.
+			t.PictureShown = picture;
+			t.WaitingPicture!.Source = null;
+			t.WaitingPicture.Visibility = Visibility.Hidden;
+			if (picture.Length > 0 && File.Exists(picture))
+			{
+				try
+				{
+					BitmapImage bitmap = new();
+					bitmap.BeginInit();
+					// OnLoad reads the whole file during EndInit, so a bad file throws here,
+					// inside the catch. Decoding at 144 pixels wide keeps a large picture small in
+					// memory.
+					bitmap.CacheOption = BitmapCacheOption.OnLoad;
+					bitmap.DecodePixelWidth = 144;
+					bitmap.UriSource = new Uri(picture);
+					bitmap.EndInit();
+					t.WaitingPicture.Source = bitmap;
+					t.WaitingPicture.Visibility = Visibility.Visible;
+				}
+				catch (Exception e) when (e is IOException or NotSupportedException or UriFormatException) { }
+			}
+		}
+		// said again when the sizing shows something different from what was said
+		int shown = showing ? tile.Level : 0;
+		// Level 2 reads large, 1 small, anything else not shown; with video off every tile reads
+		// not shown. For example: "{name}: camera, large, pinned".
+		string said = (Cameras.Off(who?.Camera) ? $"{name}: camera off" : $"{name}: camera, {(shown == 2 ? "large" : shown == 1 ? "small" : "not shown")}")
+			+ (tile.Pinned ? ", pinned" : "");
+		// The accessible name is set only on a change, so a screen reader is not told again on
+		// every draw.
+		if (t.Said != said)
+		{
+			t.Said = said;
+			AutomationProperties.SetName(t.Picture, said);
+			t.Pinned!.Visibility = tile.Pinned ? Visibility.Visible : Visibility.Hidden;
+			t.Root.ToolTip = tile.Pinned ? "Click to let them go" : "Click to keep them large";
+		}
+	}
 
-    private void ShowAdd()
-    {
-        var group = model.CallGroupId != null;
-        var said = group ? "Who is in it" : "Add people";
-        // The short "Add" is only for the floating row. The tooltip and automation name keep the
-        // full wording.
-        AddPeopleButton.Content = group ? "Who is in it" : barCompact ? "Add" : "Add people";
-        AddPeopleButton.Tag = group ? "\uE716" : "\uE8FA";
-        AddPeopleButton.ToolTip = said;
-        AutomationProperties.SetName(AddPeopleButton, said);
-    }
+	// Raises every tile's name tag to clear the given row.
+	void LiftNameTags(Box? row)
+	{
+		foreach (FaceTile t in faceTiles.Values)
+		{
+			if (t.At is not Box box)
+			{
+				continue;
+			}
+			double lift = Math.Round(CallControls.TagLift(
+				box, t.NameBar.ActualWidth, t.NameBar.ActualHeight, 8, row));
+			Thickness margin = new(8, 8, 8, 8 + lift);
+			// The margin is set only when it differs, so layout is not redone on every call.
+			if (t.NameBar.Margin != margin)
+			{
+				t.NameBar.Margin = margin;
+			}
+		}
+	}
 
-    // Moves the bar between being a panel under the video and floating over it, and the
-    // buttons between the two sizes they read at. Called when the call or the window
-    // changes shape.
-    private void PlaceCallBar()
-    {
-        var compact = model.CallHasVideo && model.CallState == "live";
-        var portrait = C.CallControls.Portrait(ActualWidth, ActualHeight);
-        // Nothing to do when the mode is unchanged. Portrait only matters while floating, so
-        // turning the window while the bar is a panel costs nothing.
-        if (compact == barCompact && (!compact || portrait == barPortrait)) return;
+	// takes every tile out, for when there are no faces any more
+	void ClearFaces()
+	{
+		FacesRoom.Children.Clear();
+		faceTiles.Clear();
+		FacesRoom.Visibility = Visibility.Hidden;
+	}
 
-        if (compact != barCompact)
-        {
-            ((Panel)CallBar.Parent).Children.Remove(CallBar);
-            if (compact) TheirVideoStage.Children.Add(CallBar);
-            else CallPage.Children.Insert(CallPage.Children.IndexOf(CallBarGap) + 1, CallBar);
-            barCompact = compact;
-            CallBarGap.Visibility = compact ? Visibility.Collapsed : Visibility.Visible;
-            // The bar taking its row back, or letting go of one, changes how much room
-            // the picture has, without the window changing size.
-            SizeVideoRoom(((UIElement)CallPage.Parent).RenderSize);
-        }
-        // Portrait is only kept while floating. Null otherwise, so a value from an old call is
-        // never compared.
-        barPortrait = compact ? portrait : null;
-        // Called after barCompact changes, so the label matches the new size.
-        ShowAdd();
+	readonly DispatcherTimer barIdle = new() { Interval = CallControls.FadeAfter };
+	bool barOut = true;
+	readonly Dictionary<Id, FaceTile> faceTiles = new();
+	readonly ServiceLink service = ServiceLink.At(App.PipePath);
+	readonly CancellationTokenSource closing = new();
+	readonly Toasts toasts = new();
+	readonly DispatcherTimer noteGoes = new() { Interval = TimeSpan.FromSeconds(4) };
+	/// <summary>
+	/// drawing runs every 1000/15, about 66.7 ms, which is 15 draws a second.
+	/// </summary>
+	readonly DispatcherTimer listening = new() { Interval = TimeSpan.FromSeconds(1) }, devicesAgain = new() { Interval = TimeSpan.FromSeconds(5) }, recoveryAgain = new() { Interval = TimeSpan.FromMilliseconds(1500) }, drawing = new() { Interval = TimeSpan.FromMilliseconds(1000.0 / 15) };
+	bool pinned = true;
+	readonly Dictionary<string, string> drafts = new();
+	readonly DispatcherTimer pillGoes = new() { Interval = TimeSpan.FromSeconds(3) };
+	readonly HashSet<string> networksNotNow = new();
+	readonly Dictionary<string, string> notifyModes = new();
+	string settingsPart = "Profile";
 
-        CallBar.Background = compact ? new SolidColorBrush(Color.FromArgb(0xB8, 0x18, 0x18, 0x18)) : null;
-        CallBar.Padding = compact ? new Thickness(portrait ? 4 : 6, 3, portrait ? 4 : 6, 3) : new Thickness(0);
-        CallBar.Margin = compact ? new Thickness(0, 0, 0, 8) : new Thickness(0);
-        CallBar.HorizontalAlignment = compact ? HorizontalAlignment.Left : HorizontalAlignment.Center;
+	public MainWindow()
+	{
+		InitializeComponent();
+		// kept within the work area
+		Rect screen = SystemParameters.WorkArea;
+		Width = Math.Min(Width, screen.Width);
+		Height = Math.Min(Height, screen.Height);
+		model = new AppModel(service, App.Program)
+		{
+			SeenDevicesIn = Path.Combine(
+				Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+				"Cardinal window"),
+			HostCardsIn = Path.Combine(
+				Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+				"Cardinal window")
+		};
+		model.VideoHere = Vpx.Available;
+		model.MakeThumb = Thumbnails.MakeAsync;
+		DataContext = model;
+		SetUpShell();
+		model.ChatUsages.CollectionChanged += (_, _) => ShowKeepFor();
+		// questions about programs are asked here
+		model.AppQuestions.CollectionChanged += (_, _) => AskPrograms();
+		ShowKeepFor();
+		((FrameworkElement)CallPage.Parent).SizeChanged += (_, e) => SizeVideoRoom(e.NewSize);
+		windowOpen = new WindowOpen(service);
+		// what the service tells the window is put through Tell
+		windowOpen.Told += news => Dispatcher.InvokeAsync(() => model.Tell(news));
+		// the service is told whether the window is shown
+		IsVisibleChanged += (_, _) =>
+		{
+			if (IsVisible)
+			{
+				windowOpen.Opened();
+			}
+			else
+			{
+				windowOpen.Closed();
+			}
+		};
+		notices = new Notices(service, toasts,
+			System.IO.Path.Combine(
+				Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+				"Cardinal window", "notices.json"))
+		{
+			Mode = id => notifyModes.GetValueOrDefault(id, "on")
+		};
+		model.Refreshed += () => TellAsync();
+		// a host this window asked for: a toast says it is there
+		model.HostOffered += (conversation, title) => toasts.HostOffer(conversation, title);
+		model.PropertyChanged += (_, e) =>
+		{
+			// the note stays longer when it can be opened or is long
+			if (e.PropertyName is "Note" or "NoteCanOpen")
+			{
+				noteGoes.Stop();
+				NoteShown.Visibility = string.IsNullOrEmpty(model.Note) ? Visibility.Hidden : Visibility.Visible;
+				// For example, an openable note stays 15 seconds, one over 40 characters 9, any
+				// other 4. Restarting the timer counts from the latest change.
+				noteGoes.Interval = TimeSpan.FromSeconds(
+					model.NoteCanOpen ? 15 : model.Note.Length > 40 ? 9 : 4);
+				noteGoes.Start();
+			}
+		};
+		noteGoes.Tick += (_, _) =>
+		{
+			// While pointed at or focused, the note stays, and the check repeats each interval.
+			if (NoteShown.IsMouseOver || NoteShown.IsKeyboardFocusWithin)
+			{
+				return;
+			}
+			noteGoes.Stop();
+			NoteShown.Visibility = Visibility.Hidden;
+		};
+		ToastNotificationManagerCompat.OnActivated += e => Dispatcher.InvokeAsync(() => OnToast(ToastArguments.Parse(e.Argument)));
+		model.CallLive += OnCallLive;
+		devicesAgain.Tick += async (_, _) =>
+		{
+			// the camera list moves with what is plugged in
+			if (model.Page == Page.Call)
+			{
+				await model.RefreshAsync();
+			}
+		};
+		devicesAgain.Start();
+		recoveryAgain.Tick += async (_, _) => await model.PollRecoveryAsync();
+		recoveryAgain.Start();
+		model.AskingWhom += OnAskingWhom;
+		model.Opening += OnOpening;
+		listening.Tick += (_, _) => CallTrouble.Text = sound?.Trouble ?? cameraTrouble ?? "";
+		drawing.Tick += (_, _) => DrawVideo();
+		SetUpCallBar();
+		Activated += (_, _) => { model.Looking = true; model.RefreshAsync(); };
+		Deactivated += (_, _) => model.Looking = false;
+		// whether the computer is on mains power
+		model.PluggedIn = () => Power.PluggedIn();
+		// after waking, the service is told the conditions again
+		SystemEvents.PowerModeChanged += OnPower;
+		Closed += (_, _) =>
+		{
+			// SystemEvents is static and would keep the window referenced, so the handler is taken
+			// off when it closes.
+			SystemEvents.PowerModeChanged -= OnPower;
+			// Cancelling ends RunAsync, whose OperationCanceledException Begin ignores.
+			closing.Cancel();
+		};
+		Loaded += (_, _) => Begin();
+		// Ctrl+Shift+C sends the clipboard to the devices
+		PreviewKeyDown += async (_, e) =>
+		{
+			if (e.Key == Key.C && Keyboard.Modifiers == (ModifierKeys.Control | ModifierKeys.Shift))
+			{
+				e.Handled = true;
+				await CopyToDevicesAsync();
+			}
+		};
+		// closing only hides; quitting is from the notice area
+		Closing += (_, e) =>
+		{
+			// Close is cancelled unless Quit set quitting first.
+			if (!quitting)
+			{
+				e.Cancel = true;
+				Hide();
+			}
+		};
+	}
 
-        var over = CallButtons.Resources;
-        // The colours for use over video live in the row's resources only while floating. Removing
-        // them lets the buttons fall back to their usual brushes.
-        foreach (var (key, colour) in OnVideo)
-        {
-            if (compact) over[key] = new SolidColorBrush(colour);
-            else over.Remove(key);
-        }
-        var buttons = CallButtons.Children.OfType<System.Windows.Controls.Control>().ToList();
-        foreach (var button in buttons)
-        {
-            if (compact)
-            {
-                CallLook.SetSize(button, portrait ? 32 : 34);
-                button.MinWidth = portrait ? 56 : 64;
-                button.FontSize = portrait ? 10.5 : 11;
-                button.Padding = new Thickness(2, 0, 2, 0);
-                button.Margin = new Thickness(0);
-            }
-            else
-            {
-                // Values are cleared rather than set back, so the style's sizes, font and padding
-                // apply again.
-                button.ClearValue(CallLook.SizeProperty);
-                button.ClearValue(MinWidthProperty);
-                button.ClearValue(System.Windows.Controls.Control.FontSizeProperty);
-                button.ClearValue(System.Windows.Controls.Control.PaddingProperty);
-                // End call stands 20 apart from the rest. Every other button has 8 to its right,
-                // except the last, which has none.
-                button.Margin = button == EndCallButton ? new Thickness(20, 0, 0, 0) : new Thickness(0, 0, button == buttons[^1] ? 0 : 8, 0);
-            }
-        }
-        if (compact) WakeBar();
-        else
-        {
-            // A voice call never fades, and forgets any state a video call left it in, so the
-            // next call with video starts awake.
-            barIdle.Stop();
-            // Clearing the animation is what lets the local Opacity of 1 show; an animation that
-            // has finished still holds the value it ended on.
-            CallBar.BeginAnimation(OpacityProperty, null);
-            CallBar.Opacity = 1;
-            CallBar.IsHitTestVisible = true;
-            // Matches the opacity of 1 just set, so the next FadeBar really fades and WakeBar does
-            // not animate a bar that is already showing.
-            barOut = true;
-        }
-    }
+	public async void Begin()
+	{
+		// Begin is public and also run on Loaded; only the first call does anything.
+		if (begun)
+		{
+			return;
+		}
+		begun = true;
+		try
+		{
+			// When AnswersAsync is false, AwayAsync runs first; RunAsync runs either way until the
+			// window closes.
+			if (!await model.AnswersAsync())
+			{
+				await model.AwayAsync();
+			}
+			await model.RunAsync(closing.Token);
+		}
+		catch (OperationCanceledException) { }
+		catch (Exception e)
+		{
+			Log.Write($"looking at the service stopped: {e}");
+			model.Say("Cardinal stopped looking at its service; start it again.");
+		}
+	}
 
-    // Where you hear the call: Windows' default or any of its speakers.
-    private void OnSpeaker(object sender, RoutedEventArgs e)
-    {
-        var named = Sound.Outputs();
-        var items = new List<ActionMenu.Item>
-        {
-            new("Windows' default output", () => HearOn(-1), "Hear the call on Windows' default output", false, Sound.Output == -1 ? "\uE73E" : ""),
-        };
-        // A placeholder with nothing to do, so the menu still says why there is no choice.
-        if (named.Count == 0) items.Add(new ActionMenu.Item("No speakers found", () => { }, null, false, ""));
-        for (var i = 0; i < named.Count; i++)
-        {
-            // The for loop's counter is one variable shared by every pass, so each menu item keeps
-            // its own copy; otherwise every lambda would see named.Count once the loop ends.
-            var number = i;
-            items.Add(new ActionMenu.Item(named[i], () => HearOn(number), "Hear the call on " + named[i], false, Sound.Output == number ? "\uE73E" : ""));
-        }
-        ActionMenu.Show(SpeakerButton, System.Windows.Controls.Primitives.PlacementMode.Top, items, "Where you hear the call");
-    }
+	public void Say(string words)
+	{
+		model.Say(words);
+	}
 
-    // Over a call it goes through the call; with no call there is only the setting.
-    private void HearOn(int output)
-    {
-        if (sound != null) sound.HearOn(output);
-        else Sound.ChooseOutput(output);
-    }
+	// Copies here what was copied where someone else was.
+	public async Task CopyHereAsync()
+	{
+		string? text = await model.ClipAsync();
+		if (text is not null)
+		{
+			// Lines get Windows line ends for pasting here.
+			Clipboard.SetText(text.Replace("\n", Environment.NewLine));
+			model.Say("Copied here.");
+		}
+		else
+		{
+			model.Say("That copy is more than ten minutes old, and gone.");
+		}
+	}
 
-    // Show, and put the fade off for a while. Called often, so it starts the clock again
-    // rather than stacking another one up.
-    private void WakeBar()
-    {
-        if (!barCompact) return;
-        barIdle.Stop();
-        barIdle.Start();
-        // Already showing or fading in, so the animation is not started again from partway.
-        if (barOut) return;
-        barOut = true;
-        // Clickable again before it finishes appearing, so a button under the pointer comes alive at once.
-        CallBar.IsHitTestVisible = true;
-        CallBar.BeginAnimation(OpacityProperty, new DoubleAnimation(1, TimeSpan.FromMilliseconds(150)));
-    }
+	// Shares files from the disk with someone chosen.
+	public async void ShareFromDisk(IReadOnlyList<string> files)
+	{
+		try
+		{
+			// the list of people may still be arriving: it is asked for again
+			// until there is someone to share with
+			List<(string Name, Id Id, string Kind)> people = new();
+			// At most 30 tries. Only a failure waits a second, so failures give up after about 30
+			// seconds; an empty answer asks again at once. After that the dialog opens with
+			// whatever list there is, which may be empty.
+			for (int i = 0; i < 30 && people.Count == 0; i++)
+			{
+				try
+				{
+					people = await model.SharableAsync();
+				}
+				catch (Exception e) when (e is IOException or TimeoutException or ServiceError)
+				{
+					await Task.Delay(1000);
+				}
+			}
+			var window = new ShareWindow(
+				files.Count == 1 ? $"Share {Path.GetFileName(files[0])}" : $"Share {files.Count} files",
+				"Share", people) { Owner = this };
+			if (window.ShowDialog() == true && window.Chosen is (var name, var id))
+			{
+				await model.ShareFromDiskAsync(files, id, name, window.Message);
+			}
+		}
+		catch (Exception e)
+		{
+			Log.Write($"sharing from Send to: {e}");
+			model.Say("Those files could not be shared.");
+		}
+	}
 
-    private void FadeBar()
-    {
-        barIdle.Stop();
-        if (!barOut) return;
-        barOut = false;
-        // Not clickable while transparent, so a button that has come into the place the pointer
-        // is holding cannot be pressed blind.
-        CallBar.IsHitTestVisible = false;
-        CallBar.BeginAnimation(OpacityProperty, new DoubleAnimation(0, TimeSpan.FromMilliseconds(400)));
-    }
+	// Sends what is on the clipboard to the devices, from the keyboard or from the
+	// button: nothing goes over a copy a password manager marked
+	// (ExcludeClipboardContentFromMonitorProcessing, or CanUploadToCloudClipboard set to
+	// zero), and a copy that is not text is not part of what this is for.
+	public async Task CopyToDevicesAsync()
+	{
+		bool excluded = Clipboard.ContainsData("ExcludeClipboardContentFromMonitorProcessing") ||
+			Clipboard.GetData("CanUploadToCloudClipboard") is MemoryStream allows && allows.Length > 0 && allows.ReadByte() == 0;
+		if (excluded)
+		{
+			model.Say("That was copied from a password manager: it stays on this computer.");
+			return;
+		}
+		if (!Clipboard.ContainsText())
+		{
+			model.Say("There is no text on the clipboard.");
+			return;
+		}
+		await model.CopyToDevicesAsync(Clipboard.GetText());
+	}
 
-    // The row's place over the video (CallControls.RowX keeps it off your own tile and on the
-    // screen). Null while the bar is not floating or has faded out.
-    private C.Box? PlaceRow(C.Box room)
-    {
-        if (!barCompact) return null;
-        var me = MyVideoShown.Visibility == Visibility.Visible
-            ? new C.Box(MyVideoShown.Margin.Left, MyVideoShown.Margin.Top, MyVideo.Width, MyVideo.Height)
-            : (C.Box?)null;
-        // Top of the row: the room's height less the 8 bottom margin and the bar's height. For
-        // example 600 − 8 − 44 = 548.
-        var above = room.H - 8 - CallBar.ActualHeight;
-        if (me is { } m && m.Bottom < above) me = null; // a tile that ends above the row is not in its way
-        // Rounded so the bar sits on whole pixels.
-        var x = Math.Round(C.CallControls.RowX(room.W, CallBar.ActualWidth, me));
-        // Setting Margin starts a new layout pass, so it is only set when the place has moved.
-        if (CallBar.Margin.Left != x) CallBar.Margin = new Thickness(x, 0, 0, 8);
-        return barOut ? new C.Box(x, above, CallBar.ActualWidth, CallBar.ActualHeight) : null;
-    }
+	public void Quit()
+	{
+		quitting = true;
+		Close();
+	}
 
-    private async void OnShowVideo(object sender, RoutedEventArgs e)
-    {
-        // SharingShow always shows. Any other sender toggles, and nothing happens when that
-        // changes nothing.
-        var show = !videoShown || sender == (object)SharingShow;
-        if (show == videoShown) return;
-        // On a one-to-one call the model must agree first; if it refuses, the window stays as it
-        // is. Without a call or video this check is skipped.
-        if (sound?.Video is { Group: false } && !await model.TakeVideoAsync(show)) return;
-        // Passed to Cameras.ShowsItself in ShowSharing, along with videoShown.
-        hiddenByHand = !show;
-        await ShownAsync(show);
-    }
+	// After a resume the service is told the conditions again.
+	void OnPower(object? sender, PowerModeChangedEventArgs e)
+	{
+		if (e.Mode == PowerModes.Resume)
+		{
+			Dispatcher.BeginInvoke((Func<Task>)(async () => await model.TellConditionsAsync()));
+		}
+	}
 
-    // Shows or hides the others' video, on the window and on the call.
-    private async Task ShownAsync(bool show)
-    {
-        // Set first, so DrawVideo and what follows see the new state.
-        videoShown = show;
-        VideoButton.Content = videoShown ? "Hide video" : "Show video";
-        VideoButton.ToolTip = videoShown ? "Stop showing the others' video" : "See the others' video on this call";
-        if (sound?.Video is { } video) video.Showing = videoShown;
-        // Clears every tile's picture and puts its badge back, so no old frame stays while the
-        // video is hidden.
-        if (!videoShown) HideTheirs();
-        DrawVideo();
-        await SayViewportAsync();
-    }
+	// Starts the sound and video when a call goes live, and puts everything back when
+	// it ends.
+	async void OnCallLive(bool live)
+	{
+		if (live)
+		{
+			try
+			{
+				ResetVideoShown();
+				Sound started = await Sound.StartAsync(service, model.CallInGroup, model.CallHasVideo);
+				// If the call ended or another start won while this one was starting, the new
+				// sound is disposed, so at most one sound is ever kept.
+				if (model.CallState != "live" || sound is not null)
+				{
+					await started.DisposeAsync();
+					return;
+				}
+				sound = started;
+				listening.Start();
+				CameraIfAsked();
+				if (sound.Video is not null)
+				{
+					sound.Video.Showing = videoShown;
+					sound.Video.TheyTake = model.CallTheyTakeVideo;
+					FacesRoom.Visibility = sound.Video.Group ? Visibility.Visible : Visibility.Hidden;
+					// several faces are not one picture: the avatar is hidden
+					if (sound.Video.Group)
+					{
+						TheirAvatar.Visibility = Visibility.Hidden;
+					}
+					TheirCameraOff.Text = sound.Video.Group ? "Nobody's camera is on" : "Their camera is off";
+					TheirVideoRoom.ToolTip = sound.Video.Group ? null : "Click to see the whole picture, or to fill this again";
+					theirsLast = DateTime.MinValue;
+					drawing.Start();
+					await SayViewportAsync();
+				}
+			}
+			catch (IOException) { model.Say("Cardinal is not running"); }
+			catch (ServiceError error) { model.Say(error.Message); }
+			return;
+		}
+		listening.Stop();
+		drawing.Stop();
+		// the avatar comes back bound to whether there is any picture: setting it
+		// during a call replaced the binding
+		TheirAvatar.SetBinding(VisibilityProperty, new Binding("Visibility") { Source = TheirCameraOff });
+		CallTrouble.Text = "";
+		Mute.IsChecked = false;
+		CameraButton.IsChecked = false;
+		cameraTrouble = null;
+		TheirVideo.Source = null;
+		TheirVideo.Visibility = Visibility.Hidden;
+		TheirCameraOff.Visibility = Visibility.Visible;
+		MyVideo.Source = null;
+		MyVideoShown.Visibility = Visibility.Hidden;
+		Reticle.Visibility = Visibility.Hidden;
+		ClearFaces();
+		ResetVideoShown();
+		mineSize = null;
+		wholePicture = false;
+		TheirVideo.Stretch = System.Windows.Media.Stretch.UniformToFill;
+		theirShape = null;
+		if (sound is not null)
+		{
+			await sound.DisposeAsync();
+			sound = null;
+		}
+	}
 
-    private void HideTheirs()
-    {
-        TheirVideo.Source = null;
-        TheirVideo.Visibility = Visibility.Collapsed;
-        TheirCameraOff.Visibility = Visibility.Visible;
-        foreach (var t in faceTiles.Values)
-        {
-            t.Last = null;
-            t.Picture.Source = null;
-            t.Waiting.Visibility = Visibility.Visible;
-        }
-    }
+	// Filters the list to the names that hold what is typed.
+	void OnSearch(object sender, TextChangedEventArgs e)
+	{
+		string words = Search.Text.Trim();
+		// An empty search matches every name, since every string contains the empty string.
+		PeopleList.Items.Filter = o => o is Talk t
+			&& t.Name.Contains(words, StringComparison.CurrentCultureIgnoreCase);
+	}
 
-    // What the line over the picture says, set only when the wording changes.
-    private void ShowSharing(C.CallVideo video)
-    {
-        if (C.Cameras.ShowsItself(
-            C.Cameras.Known(video.Group, model.CallTheirCamera, model.CallVoices),
-            video.Camera, videoShown, hiddenByHand))
-            ShownAsync(true);
-        // Who is sharing and has not been seen yet.
-        var unseen = video.Group && !video.Showing
-            ? Enumerable.Select(video.SharingUnseen(), v => C.CallVoice.NameOf(model.CallVoices, v)).ToList()
-            : new List<string>();
-        var line = C.Cameras.Line(video.Group, video.Showing, video.Camera,
-            model.CallName, model.CallTheirCamera, model.CallVoices, unseen);
-        if (SharingText.Text == line) return;
-        SharingText.Text = line;
-        SharingLine.Visibility = line.Length > 0 ? Visibility.Visible : Visibility.Collapsed;
-    }
+	// What the window's notices say, as the service is asked again: coalesced, so a
+	// telling asked for while one runs makes it run once more.
+	async Task TellAsync()
+	{
+		// Any number of requests while a telling runs come down to a single extra pass.
+		if (telling)
+		{
+			tellAgain = true;
+			return;
+		}
+		telling = true;
+		try
+		{
+			do
+			{
+				tellAgain = false;
+				// the conversation attention is on: this window, active, on the
+				// conversation page, with a conversation chosen
+				string? open = IsActive && model.Page == Page.Chat && model.Current is not null ? Telling.IdOf(model.Current) : null;
+				await notices.LookAsync(model.Identity, new List<Talk>(model.Talks)
+					.Concat(model.Groups.Where(g => g.ForCall)).ToArray(), open);
+				notices.Call(model.LastCall, model.LastCallName, open);
+				notices.Clip(model.LastClip);
+			} while (tellAgain);
+		}
+		catch (Exception e) when (e is IOException or ServiceError or TimeoutException)
+		{
+			notices.Forget();
+		}
+		catch (Exception e)
+		{
+			Log.Write($"telling: {e}");
+			notices.Forget();
+		}
+		finally
+		{
+			telling = false;
+		}
+	}
 
-    private void ResetVideoShown()
-    {
-        videoShown = false;
-        hiddenByHand = false;
-        VideoButton.Content = "Show video";
-        VideoButton.ToolTip = "See the others' video on this call";
-        SharingText.Text = "";
-        SharingLine.Visibility = Visibility.Collapsed;
-    }
+	async void OnToast(ToastArguments args)
+	{
+		string? Arg(string key) => args.TryGetValue(key, out string? value) ? value : null;
 
-    /// <summary>
-    /// Read on each use. 0 is accepted; a value that is negative or not a number gives 6.
-    /// </summary>
-    private static int FacesMost =>
-        int.TryParse(Environment.GetEnvironmentVariable("CARDINAL_UI_FACES"), out var most) && most >= 0 ? most : 6;
+		// Read, clip-here and decline are handled without bringing the window up; every other
+		// action shows and activates it first.
+		if (Arg("read") is { } voice)
+		{
+			// marking is for a conversation that exists
+			if (model.TalkOf(voice) is { } talk)
+			{
+				await model.MarkReadAsync(talk);
+			}
+			// and the toast comes down
+			notices.Withdraw(voice);
+			return;
+		}
+		if (Arg("clip-here") != null)
+		{
+			await CopyHereAsync();
+			return;
+		}
+		if (Arg("decline") is { } caller)
+		{
+			notices.Declined = caller;
+			await model.EndCallAsync();
+			return;
+		}
+		Show();
+		if (WindowState == WindowState.Minimized)
+		{
+			WindowState = WindowState.Normal;
+		}
+		Activate();
+		if (Arg("answer") != null)
+		{
+			// a call being joined is not answered from a notice
+			if (!model.CallJoins)
+			{
+				await model.AnswerAsync();
+			}
+			return;
+		}
+		// callback wins over open, and additionally places a call once the conversation is chosen.
+		string? opened = Arg("callback") ?? Arg("open");
+		if (opened is not null)
+		{
+			if (model.TalkOf(opened) is { } talk)
+			{
+				if (talk is Group g && g.ForCall)
+				{
+					OpenCallGroup(g);
+				}
+				else
+				{
+					PeopleList.SelectedItem = talk;
+				}
+				if (Arg("callback") != null)
+				{
+					await model.CallAsync();
+				}
+			}
+		}
+	}
 
-    // One tile per face the others are showing: the picture, a badge standing in for it
-    // while it has not landed, their name over it, and a mark while it is pinned.
-    private FaceTile MakeTile(C.Id voice)
-    {
-        var picture = new Image { Stretch = Stretch.Fill };
-        var initial = new TextBlock
-        {
-            FontSize = 30, FontWeight = FontWeights.SemiBold, Foreground = Brushes.White,
-            HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center,
-        };
-        var avatar = new Image { Stretch = Stretch.UniformToFill, Visibility = Visibility.Collapsed };
-        var badge = new Border
-        {
-            Width = 72, Height = 72, CornerRadius = new CornerRadius(36), Background = new SolidColorBrush(Color.FromRgb(90, 107, 134)),
-            ClipToBounds = true,
-            Child = new Grid { Children = { initial, avatar } },
-        };
-        ((Image)avatar).Clip = new EllipseGeometry(new Point(36, 36), 36, 36);
-        var waiting = new Grid { Children = { badge } };
+	async void OnNoteOpen(object sender, RoutedEventArgs e)
+	{
+		// who the note is about, taken before anything waits
+		Id who = model.NoteOpens;
+		noteGoes.Stop();
+		NoteShown.Visibility = Visibility.Hidden;
+		Person? about = model.PersonOf(who);
+		if (about is null)
+		{
+			await model.RefreshAsync();
+			about = model.PersonOf(who);
+		}
+		if (about is null)
+		{
+			return;
+		}
+		// the person's own conversation is the one that is meant
+		if (PeopleList.SelectedItem is Talk selected && selected.Key == about.Key && selected.Id == about.Id
+			&& model.Current?.Id == about.Id)
+		{
+			model.Show(Page.Chat, about);
+			ShowContent(true);
+			return;
+		}
+		PeopleList.SelectedItem = about;
+	}
 
-        var name = new TextBlock { Foreground = Brushes.White, Margin = new Thickness(8, 3, 8, 4), TextTrimming = TextTrimming.CharacterEllipsis };
-        var nameBar = new Border
-        {
-            Background = new SolidColorBrush(Color.FromArgb(0x99, 0, 0, 0)), CornerRadius = new CornerRadius(6),
-            HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Bottom, Margin = new Thickness(8),
-            Child = name, IsHitTestVisible = false,
-        };
-        // Shown while the tile is pinned.
-        var pinned = new Border
-        {
-            Background = new SolidColorBrush(Color.FromArgb(0xCC, 0x20, 0x20, 0x20)), CornerRadius = new CornerRadius(6),
-            HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top, Margin = new Thickness(8),
-            Visibility = Visibility.Collapsed, IsHitTestVisible = false,
-            Child = new TextBlock { Text = "Pinned", Foreground = Brushes.White, Margin = new Thickness(8, 2, 8, 3) },
-        };
-        // The order in the grid is the order of drawing: the badge is under the picture, so a
-        // frame that lands covers it, and the name and Pinned mark stay on top.
-        var tile = new Border
-        {
-            CornerRadius = new CornerRadius(8), ClipToBounds = true,
-            Background = new SolidColorBrush(Color.FromArgb(0x30, 0x80, 0x80, 0x80)),
-            Cursor = Cursors.Hand, ToolTip = "Click to keep them large",
-            Child = new Grid { Children = { waiting, picture, nameBar, pinned } },
-        };
-        // A tile is a button to keep who it is showing in the main tile.
-        tile.MouseLeftButtonUp += (_, e) =>
-        {
-            // Handled, so the click stops at the tile and goes no further up.
-            e.Handled = true;
-            sound?.Video?.Pin(voice);
-            DrawVideo();
-        };
-        FacesRoom.Children.Add(tile);
-        return new FaceTile
-        {
-            Voice = voice, Root = tile, Picture = picture, Waiting = waiting, WaitingPicture = avatar,
-            Initial = initial, Name = name, NameBar = nameBar, Pinned = pinned,
-        };
-    }
+	void OnPerson(object sender, SelectionChangedEventArgs e)
+	{
+		// Comparing Key and Id keeps a re-selection of the current conversation from resetting the
+		// page.
+		if (PeopleList.SelectedItem is Talk t
+			&& (model.Current?.Key != t.Key || model.Current?.Id != t.Id))
+		{
+			About.IsChecked = false;
+			model.Show(Page.Chat, t);
+			pinned = true;
+			ShowContent(true);
+			// Focus waits for Loaded priority, so the draft box is laid out on the conversation
+			// page first.
+			Dispatcher.BeginInvoke(() => Draft.Focus(), DispatcherPriority.Loaded);
+		}
+	}
 }

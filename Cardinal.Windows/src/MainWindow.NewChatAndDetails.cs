@@ -9,9 +9,8 @@ using Page = Cardinal.Core.Page;
 
 namespace Cardinal.Windows;
 
-// The view's own handlers that the pieces before this one wire and never wrote, and the helpers
-// their fields wait for: new chats, drafts, the call strip, the network question, text size,
-// details, guardians and leaving a group.
+// New chats, drafts, the call strip, the network question, text size, details, guardians and
+// leaving a group.
 public partial class MainWindow : Window
 {
     /// <summary>

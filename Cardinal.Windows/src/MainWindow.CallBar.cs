@@ -176,7 +176,7 @@ public partial class MainWindow : Window
             CallBar.IsHitTestVisible = true;
             // Matches the opacity of 1 just set, so the next FadeBar really fades and WakeBar does
             // not animate a bar that is already showing.
-            barOut = true;
+            barShown = true;
         }
     }
 
@@ -215,8 +215,8 @@ public partial class MainWindow : Window
         barIdle.Stop();
         barIdle.Start();
         // Already showing or fading in, so the animation is not started again from partway.
-        if (barOut) return;
-        barOut = true;
+        if (barShown) return;
+        barShown = true;
         // Clickable again before it finishes appearing, so a button under the pointer comes alive at once.
         CallBar.IsHitTestVisible = true;
         CallBar.BeginAnimation(OpacityProperty, new DoubleAnimation(1, TimeSpan.FromMilliseconds(150)));
@@ -225,8 +225,8 @@ public partial class MainWindow : Window
     private void FadeBar()
     {
         barIdle.Stop();
-        if (!barOut) return;
-        barOut = false;
+        if (!barShown) return;
+        barShown = false;
         // Not clickable while transparent, so a button that has come into the place the pointer
         // is holding cannot be pressed blind.
         CallBar.IsHitTestVisible = false;
@@ -249,7 +249,7 @@ public partial class MainWindow : Window
         var x = Math.Round(C.CallControls.RowX(room.W, CallBar.ActualWidth, me));
         // Setting Margin starts a new layout pass, so it is only set when the place has moved.
         if (CallBar.Margin.Left != x) CallBar.Margin = new Thickness(x, 0, 0, 8);
-        return barOut ? new C.Box(x, above, CallBar.ActualWidth, CallBar.ActualHeight) : null;
+        return barShown ? new C.Box(x, above, CallBar.ActualWidth, CallBar.ActualHeight) : null;
     }
 
     private async void OnShowVideo(object sender, RoutedEventArgs e)
@@ -345,7 +345,7 @@ public partial class MainWindow : Window
             ClipToBounds = true,
             Child = new Grid { Children = { initial, avatar } },
         };
-        ((Image)avatar).Clip = new EllipseGeometry(new Point(36, 36), 36, 36);
+        avatar.Clip = new EllipseGeometry(new Point(36, 36), 36, 36);
         var waiting = new Grid { Children = { badge } };
 
         var name = new TextBlock { Foreground = Brushes.White, Margin = new Thickness(8, 3, 8, 4), TextTrimming = TextTrimming.CharacterEllipsis };

@@ -16,7 +16,7 @@ namespace Cardinal.Windows
         private async void OnNewGroup(object sender, RoutedEventArgs e)
         {
             string where = model.Where;
-            List<(string Tag, Id Folded, string Label)> offered = await model.SharableAsync();
+            List<(string Name, Id Id, string Category)> offered = await model.SharableAsync();
             // The dialog is dropped if the view moved on while the choices were loading, so it
             // never offers choices fetched for another place.
             if (model.Where != where)
@@ -93,15 +93,15 @@ namespace Cardinal.Windows
             if (model.Current is not Person)
                 return;
             string where = model.Where;
-            List<(string Label, Id Folded, string Line)> offered = await model.IntroducibleAsync();
+            List<(string Name, Id Id, string Category)> offered = await model.IntroducibleAsync();
             // Same guard as for a new group: choices fetched for a talk that is no longer shown
             // are not offered.
             if (model.Where != where)
                 return;
             ShareWindow window = new("Introduce to…", "Introduce", offered) { Owner = this };
             // Nothing happens unless something was chosen.
-            if (window.ShowDialog() == true && window.Chosen is (string label, Id folded))
-                await model.IntroduceAsync(folded, window.Message);
+            if (window.ShowDialog() == true && window.Chosen is (_, Id id))
+                await model.IntroduceAsync(id, window.Message);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Cardinal.Windows
         {
             // Fetched once and used by both branches, both for the choice and for the names in the
             // confirmation.
-            List<(string Label, Id Folded, string Line)> addable = model.AddableToCall();
+            List<(string Name, Id Id, string Context)> addable = model.AddableToCall();
             // With no group id this is a one-to-one call, so adding people turns it into a group
             // call with the other person.
             if (!model.CallGroupId.HasValue)
@@ -177,7 +177,7 @@ namespace Cardinal.Windows
                 if (pick.ShowDialog() != true || pick.Chosen.Count == 0)
                     return;
                 // Names come from the offered list, in its order, for the chosen ids.
-                List<string> chosenNames = addable.Where(p => pick.Chosen.Contains(p.Folded)).Select(p => p.Label).ToList();
+                List<string> chosenNames = addable.Where(p => pick.Chosen.Contains(p.Id)).Select(p => p.Name).ToList();
                 GroupChangeWindow grow = new(
                     "Start a group call?",
                     CallGroups.WidenSays(other.Name, chosenNames),
@@ -191,7 +191,7 @@ namespace Cardinal.Windows
             ChooseWindow choose = new("Add people to " + shown, "Add people", false, addable, 1) { Owner = this };
             if (choose.ShowDialog() != true || choose.Chosen.Count == 0)
                 return;
-            List<string> names = addable.Where(p => choose.Chosen.Contains(p.Folded)).Select(p => p.Label).ToList();
+            List<string> names = addable.Where(p => choose.Chosen.Contains(p.Id)).Select(p => p.Name).ToList();
             GroupChangeWindow confirm = new(
                 CallGroups.AddToCallTitle(shown),
                 CallGroups.AddToCallSays(names, shown),
@@ -307,7 +307,7 @@ namespace Cardinal.Windows
         private async void OnAddPeople(object sender, RoutedEventArgs e)
         {
             string where = model.Where;
-            List<(string Tag, Id Folded, string Label)> addable = await model.AddableAsync();
+            List<(string Name, Id Id, string Category)> addable = await model.AddableAsync();
             if (model.Where != where)
                 return;
             ChooseWindow window = new("Add people", "Add people", false, addable, 0) { Owner = this };

@@ -5,12 +5,9 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Cardinal.Core;
-using WpfFile = System.IO.File;
-using WpfPath = System.IO.Path;
 using Color = System.Windows.Media.Color;
 using Colors = System.Windows.Media.Colors;
 using FontFamily = System.Windows.Media.FontFamily;
-using IOPath = System.IO.Path;
 
 namespace Cardinal.Windows;
 
@@ -42,7 +39,7 @@ public partial class MainWindow
 
 
 
-	// The look of the video card.
+	// The call bar's colours while it floats over the video.
 	static readonly (string Name, Color Value)[] OnVideo =
 	[
 		("TextFillColorPrimaryBrush", Colors.White),

@@ -122,16 +122,16 @@ public partial class MainWindow : Window {
     PreviewKeyDown += OnShortcut;
     // Every two seconds: when the away page has lasted past 25 seconds and a start is
     // possible, the failure line replaces the away text.
-    var stillocking = new DispatcherTimer { Interval = TimeSpan.FromSeconds(2) };
+    var awayCheck = new DispatcherTimer { Interval = TimeSpan.FromSeconds(2) };
     // For example, with the away page open for 30 seconds and a start possible, the failure line
     // shows.
-    stillocking.Tick += (_, _) => {
+    awayCheck.Tick += (_, _) => {
       bool gone = model.Page == Page.Away && model.CanStart
           && DateTime.UtcNow - model.AwaySince > TimeSpan.FromSeconds(25);
       StartFailed.Visibility = gone ? Visibility.Visible : Visibility.Collapsed;
       AwayText.Visibility = gone ? Visibility.Collapsed : Visibility.Visible;
     };
-    stillocking.Start();
+    awayCheck.Start();
     Lay();
   }
 
@@ -361,7 +361,7 @@ public partial class MainWindow : Window {
   // lets go.
   void SyncRail() {
     railing = true;
-    // Files lights the second top entry; Join and Settings light the first foot entry; every other
+    // Files lights the second top entry; Devices and Settings light the first foot entry; every other
     // page lights the first top entry.
     object shown = model.Page switch {
       Page.Files => RailTop.Items[1], Page.Devices or Page.Settings => RailFoot.Items[0],

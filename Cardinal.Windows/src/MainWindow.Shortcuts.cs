@@ -33,7 +33,7 @@ public partial class MainWindow : Window
 				Search.Focus();
 				Search.SelectAll();
 				break;
-			case Key.N when ctrl: // titlebar add: Ctrl+N
+			case Key.N when ctrl: // new chat: Ctrl+N
 				if (onePane)
 					ShowContent(false);
 				// Loaded priority runs after pending layout and render work, so the pane change

@@ -214,7 +214,7 @@ public partial class MainWindow : Window
 	}
 
 	readonly DispatcherTimer barIdle = new() { Interval = CallControls.FadeAfter };
-	bool barOut = true;
+	bool barShown = true;
 	readonly Dictionary<Id, FaceTile> faceTiles = new();
 	readonly ServiceLink service = ServiceLink.At(App.PipePath);
 	readonly CancellationTokenSource closing = new();

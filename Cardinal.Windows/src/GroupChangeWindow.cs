@@ -42,16 +42,16 @@ public sealed class GroupChangeWindow : Window
         }
         stack.Children.Add(new TextBlock { Text = says, TextWrapping = TextWrapping.Wrap, Margin = new(0, 0, 0, 10) });
 
-        var choices = new List<(RadioButton Choice, string Id)>();
-        // Radios follow the order of Succession.Roles, not of roles. Only ids found in both
+        var choices = new List<(RadioButton Choice, string Role)>();
+        // Radios follow the order of Succession.Roles, not of roles. Only roles found in both
         // appear, and a null roles list gives no radios.
-        foreach (var (Id, Name, Says) in Succession.Roles.Where(r => roles is not null && roles.Contains(r.Role)))
+        foreach (var (role, roleName, roleSays) in Succession.Roles.Where(r => roles is not null && roles.Contains(r.Role)))
         {
             // The shared GroupName makes the radios exclusive. Only the one matching now starts
             // ticked.
-            var radio = new RadioButton { Content = Name + ": " + Says, GroupName = "role", IsChecked = Id == now,
+            var radio = new RadioButton { Content = roleName + ": " + roleSays, GroupName = "role", IsChecked = role == now,
                                           Margin = new(0, 0, 0, 6) };
-            choices.Add((radio, Id));
+            choices.Add((radio, role));
             stack.Children.Add(radio);
         }
 
@@ -73,7 +73,7 @@ public sealed class GroupChangeWindow : Window
         ok.Click += (_, _) =>
         {
             // With nothing ticked, FirstOrDefault yields a default tuple, so Role is null.
-            Role = choices.FirstOrDefault(c => c.Choice.IsChecked == true).Id;
+            Role = choices.FirstOrDefault(c => c.Choice.IsChecked == true).Role;
             DialogResult = true;
         };
         var cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 90 };

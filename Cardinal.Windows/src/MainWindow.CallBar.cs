@@ -303,7 +303,7 @@ public partial class MainWindow : Window
             ShownAsync(true);
         // Who is sharing and has not been seen yet.
         var unseen = video.Group && !video.Showing
-            ? Enumerable.Select(video.SharingUnseen(), v => C.CallVoice.NameOf(model.CallVoices, v)).ToList()
+            ? video.SharingUnseen().Select(v => C.CallVoice.NameOf(model.CallVoices, v)).ToList()
             : new List<string>();
         var line = C.Cameras.Line(video.Group, video.Showing, video.Camera,
             model.CallName, model.CallTheirCamera, model.CallVoices, unseen);

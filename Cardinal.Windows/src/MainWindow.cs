@@ -169,10 +169,10 @@ public partial class MainWindow : Window
 			}
 		}
 		// said again when the sizing shows something different from what was said
-		int shown = showing ? tile.Level : 0;
+		int shown = showing ? tile.Level : Faces.None;
 		// Level 2 reads large, 1 small, anything else not shown; with video off every tile reads
 		// not shown. For example: "{name}: camera, large, pinned".
-		string said = (Cameras.Off(who?.Camera) ? $"{name}: camera off" : $"{name}: camera, {(shown == 2 ? "large" : shown == 1 ? "small" : "not shown")}")
+		string said = (Cameras.Off(who?.Camera) ? $"{name}: camera off" : $"{name}: camera, {(shown == Faces.Large ? "large" : shown == Faces.Small ? "small" : "not shown")}")
 			+ (tile.Pinned ? ", pinned" : "");
 		// The accessible name is set only on a change, so a screen reader is not told again on
 		// every draw.

@@ -13,10 +13,10 @@ namespace Cardinal.Windows;
 public sealed class Sound : IAsyncDisposable
 {
 	/// The microphone and speaker formats the protocol speaks: 48 khz, one channel, sixteen bits.
-	private static readonly WaveFormat Format = new(48000, 16, 1);
+	private static readonly WaveFormat Format = new(CallLine.Rate, 16, 1);
 
 	/// Samples to a frame: twenty milliseconds at 48 khz.
-	private const int Frame = 960;
+	private const int Frame = CallLine.FrameSamples;
 
 	/// How long to listen before admitting the microphone heard nothing - long enough that one quiet
 	/// frame of hum is not taken for it (Mute).
@@ -58,9 +58,9 @@ public sealed class Sound : IAsyncDisposable
 		if (video)
 		{
 			Video = group
-				? new CallVideo(line.SendVideoAsync, () => Camera.Open(960, 540), line.SendViewportAsync, null,
+				? new CallVideo(line.SendVideoAsync, () => Camera.Open(CallVideo.GroupWidth, CallVideo.GroupHeight), line.SendViewportAsync, null,
 					new GroupSend(line.SendPictureAsync, line.SendLevelAsync, line.SendKeyAsync), line.SendCameraAsync)
-				: new CallVideo(line.SendVideoAsync, () => Camera.Open(640, 360), line.SendViewportAsync, null, null,
+				: new CallVideo(line.SendVideoAsync, () => Camera.Open(CallVideo.Width, CallVideo.Height), line.SendViewportAsync, null, null,
 					line.SendCameraAsync);
 		}
 		// The mixer field is set by its initializer before this constructor body runs, so it is
@@ -262,7 +262,7 @@ internal sealed class Mixed : IWaveProvider
 		this.mixer = mixer;
 		// This must match Sound's format, 48000 Hz, 16-bit, mono, so the mixer's samples play as
 		// they are.
-		WaveFormat = new WaveFormat(48000, 16, 1);
+		WaveFormat = new WaveFormat(CallLine.Rate, 16, 1);
 	}
 
 	private Mixer mixer;

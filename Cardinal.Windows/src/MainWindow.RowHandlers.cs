@@ -56,8 +56,8 @@ public partial class MainWindow : Window
     async void OnRecoveryInvitation(object sender, RoutedEventArgs e)
     {
         // The window opens only when the model returns an invitation string.
-        if ((sender as FrameworkElement)?.Tag is Guarded g && await model.RecoveryInvitationAsync(g) is string i)
-            new InvitationWindow("Recovery invitation", "For " + g.Name + "'s new device", Guardians.InvitationSays(g.Name), i) { Owner = this }.ShowDialog();
+        if ((sender as FrameworkElement)?.Tag is Guarded g && await model.RecoveryInvitationAsync(g) is string invitation)
+            new InvitationWindow("Recovery invitation", "For " + g.Name + "'s new device", Guardians.InvitationSays(g.Name), invitation) { Owner = this }.ShowDialog();
     }
     async void OnRejoin(object sender, RoutedEventArgs e)
     {
@@ -68,10 +68,10 @@ public partial class MainWindow : Window
     {
         if ((sender as FrameworkElement)?.Tag is Device d)
         {
-            var n = NameWindow.Ask(this, "Rename " + d.Name, d.Name, "Rename");
+            var name = NameWindow.Ask(this, "Rename " + d.Name, d.Name, "Rename");
             // A blank name, or one equal to the current name once trimmed, makes no call.
-            if (!string.IsNullOrWhiteSpace(n) && n.Trim() != d.Name)
-                await model.RenameDeviceAsync(d, n);
+            if (!string.IsNullOrWhiteSpace(name) && name.Trim() != d.Name)
+                await model.RenameDeviceAsync(d, name);
         }
     }
     async void OnRevokeAccess(object sender, RoutedEventArgs e)

@@ -168,8 +168,8 @@ public partial class MainWindow : Window {
         // the person.
         drawingNotify = true;
         // With no chat open, or no stored choice for it, the box shows the first entry, "on".
-        ChatNotify.SelectedIndex = model.Current is { } ct
-            ? Array.IndexOf(new[] { "on", "quiet", "off" }, notifyModes.GetValueOrDefault(Telling.IdOf(ct), "on")) : 0;
+        ChatNotify.SelectedIndex = model.Current is { } talk
+            ? Array.IndexOf(new[] { "on", "quiet", "off" }, notifyModes.GetValueOrDefault(Telling.IdOf(talk), "on")) : 0;
         drawingNotify = false;
         // Video shows only for an open chat with a person, when video is here.
         VideoShown = model.VideoHere
